@@ -1,0 +1,6 @@
+/// <summary>
+/// Class to store the result of an action.
+/// </summary>
+public class ActionResult
+{
+}

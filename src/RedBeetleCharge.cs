@@ -1,0 +1,6 @@
+/// <summary>
+/// Same as the green beetle charge.
+/// </summary>
+public class RedBeetleCharge : GreenBeetleCharge
+{
+}

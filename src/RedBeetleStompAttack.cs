@@ -1,0 +1,6 @@
+/// <summary>
+/// Same as the green beetle stomp attack.
+/// </summary>
+public class RedBeetleStompAttack : GreenBeetleStompAttack
+{
+}
