@@ -101,7 +101,7 @@ public class EscapeState : IBattleState {
 	protected virtual IEnumerator PlaySequence () {
 		
 		GUICamera.instance.battleGUI.Hide();
-		CyleRen.instance.FadeOut("battle_music", fadeTime);
+		GFAudioManager.instance.FadeOut("battle_music", fadeTime);
 		GameCamera.instance.screenFlasher.sprite.color = Color.clear;	
 		GameCamera.instance.screenFlasher.sprite.gameObject.SetActive(true);	
 		Holoville.HOTween.Tweener fade = Holoville.HOTween.HOTween.To(GameCamera.instance.screenFlasher.sprite, fadeTime, new Holoville.HOTween.TweenParms().Prop("color", Color.black).Ease(Holoville.HOTween.EaseType.Linear));
@@ -142,7 +142,7 @@ public class LossState : IBattleState {
 	/// gone.
 	/// </summary>
 	protected virtual IEnumerator PlaySequence() {
-		CyleRen.instance.FadeOut("battle_music", 2f);
+		GFAudioManager.instance.FadeOut("battle_music", 2f);
 		yield return new WaitForSeconds(2);
 		GUICamera.instance.gameOverScreen.Show();
 	}
@@ -164,7 +164,7 @@ public class PreparingForAmbushState : IBattleState {
 		_controller = controller;
 
 		if(_controller.encounter.playBattleStartSound) {
-			CyleRen.instance.PlayClip(_controller.defaultBattleStart,1,false,0,128,CyleRen.SFX_GROUP);
+			GFAudioManager.instance.PlayClip(_controller.defaultBattleStart,1,false,0,128,GFAudioManager.SFX_GROUP);
 		}
 
 		// listeners
@@ -187,9 +187,9 @@ public class PreparingForAmbushState : IBattleState {
 		yield return new WaitForSeconds(1);
 		if(_controller.encounter.playBattleMusic) {
 			if(_controller.encounter.battleMusic != null) {
-				CyleRen.instance.PlayClip(_controller.encounter.battleMusic, "battle_music", 1, true, 0.5f, 0, CyleRen.MUSIC_GROUP);
+				GFAudioManager.instance.PlayClip(_controller.encounter.battleMusic, "battle_music", 1, true, 0.5f, 0, GFAudioManager.MUSIC_GROUP);
 			} else {
-				CyleRen.instance.PlayClip(_controller.defaultMusic, "battle_music", 1, true, 0.5f, 0, CyleRen.MUSIC_GROUP);
+				GFAudioManager.instance.PlayClip(_controller.defaultMusic, "battle_music", 1, true, 0.5f, 0, GFAudioManager.MUSIC_GROUP);
 			}
 		}
 		ObjectPool.PoolObject2(_ambushText.gameObject);
@@ -289,9 +289,9 @@ public class PreparingForAmbushState : IBattleState {
 		}
 		
 		if(isPartyDrawingWeapons) {
-			CyleRen.instance.PlayClip("sfx_battle_team_activate",1,false,0,128,CyleRen.SFX_GROUP);
+			GFAudioManager.instance.PlayClip("sfx_battle_team_activate",1,false,0,128,GFAudioManager.SFX_GROUP);
 			if(_controller.encounter.drawWeaponVOSounds.Count > 0) {
-				CyleRen.instance.PlayClipFromResources("Audio/SFX/"+_controller.encounter.drawWeaponVOSounds[UnityEngine.Random.Range(0,_controller.encounter.drawWeaponVOSounds.Count)],CyleRen.SFX_GROUP);
+				GFAudioManager.instance.PlayClipFromResources("Audio/SFX/"+_controller.encounter.drawWeaponVOSounds[UnityEngine.Random.Range(0,_controller.encounter.drawWeaponVOSounds.Count)],GFAudioManager.SFX_GROUP);
 			}
 		}
 		yield return _controller.StartCoroutine(joinCoroutine.Start(_controller));
@@ -316,7 +316,7 @@ public class PreparingForBattleState : IBattleState {
 		// play a sound
 		if(_controller.encounter.playBattleStartSound) {
 			// Unlike the ambush, the start sound plays on the music group here.
-			CyleRen.instance.PlayClip(_controller.defaultBattleStart,1,false,0,128,CyleRen.MUSIC_GROUP);
+			GFAudioManager.instance.PlayClip(_controller.defaultBattleStart,1,false,0,128,GFAudioManager.MUSIC_GROUP);
 		}
 
 		// listeners
@@ -362,9 +362,9 @@ public class PreparingForBattleState : IBattleState {
 		yield return new WaitForSeconds(1);
 		if(_controller.encounter.playBattleMusic) {
 			if(_controller.encounter.battleMusic != null) {
-				CyleRen.instance.PlayClip(_controller.encounter.battleMusic, "battle_music", 1, true, 0, 0, CyleRen.MUSIC_GROUP);
+				GFAudioManager.instance.PlayClip(_controller.encounter.battleMusic, "battle_music", 1, true, 0, 0, GFAudioManager.MUSIC_GROUP);
 			} else {
-				CyleRen.instance.PlayClip(_controller.defaultMusic, "battle_music", 1, true, 0, 0, CyleRen.MUSIC_GROUP);
+				GFAudioManager.instance.PlayClip(_controller.defaultMusic, "battle_music", 1, true, 0, 0, GFAudioManager.MUSIC_GROUP);
 			}
 		}
 
@@ -388,9 +388,9 @@ public class PreparingForBattleState : IBattleState {
 		}
 		
 		if(isPartyDrawingWeapons) {
-			CyleRen.instance.PlayClip("sfx_battle_team_activate",1,false,0,128,CyleRen.SFX_GROUP);
+			GFAudioManager.instance.PlayClip("sfx_battle_team_activate",1,false,0,128,GFAudioManager.SFX_GROUP);
 			if(_controller.encounter.drawWeaponVOSounds.Count > 0) {
-				CyleRen.instance.PlayClipFromResources("Audio/SFX/"+_controller.encounter.drawWeaponVOSounds[UnityEngine.Random.Range(0,_controller.encounter.drawWeaponVOSounds.Count)],CyleRen.SFX_GROUP);
+				GFAudioManager.instance.PlayClipFromResources("Audio/SFX/"+_controller.encounter.drawWeaponVOSounds[UnityEngine.Random.Range(0,_controller.encounter.drawWeaponVOSounds.Count)],GFAudioManager.SFX_GROUP);
 			}
 		}
 		yield return _controller.StartCoroutine(joinCoroutine.Start(_controller));
@@ -491,7 +491,7 @@ public class RedBossSelectingActionState : SelectingActionState {
 	
 	private RedBossBC redBossBC;
 	
-	public RedBossSelectingActionState(List<Conversation> conversation, Conversation postConversation, int healthThreshold, List<string> successChoice, bool isFinal) {
+	public RedBossSelectingActionState(List<Conversation> conversation, Conversation postConversation, int healthThreshold, List<string> successChoice, bool isFinal = false) {
 		_conversation = conversation;
 		_postConversation = postConversation;
 		_healthThreshold = healthThreshold;

@@ -6,6 +6,8 @@ public enum BlueBossProjectileType
 	MARIUS_PROJECTILE,
 	GIGANOTODON_PROJECTILE,
 	LIONFISH_PROJECTILE,
+	Fish,
+	WaterBall,
 	/// <summary>
 	/// Count sentinel, followed by NONE for no projectile.
 	/// </summary>

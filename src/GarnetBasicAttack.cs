@@ -18,7 +18,7 @@ public class GarnetBasicAttack : ActionEffect {
 		public float bonusTime = 1f;
 		public float damageModifier = 0f;
 		public float shakeTime = 0f;
-		public float shakeIntensity = 0f;
+		public Vector3 shakeIntensity = Vector3.zero;
 	}
 	
 	// Unity Editor

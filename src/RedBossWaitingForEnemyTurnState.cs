@@ -17,7 +17,7 @@ public class RedBossWaitingForEnemyTurnState : WaitingForEnemyTurnState
 	private List<string> _successChoice;
 	private bool _isFinal;
 
-	public RedBossWaitingForEnemyTurnState (List<Conversation> conversation, Conversation postConversation, int healthThreshold, List<string> successChoice, bool isFinal)
+	public RedBossWaitingForEnemyTurnState (List<Conversation> conversation, Conversation postConversation, int healthThreshold, List<string> successChoice, bool isFinal = false)
 	{
 		_conversation = conversation;
 		_postConversation = postConversation;

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-public enum Direction { North, East, South, West }
+public enum Direction { North, East, South, West, Null }
 
 /// <summary>
 /// Runs its entry events in list order, keeps its sortables in the map's SortManager while it is

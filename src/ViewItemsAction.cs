@@ -1,4 +1,5 @@
 using UnityEngine;
+using GameActions;
 
 /// <summary>
 /// Holds icon names for the closed and open states, and whether the view is open.

@@ -160,7 +160,7 @@ public class WarpPad : MonoBehaviour {
 		
 		idleAnimator.gameObject.SetActive(false);
 		
-		endLevel.Show();
+		endLevel.Show(true);
 		HOTween.To(GameCamera.instance, 0.25f, new TweenParms().Prop("zoom", 0.7f).Ease(EaseType.EaseOutSine));
 	}
 
