@@ -551,3 +551,188 @@ public class RedBossSelectingActionState : SelectingActionState {
 		GUICamera.instance.battleGUI.Reveal();
 	}
 }
+
+/// <summary>
+/// Plays the action chosen in SelectingTargetsState: its effect comes from the pool, plays, and
+/// goes back. Then the battle ends or the player picks again; the "Escape" action leaves the battle.
+/// </summary>
+public class WaitingForActionState : IBattleState {
+	protected BattleController _controller;
+
+	// Expects the acting PlayerCharacter, the IAction and the list of targets.
+	public virtual void Enter (BattleController controller, params object[] args) {
+		_controller = controller;
+		_controller.StartCoroutine(PlayAction(args[0] as PlayerCharacter, args[1] as IAction, args[2] as List<BattleCharacter>));
+	}
+
+	protected virtual IEnumerator PlayAction (PlayerCharacter character, IAction action, List<BattleCharacter> targets) {
+		ActionEffect effect = ObjectPool.instance.GetObjectForType(action.effect.name, false).GetComponent<ActionEffect>();
+		effect.Init(character.battleChar, targets, _controller, action);
+		yield return _controller.StartCoroutine(effect.Play());
+		effect.Done();
+		ObjectPool.PoolObject2(effect.gameObject, false);
+		// The list is SelectingTargetsState's own, filled again on its next use.
+		targets.Clear();
+
+		int uses;
+		_controller.actionUseCounts.TryGetValue(action, out uses);
+		_controller.actionUseCounts[action] = uses + 1;
+		character.SetAsUsed(true);
+		_controller.MarkFallenPlayers();
+
+		if (action.actionName == "Escape" && !_controller.battleFinished) {
+			_controller.ChangeState(BattleState.Escape);
+		} else {
+			// The argument keeps SelectingActionState from starting the player's turn again.
+			_controller.CheckForBattleComplete(BattleState.SelectingAction, true);
+		}
+	}
+
+	public virtual void Exit () {}
+
+	public BattleState type { get { return BattleState.WaitingForAction; } }
+}
+
+/// <summary>
+/// Each standing enemy that can act picks an ability and its targets and plays the effect, one
+/// after another; then the turn ends, or the battle.
+/// </summary>
+public class WaitingForEnemyTurnState : IBattleState {
+	protected BattleController _controller;
+	protected List<BattleCharacter> targets;
+
+	public virtual void Enter (BattleController controller, params object[] args) {
+		_controller = controller;
+		_controller.StartCoroutine(PerformEnemyAttacks());
+	}
+
+	protected virtual IEnumerator PerformEnemyAttacks () {
+		yield return new WaitForSeconds(_controller.enemyTurnStartDelay);
+
+		// A copy, since enemies fall and others are spawned while the effects play.
+		List<BattleCharacter> enemies = new List<BattleCharacter>(_controller.enemies);
+		int len = enemies.Count;
+		for (int i = 0; i < len && !_controller.battleFinished && !_controller.isLost; i++) {
+			BattleCharacter enemy = enemies[i];
+			if (enemy.stats.isDead || enemy.properties.isParalyzed || enemy.properties.isKnockedOut) {
+				continue;
+			}
+			AIResult result = ChooseAction(enemy);
+			if (result == null) {
+				continue;
+			}
+			ActionEffect effect = ObjectPool.instance.GetObjectForType(result.action.effect.name, false).GetComponent<ActionEffect>();
+			targets = result.targets;
+			effect.Init(enemy, targets, _controller, result.action);
+			yield return _controller.StartCoroutine(PlayEnemyActionEffect(effect));
+			yield return new WaitForSeconds(0.5f);
+		}
+
+		_controller.CheckForBattleComplete(BattleState.EndTurn);
+	}
+
+	protected IEnumerator PlayEnemyActionEffect (ActionEffect effect) {
+		yield return _controller.StartCoroutine(effect.Play());
+		effect.Done();
+		ObjectPool.PoolObject2(effect.gameObject, false);
+		_controller.MarkFallenPlayers();
+	}
+
+	/// <summary>
+	/// Tries the enemy's abilities from a random one on until one has someone to target. A single
+	/// target is the enemy's biggest threat (at GameSettings' chance) or else a random one.
+	/// </summary>
+	protected virtual AIResult ChooseAction (BattleCharacter enemy) {
+		int count = enemy.abilities.Count;
+		int start = UnityEngine.Random.Range(0, count);
+		for (int i = 0; i < count; i++) {
+			Ability ability = enemy.abilities[(start + i) % count];
+			List<BattleCharacter> candidates = new List<BattleCharacter>();
+			if (ability.targetType == TargetType.Enemy) {
+				AddStanding(candidates, _controller.players, null);
+			} else if (ability.targetType == TargetType.Ally || ability.targetType == TargetType.AllyPlusSelf) {
+				AddStanding(candidates, _controller.enemies, ability.targetType == TargetType.Ally ? enemy : null);
+			} else if (ability.targetType != TargetType.FallenAlly) {
+				candidates.Add(enemy);
+			}
+			if (candidates.Count == 0) {
+				continue;
+			}
+			if (ability.targetCount == TargetCount.All) {
+				return new AIResult(ability, candidates);
+			}
+			BattleCharacter target = null;
+			if (enemy.threatMeter != null && UnityEngine.Random.value < GameSettings.instance.threatMeterChance) {
+				target = enemy.threatMeter.GetBiggestThreat();
+			}
+			if (target == null || !candidates.Contains(target)) {
+				target = candidates[UnityEngine.Random.Range(0, candidates.Count)];
+			}
+			return new AIResult(ability, new List<BattleCharacter> { target });
+		}
+		return null;
+	}
+
+	private void AddStanding (List<BattleCharacter> candidates, List<BattleCharacter> from, BattleCharacter except) {
+		for (int i = 0; i < from.Count; i++) {
+			if (from[i] != except && from[i].properties.isTargetable && !from[i].stats.isDead) {
+				candidates.Add(from[i]);
+			}
+		}
+	}
+
+	public virtual void Exit () {}
+
+	public BattleState type { get { return BattleState.WaitingForEnemyTurn; } }
+}
+
+/// <summary>
+/// The battle is won: the GUI and music go, each standing party member gets the starting enemies'
+/// XP and leaves battle; then the encounter's end event plays and the battle is cleaned up. Loot
+/// is gathered by the LootDrops themselves when this state is entered.
+/// </summary>
+public class VictoryState : IBattleState {
+	protected BattleController _controller;
+
+	public virtual void Enter (BattleController controller, params object[] args) {
+		_controller = controller;
+		GUICamera.instance.battleGUI.Hide();
+		GFAudioManager.instance.FadeOut("battle_music", 1f);
+
+		int xp = 0;
+		int len = _controller.startingEnemies.Count;
+		for (int i = 0; i < len; i++) {
+			xp += _controller.startingEnemies[i].xpReward;
+		}
+
+		len = _controller.party.Count;
+		for (int i = 0; i < len; i++) {
+			BattleCharacter battleChar = _controller.party[i].battleChar;
+			if (battleChar.stats.isDead) {
+				continue;
+			}
+			// Level-up rewards are offered by the room once its event is over.
+			battleChar.level.AddXP(xp);
+			battleChar.inBattle = false;
+			battleChar.animator.defaultClip = _controller.party[i].animator.GetClipByName("idle");
+			battleChar.PlayIdle(true);
+		}
+
+		SequenceComplete();
+	}
+
+	protected virtual void SequenceComplete () {
+		_controller.StartCoroutine(EndBattle());
+	}
+
+	private IEnumerator EndBattle () {
+		if (_controller.encounter.endEvent != null) {
+			yield return _controller.StartCoroutine(_controller.encounter.endEvent.Play(_controller));
+		}
+		yield return _controller.StartCoroutine(_controller.CleanUp());
+	}
+
+	public virtual void Exit () {}
+
+	public BattleState type { get { return BattleState.Victory; } }
+}

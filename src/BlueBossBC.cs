@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Holoville.HOTween;
 using Glow;
 
+public enum BlueBossState { MouthClosed, MouthOpen }
+
 /// <summary>
 /// Boss whose mouth state swaps its animation set and shifts its defense modifier.
 /// </summary>

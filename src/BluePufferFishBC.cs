@@ -1,6 +1,8 @@
 using UnityEngine;
 using Holoville.HOTween;
 
+public enum BluePufferFishState { Default, PuffedUp }
+
 /// <summary>
 /// Puffer fish that reflects damage while puffed up, by adding a ReflectDamage component.
 /// </summary>

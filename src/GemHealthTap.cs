@@ -4,6 +4,8 @@ using UnityEngine;
 
 using Holoville.HOTween;
 
+public enum GemHealthTapState { None, Intro, Idle, Outro }
+
 /// <summary>
 /// Slides a pooled health panel in for one party member on tap and slides it out when the shown
 /// duration runs down.

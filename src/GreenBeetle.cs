@@ -1,6 +1,8 @@
 using UnityEngine;
 using Holoville.HOTween;
 
+public enum GreenBeetleState { Idle, Charging }
+
 /// <summary>
 /// Beetle whose charging state loops the charge clip as its idle.
 /// </summary>

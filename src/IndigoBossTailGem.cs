@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections;
 using Holoville.HOTween;
 
+public enum IndigoBossTailState { Idle, Charging }
+
 /// <summary>
 /// Tail gem half of the Indigo boss. Every sequence drives both animator and tailAnimator with the
 /// same clip so the two layers stay in step, and timing is resynced to bodyAnimator when returning

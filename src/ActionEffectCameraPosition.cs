@@ -1,0 +1,7 @@
+public enum ActionEffectCameraPosition {
+	Default,
+	Caster,
+	Target,
+	CasterFront,
+	TargetFront
+}

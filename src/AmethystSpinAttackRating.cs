@@ -1,0 +1,5 @@
+public enum AmethystSpinAttackRating {
+	Bad,
+	Good,
+	Great
+}

@@ -1,0 +1,7 @@
+public enum BattleMessageType {
+	Positive,
+	Negative,
+	Lucky,
+	Other,
+	Escape
+}

@@ -1,0 +1,1 @@
+public enum Character { None, Steven, Garnet, Amethyst, Pearl }

@@ -1,0 +1,1 @@
+public enum CharacterColor { Red, Orange, Yellow, Green, Blue, Indigo, Violet }

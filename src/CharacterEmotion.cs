@@ -1,0 +1,1 @@
+public enum CharacterEmotion { Default, Happy, Sad, Hurt, Crazy, Crying }

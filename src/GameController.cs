@@ -1,0 +1,186 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Runs exploration: starts the level in the map's start room, moves the party to the room a
+/// swipe picks (the old room's Exit, the new room's Prepare, the leader runs across while the
+/// camera pans, then the new room's Enter runs its events), plays room events and item effects
+/// outside battle, and keeps the input lock: input is on only while nobody holds it.
+/// </summary>
+public class GameController : MonoBehaviour {
+	public static GameController instance;
+
+	public event Action ActionEffectStarted;
+	public event Action ActionEffectCompleted;
+
+	public RoomMap roomMap;
+	public BattleController battleController;
+	/// <summary>
+	/// The leader first; the others follow the leader.
+	/// </summary>
+	public List<PlayerCharacter> party = new List<PlayerCharacter>();
+	public AudioClip explorationMusic;
+	/// <summary>
+	/// Clip names under Audio/SFX; one plays when the stage is left.
+	/// </summary>
+	public List<string> stageCompleteSounds = new List<string>();
+	[HideInInspector]
+	public int numItemsUsed;
+
+	private Room _curRoom;
+	private RoomWaypoint _curRoomWaypoint;
+	private HashSet<object> _inputLocks = new HashSet<object>();
+	private bool _charactersLoaded;
+
+	/// <summary>
+	/// The start room is current from the start, so objects can check it in their Start.
+	/// </summary>
+	void Awake() {
+		instance = this;
+		_curRoom = roomMap.startRoom;
+		_curRoomWaypoint = roomMap.startWaypoint;
+	}
+
+	void Start() {
+		for (int i = 1; i < party.Count; i++) {
+			party[i].follow.leader = leader.transform;
+		}
+		_charactersLoaded = true;
+		GameCamera.instance.position = _curRoom.transform.position;
+		GameCamera.instance.roomSwipeController.OnRoomChange += HandleOnRoomChange;
+		PlayerActionSelector.ActionSelected += HandleActionSelected;
+		StartCoroutine(EnterFirstRoom());
+	}
+
+	void OnDestroy() {
+		PlayerActionSelector.ActionSelected -= HandleActionSelected;
+	}
+
+	/// <summary>
+	/// Waits a frame so every object has run Start before the first room's events.
+	/// </summary>
+	private IEnumerator EnterFirstRoom() {
+		DisableInput(this);
+		yield return null;
+		GFAudioManager.instance.PlayClip(explorationMusic, "exploreMusic", 1f, true, 0f, 0, GFAudioManager.MUSIC_GROUP);
+		_curRoom.Prepare();
+		WarpPad warpPad = _curRoom.GetComponentInChildren<WarpPad>();
+		if (warpPad != null && warpPad.type == WarpPadType.Entrance) {
+			yield return StartCoroutine(warpPad.EnterStage());
+		}
+		yield return StartCoroutine(_curRoom.Enter());
+		EnableInput(this);
+	}
+
+	private void HandleOnRoomChange(Room room, Direction direction, RoomWaypoint exit, RoomWaypoint enter) {
+		StartCoroutine(MoveToRoom(room, direction, exit, enter));
+	}
+
+	private IEnumerator MoveToRoom(Room room, Direction direction, RoomWaypoint exit, RoomWaypoint enter) {
+		DisableInput(this);
+		_curRoom.Exit();
+		_curRoom = room;
+		_curRoomWaypoint = enter;
+		room.Prepare();
+		Coroutine pan = GameCamera.instance.StartCoroutine(GameCamera.instance.PanTo(room.transform.position));
+		MovementControls movement = leader.battleChar.movement;
+		movement.CancelRunTo();
+		yield return StartCoroutine(movement.RunTo(exit.transform.position));
+		yield return StartCoroutine(movement.RunTo(enter.transform.position, direction));
+		yield return pan;
+		yield return StartCoroutine(room.Enter());
+		EnableInput(this);
+	}
+
+	public IEnumerator PlayRoomEvent(RoomEvent roomEvent) {
+		DisableInput(roomEvent);
+		roomEvent.Init(this, _curRoom);
+		roomEvent.Prepare();
+		yield return StartCoroutine(roomEvent.Enter());
+		roomEvent.Finish();
+		EnableInput(roomEvent);
+	}
+
+	private void HandleActionSelected(PlayerCharacter character, IAction action) {
+		if (PlayerActionSelector.mode == PlayerActionSelectorMode.Explore && isInputEnabled) {
+			HandleOutsideActionSelected(character, action);
+		}
+	}
+
+	/// <summary>
+	/// Uses an item outside battle: the leader uses it up on the chosen character, or on the whole
+	/// party when it targets all.
+	/// </summary>
+	public void HandleOutsideActionSelected(PlayerCharacter character, IAction action, bool closeSelector = true) {
+		if (closeSelector) {
+			PlayerActionSelector.ForceClose();
+		}
+		Consumable item = action as Consumable;
+		PlayerGameState.instance.activeInventory.RemoveItem(item, 1, true);
+		numItemsUsed++;
+		List<BattleCharacter> targets = item.targetCount == TargetCount.All ? partyBC : new List<BattleCharacter>() { character.battleChar };
+		ActionEffect effect = ObjectPool.instance.GetObjectForType(item.effect.name, false, character.transform.position).GetComponent<ActionEffect>();
+		effect.Init(leader.battleChar, targets, null, item);
+		StartCoroutine(WaitForActionEffect(effect));
+	}
+
+	public IEnumerator WaitForActionEffect(ActionEffect effect) {
+		DisableInput(effect);
+		if (ActionEffectStarted != null) {
+			ActionEffectStarted();
+		}
+		yield return StartCoroutine(effect.Play());
+		effect.Done();
+		ObjectPool.PoolObject2(effect.gameObject, false);
+		EnableInput(effect);
+		if (ActionEffectCompleted != null) {
+			ActionEffectCompleted();
+		}
+	}
+
+	public void DisableInput(object owner) {
+		_inputLocks.Add(owner);
+		RefreshInput();
+	}
+
+	public void EnableInput(object owner) {
+		_inputLocks.Remove(owner);
+		RefreshInput();
+	}
+
+	/// <summary>
+	/// Outside battle the action selector (the backpack) follows the lock; in battle the battle
+	/// states run it.
+	/// </summary>
+	private void RefreshInput() {
+		if (!leader.battleChar.inBattle) {
+			PlayerActionSelector.isEnabled = isInputEnabled;
+		}
+	}
+
+	public bool isInputEnabled {
+		get { return _inputLocks.Count == 0; }
+	}
+
+	public PlayerCharacter leader {
+		get { return party[0]; }
+	}
+
+	public List<BattleCharacter> partyBC {
+		get { return party.ConvertAll(p => p.battleChar); }
+	}
+
+	public Room curRoom {
+		get { return _curRoom; }
+	}
+
+	public RoomWaypoint curRoomWaypoint {
+		get { return _curRoomWaypoint; }
+	}
+
+	public bool charactersLoaded {
+		get { return _charactersLoaded; }
+	}
+}

@@ -1,0 +1,102 @@
+using UnityEngine;
+using System;
+
+public enum StatusEffectType { Buff, Debuff }
+
+/// <summary>
+/// An effect held by a BattleCharacter for a number of rounds (-1: until the battle ends). The
+/// character creates it from its type (BattleCharacter.AddStatusEffect), calls Apply when it is
+/// added and Remove when it ends, and counts it down at each round end.
+/// </summary>
+public class StatusEffect {
+	public event Action<StatusEffect> IconUpdated;
+	public event Action<int> RoundsUpdated;
+
+	protected BattleCharacter _character;
+	protected int _rounds;
+	private string _iconSpriteName;
+
+	public void Init(BattleCharacter character, int rounds, string iconSprite) {
+		_character = character;
+		_rounds = rounds;
+		iconSpriteName = string.IsNullOrEmpty(iconSprite) ? defaultIconSpriteName : iconSprite;
+	}
+
+	public virtual void Apply() {}
+
+	public virtual void Remove() {}
+
+	/// <summary>
+	/// Counts one round down; true once no rounds are left.
+	/// </summary>
+	public bool Tick() {
+		if(_rounds > 0) {
+			_rounds--;
+			if(RoundsUpdated != null) {
+				RoundsUpdated(_rounds);
+			}
+		}
+		return _rounds == 0;
+	}
+
+	/// <summary>
+	/// Adds a stat change through the character's StatModifier, which counts it down and shows its
+	/// icon; such effects are not kept on the character (see lasting).
+	/// </summary>
+	protected void AddStatModifier(CharacterStatsType type, float value) {
+		if(BattleController.instance == null) {
+			return;
+		}
+		StatModifier modifier = _character.GetComponent<StatModifier>();
+		if(modifier == null) {
+			modifier = _character.gameObject.AddComponent<StatModifier>();
+			modifier.Init(BattleController.instance);
+		}
+		modifier.AddModifier(type, value, _rounds);
+	}
+
+	/// <summary>
+	/// Damage at each round end while the effect lasts, through a DamageOverTime component.
+	/// </summary>
+	protected DamageOverTime StartDamageOverTime() {
+		if(BattleController.instance == null) {
+			return null;
+		}
+		DamageOverTime dot = _character.gameObject.AddComponent<DamageOverTime>();
+		dot.Init(BattleController.instance, _rounds);
+		return dot;
+	}
+
+	protected void StopDamageOverTime(DamageOverTime dot) {
+		if(dot != null) {
+			UnityEngine.Object.Destroy(dot);
+		}
+	}
+
+	public virtual StatusEffectType type { get { return StatusEffectType.Debuff; } }
+
+	/// <summary>
+	/// False for effects that only start something else when added.
+	/// </summary>
+	public virtual bool lasting { get { return true; } }
+
+	/// <summary>
+	/// The holder skips its turns while a held effect says so.
+	/// </summary>
+	public virtual bool paralyzes { get { return false; } }
+	public virtual bool knocksOut { get { return false; } }
+
+	protected virtual string defaultIconSpriteName { get { return string.Empty; } }
+
+	public int rounds { get { return _rounds; } }
+
+	public string iconSpriteName {
+		get { return _iconSpriteName; }
+		set {
+			_iconSpriteName = value;
+			if(IconUpdated != null) {
+				IconUpdated(this);
+			}
+		}
+	}
+}

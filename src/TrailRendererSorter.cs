@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Sets the sorting layer of a trail renderer on the same object.
+/// </summary>
+public class TrailRendererSorter : MonoBehaviour {
+	public string sortingLayerName {
+		get { return GetComponent<Renderer>().sortingLayerName; }
+		set { GetComponent<Renderer>().sortingLayerName = value; }
+	}
+}

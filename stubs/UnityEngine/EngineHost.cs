@@ -1,0 +1,138 @@
+// Stand-in for the Unity engine, the HOST SIDE: what the engine itself does (frame loop, scene loads, input, reset).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine {
+	public static class EngineHost {
+		public static float deltaTime = 1f / 60f;
+		internal static readonly List<GameObject> objects = new List<GameObject>();
+		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+		internal static readonly List<Component> tickers = new List<Component>();
+		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		internal static readonly HashSet<Object> pendingDestroy = new HashSet<Object>();
+		internal static readonly Dictionary<object, Action> scenes = new Dictionary<object, Action>();
+		internal static readonly List<object> pendingLoads = new List<object>();
+		internal static readonly List<AsyncOperation> asyncLoads = new List<AsyncOperation>();
+		internal static int frameCount, hold;
+		static readonly List<GameObject> held = new List<GameObject>();
+		// Other stand-ins clear their static state here.
+		internal static event Action Resetting;
+
+		public static void Reset(string dataPath = null, int seed = 0) {
+			foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
+			objects.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); pendingDestroy.Clear();
+			scenes.Clear(); pendingLoads.Clear(); asyncLoads.Clear(); held.Clear(); hold = 0; frameCount = 0;
+			Time.Reset();
+			Input.Reset();
+			Random.rng = new System.Random(seed);
+			Application.loadedLevel = 0;
+			Application.dataPath = dataPath;
+			PlayerPrefs.Load();
+			Resources.cache.Clear();
+			Resetting?.Invoke();
+		}
+
+		public static void Frame(float dt = -1) {
+			if (dt < 0) dt = deltaTime;
+			Time.BeginFrame(dt);
+			foreach (var l in pendingLoads.ToArray()) { pendingLoads.Remove(l); Load(l, false); }
+			foreach (var op in asyncLoads.ToArray()) {
+				if (op.progress < 0.9f) op.progress = 0.9f;
+				else if (op.allowSceneActivation) { asyncLoads.Remove(op); Load(op.scene, true); op.progress = 1f; op.isDone = true; }
+			}
+			foreach (var mb in behaviours.ToArray())
+				if (mb.live && !mb.started && mb.Running) { mb.started = true; Messages.Send(mb, "Start"); }
+			Call("Update");
+			foreach (var c in coroutines.ToArray()) c.Resume(false);
+			foreach (var t in tickers.ToArray()) if (t.Running) ((ITick)t).Tick();
+			Call("LateUpdate");
+			foreach (var c in coroutines.ToArray()) c.Resume(true);
+			foreach (var o in pendingDestroy.ToArray()) DestroyNow(o);
+			pendingDestroy.Clear();
+			Input.EndFrame();
+			Time.EndFrame();
+			frameCount++;
+		}
+		static void Call(string message) {
+			foreach (var mb in behaviours.ToArray()) if (mb.started && mb.live && mb.Running) Messages.Send(mb, message);
+		}
+
+		public static void Run(float seconds) {
+			for (float t = 0; t < seconds - 1e-5f; t += deltaTime) Frame();
+		}
+		public static bool RunUntil(Func<bool> condition, float maxSeconds) {
+			for (float t = 0; t < maxSeconds; t += deltaTime) { if (condition()) return true; Frame(); }
+			return condition();
+		}
+
+		public static void RegisterScene(int index, string name, Action build) { scenes[index] = build; if (name != null) scenes[name] = build; }
+		internal static int IndexOf(object scene) => scene is int i ? i : scenes.Where(p => p.Key is int && p.Value == scenes[scene]).Select(p => (int)p.Key).DefaultIfEmpty(-1).First();
+		static void Load(object scene, bool additive) {
+			if (!scenes.TryGetValue(scene, out var build)) { Debug.LogError("Level '" + scene + "' couldn't be loaded because it has not been added to the build settings."); return; }
+			if (!additive) foreach (var g in objects.ToArray()) if (g.transform.parentT == null && !g.dontDestroy) DestroyNow(g);
+			Application.loadedLevel = IndexOf(scene);
+			Build(build);
+		}
+		// Objects made while a scene builds wake together afterwards, as a loaded scene does.
+		static void Build(Action build) {
+			hold++;
+			try { build(); } finally { hold--; }
+			if (hold > 0) return;
+			var list = held.ToArray(); held.Clear();
+			foreach (var g in list) if (g && g.activeInHierarchy) Wake(g);
+		}
+
+		// Input set by the host, read through Input.
+		public static void SetMouse(Vector3 screenPosition, bool buttonDown) { Input.mouse = screenPosition; Input.buttons[0] = buttonDown; }
+		public static void SetKey(KeyCode k, bool down) { if (down) Input.keys.Add(k); else Input.keys.Remove(k); }
+		public static void SetButton(string name, bool down) { if (down) Input.named.Add(name); else Input.named.Remove(name); }
+		public static void SetTouches(params Touch[] touches) { Input.touchList = touches ?? new Touch[0]; }
+
+		// Activation: Awake (once) and OnEnable for the behaviours of an object and its active children.
+		internal static void Wake(GameObject g) {
+			if (hold > 0) { held.Add(g); return; }
+			foreach (var c in g.components.ToArray()) if (c is MonoBehaviour mb) WakeOne(mb);
+			foreach (var ch in g.transform.children.ToArray()) if (ch.go.activeSelf && g.activeInHierarchy) Wake(ch.go);
+		}
+		internal static void WakeOne(MonoBehaviour mb) {
+			if (hold > 0) { held.Add(mb.gameObject); return; }
+			if (mb.destroyed || !mb.go.activeInHierarchy) return;
+			if (!mb.awoken) { mb.awoken = true; Messages.Send(mb, "Awake"); }
+			if (mb.enabled && !mb.live && !mb.destroyed && mb.go.activeInHierarchy) { mb.live = true; Messages.Send(mb, "OnEnable"); }
+		}
+		internal static void Sleep(GameObject g) {
+			foreach (var c in g.components.ToArray())
+				if (c is MonoBehaviour mb) {
+					mb.StopAllCoroutines();
+					if (mb.live) { mb.live = false; Messages.Send(mb, "OnDisable"); }
+				}
+			foreach (var ch in g.transform.children.ToArray()) if (ch.go.activeSelf) Sleep(ch.go);
+		}
+
+		internal static void DestroyNow(Object o) {
+			if (!o) return;
+			if (o is GameObject g) {
+				foreach (var ch in g.transform.children.ToArray()) DestroyNow(ch.go);
+				foreach (var c in g.components.ToArray()) if (!(c is Transform)) DestroyNow(c);
+				g.transform.parentT?.children.Remove(g.transform);
+				g.transform.parentT = null;
+				g.destroyed = g.transform.destroyed = true;
+				objects.Remove(g);
+			} else if (o is Transform) {
+				Debug.LogError("Destroying the transform component is not permitted.");
+			} else if (o is Component c) {
+				if (c is MonoBehaviour mb) {
+					mb.StopAllCoroutines();
+					if (mb.live) { mb.live = false; Messages.Send(mb, "OnDisable"); }
+					if (mb.awoken) Messages.Send(mb, "OnDestroy");
+					behaviours.Remove(mb);
+				}
+				c.destroyed = true;
+				c.go.components.Remove(c);
+				tickers.Remove(c);
+			} else o.destroyed = true;
+		}
+	}
+}

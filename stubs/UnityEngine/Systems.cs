@@ -1,0 +1,160 @@
+// Stand-in for the Unity engine: Time, Debug, Screen, SystemInfo, Application, PlayerPrefs, Resources, Input, Handheld, LayerMask.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace UnityEngine {
+	public static class Time {
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+		internal static void Reset() { time = deltaTime = unscaledDeltaTime = unscaledTime = 0; timeScale = 1f; }
+		internal static void BeginFrame(float dt) { unscaledDeltaTime = dt; deltaTime = dt * timeScale; }
+		internal static void EndFrame() { time += deltaTime; unscaledTime += unscaledDeltaTime; }
+	}
+
+	public static class Debug {
+		public static void Log(object message) => Console.WriteLine(message);
+		public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
+		public static void LogError(object message) => Console.WriteLine("Error: " + message);
+		public static void LogException(Exception e) => Console.WriteLine("Exception: " + e);
+	}
+
+	public static class Screen {
+		public static int width => 1920;
+		public static int height => 1080;
+		public static int sleepTimeout { get; set; }
+	}
+
+	public static class SystemInfo {
+		public static string deviceModel => "Engine stand-in";
+	}
+
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum SystemLanguage { English = 10 }
+
+	public static class Application {
+		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+		public static SystemLanguage systemLanguage => SystemLanguage.English;
+		public static bool isEditor => false;
+		public static bool isPlaying => true;
+		public static int targetFrameRate { get; set; } = -1;
+		public static int loadedLevel { get; internal set; }
+		internal static string dataPath;
+		public static string persistentDataPath => dataPath ?? Environment.GetEnvironmentVariable("GAME_DATA_PATH")
+			?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-data");
+		public static void LoadLevel(int index) => EngineHost.pendingLoads.Add(index);
+		public static void LoadLevel(string name) => EngineHost.pendingLoads.Add(name);
+		public static AsyncOperation LoadLevelAdditiveAsync(int index) {
+			var op = new AsyncOperation { scene = index };
+			EngineHost.asyncLoads.Add(op);
+			return op;
+		}
+	}
+
+	public sealed class AsyncOperation : YieldInstruction {
+		internal object scene;
+		public float progress { get; internal set; }
+		public bool isDone { get; internal set; }
+		public bool allowSceneActivation { get; set; } = true;
+	}
+
+	public static class PlayerPrefs {
+		static Dictionary<string, object> values;
+		static PlayerPrefs() { Load(); }
+		static string File => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+		internal static void Load() {
+			values = new Dictionary<string, object>();
+			if (!System.IO.File.Exists(File)) return;
+			foreach (var p in JsonConvert.DeserializeObject<Dictionary<string, object>>(System.IO.File.ReadAllText(File)))
+				values[p.Key] = p.Value is long l ? (object)(int)l : p.Value is double d ? (object)(float)d : p.Value;
+		}
+		public static void Save() {
+			Directory.CreateDirectory(Application.persistentDataPath);
+			System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(values));
+		}
+		public static bool HasKey(string key) => values.ContainsKey(key);
+		public static void DeleteKey(string key) => values.Remove(key);
+		public static void DeleteAll() => values.Clear();
+		public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+		public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+		public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+		public static void SetInt(string key, int value) => values[key] = value;
+		public static void SetFloat(string key, float value) => values[key] = value;
+		public static void SetString(string key, string value) => values[key] = value;
+	}
+
+	public class TextAsset : Object {
+		public string text { get; internal set; }
+		public override string ToString() => text;
+	}
+
+	public static class Resources {
+		internal static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+		public static Object Load(string path) => Load(path, typeof(Object));
+		public static Object Load(string path, Type type) {
+			if (cache.TryGetValue((path, type), out var hit) && hit) return hit;
+			string root = Path.Combine(AppContext.BaseDirectory, "Resources", path), json = root + ".json", txt = root + ".txt";
+			Object asset = null;
+			if (typeof(ScriptableObject).IsAssignableFrom(type) && type != typeof(ScriptableObject) && System.IO.File.Exists(json)) {
+				asset = (Object)JsonConvert.DeserializeObject(System.IO.File.ReadAllText(json), type, Serializer.Json);
+			} else if (type.IsAssignableFrom(typeof(TextAsset))) {
+				var file = System.IO.File.Exists(txt) ? txt : System.IO.File.Exists(json) ? json : null;
+				if (file != null) asset = new TextAsset { text = System.IO.File.ReadAllText(file) };
+			}
+			if (asset != null) asset.name = Path.GetFileName(path);
+			return cache[(path, type)] = asset;
+		}
+	}
+
+	public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32, LeftControl = 306 }
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public struct Touch {
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public static class Input {
+		internal static Vector3 mouse;
+		internal static bool[] buttons = new bool[3], prevButtons = new bool[3];
+		internal static HashSet<KeyCode> keys = new HashSet<KeyCode>();
+		internal static HashSet<string> named = new HashSet<string>(), prevNamed = new HashSet<string>();
+		internal static Touch[] touchList = new Touch[0];
+		internal static void Reset() { mouse = Vector3.zero; buttons = new bool[3]; prevButtons = new bool[3]; keys.Clear(); named.Clear(); prevNamed.Clear(); touchList = new Touch[0]; }
+		internal static void EndFrame() { prevButtons = (bool[])buttons.Clone(); prevNamed = new HashSet<string>(named); }
+		public static Vector3 mousePosition => mouse;
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static bool GetMouseButton(int button) => buttons[button];
+		public static bool GetMouseButtonDown(int button) => buttons[button] && !prevButtons[button];
+		public static bool GetMouseButtonUp(int button) => !buttons[button] && prevButtons[button];
+		public static bool GetKey(KeyCode key) => keys.Contains(key);
+		public static bool GetButtonDown(string name) => named.Contains(name) && !prevNamed.Contains(name);
+		public static bool GetButtonUp(string name) => !named.Contains(name) && prevNamed.Contains(name);
+		public static Touch[] touches => (Touch[])touchList.Clone();
+		public static int touchCount => touchList.Length;
+		public static string[] GetJoystickNames() => new string[0];
+	}
+
+	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
+	public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+	public static class Handheld {
+		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode) {
+			Debug.Log("Full-screen movie: " + path);
+			return true;
+		}
+	}
+
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+	public struct LayerMask {
+		static readonly string[] names = new string[32];
+		static LayerMask() { names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI"; names[8] = "HitTargets"; names[9] = "GUI"; names[10] = "Tutorial"; }
+		public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
+		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
+	}
+}

@@ -1,0 +1,303 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// A small level as a loaded scene holds it: everything is made under an inactive root and then
+// activated, so it wakes in order (GameController first, then the camera, pool, map, rooms and
+// party). Rooms stand 568 units apart from west to east, joined by waypoints 250 units either
+// side of their centre; the party stands in the first room, leader first.
+public static class WorldScene {
+	public static GameController Build(int roomCount, params Character[] members) {
+		Transform level = new GameObject("Level").transform;
+		level.gameObject.SetActive(false);
+		GameController gc = Add<GameController>("GameController", level, Vector3.zero);
+		GameCamera cam = Add<GameCamera>("GameCamera", level, new Vector3(0f, 0f, -10f));
+		Placeholder.Fill(cam);
+		Add<GUICamera>("GUICamera", level, Vector3.zero);
+		Add<ObjectPool>("ObjectPool", level, Vector3.zero);
+		RoomMap map = gc.roomMap = Add<RoomMap>("RoomMap", level, Vector3.zero);
+		for (int i = 0; i < roomCount; i++) {
+			Room room = Add<Room>("Room" + i, map.transform, new Vector3(568f * i, 0f, 0f));
+			room.roomData.gridPos = new Vector2(i, 0f);
+			map.AddRoom(room);
+			if (i > 0) {
+				Room west = map.rooms[i - 1];
+				west.roomData.eastRoom = room;
+				room.roomData.westRoom = west;
+				west.roomData.waypointEast = Add<RoomWaypoint>("WaypointEast", west.transform, west.transform.position + new Vector3(250f, -40f, 0f));
+				room.roomData.waypointWest = Add<RoomWaypoint>("WaypointWest", room.transform, room.transform.position + new Vector3(-250f, -40f, 0f));
+			}
+		}
+		for (int i = 0; i < members.Length; i++) {
+			gc.party.Add(Member(members[i], level, new Vector3(-40f * i, -40f, 0f)));
+		}
+		level.gameObject.SetActive(true);
+		foreach (PlayerCharacter pc in gc.party) {
+			pc.battleChar.animator.AddClip("idle", 4, true);
+			pc.battleChar.animator.AddClip("run_side", 4, true);
+		}
+		EngineHost.Frame();
+		return gc;
+	}
+
+	// Steven leads as a StevenBC; the gems are GemBCs that follow him.
+	static PlayerCharacter Member(Character who, Transform parent, Vector3 position) {
+		GameObject go = Add<CharacterStats>(who.ToString(), parent, position).gameObject;
+		BattleCharacter bc = who == Character.Steven ? (BattleCharacter)go.AddComponent<StevenBC>() : go.AddComponent<GemBC>();
+		if (bc is GemBC) {
+			(bc as GemBC).character = who;
+		}
+		bc.characterName = who.ToString();
+		bc.animator = Add<AEAnimationControllerTk2dNew>("Animator", go.transform, position);
+		bc.uiItem = bc.animator.gameObject.AddComponent<tk2dUIItem>();
+		bc.sortable = bc.animator.gameObject.AddComponent<SortableAEAnimationControllerTk2d>();
+		go.AddComponent<DirectionControls>();
+		go.AddComponent<MovementControls>();
+		go.AddComponent<CharacterLevel>();
+		go.AddComponent<Follow>();
+		PlayerCharacter pc = go.AddComponent<PlayerCharacter>();
+		pc.character = who;
+		pc.canUseItems = who == Character.Steven;
+		return pc;
+	}
+
+	public static T Add<T>(string name, Transform parent, Vector3 position) where T : Component {
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.transform.position = position;
+		return go.AddComponent<T>();
+	}
+
+	// A drag of the mouse over three frames, from x 400 to x 400 + dx.
+	public static void Swipe(float dx) {
+		EngineHost.SetMouse(new Vector3(400f, 200f, 0f), true);
+		EngineHost.Frame();
+		EngineHost.SetMouse(new Vector3(400f + dx * 0.5f, 200f, 0f), true);
+		EngineHost.Frame();
+		EngineHost.SetMouse(new Vector3(400f + dx, 200f, 0f), false);
+		EngineHost.Frame();
+	}
+}
+
+public class WorldTests {
+	static readonly string SaveDir = Path.Combine(Path.GetTempPath(), "world-tests");
+
+	// A fresh run on a fresh save.
+	static void Start() {
+		if (Directory.Exists(SaveDir)) {
+			Directory.Delete(SaveDir, true);
+		}
+		EngineHost.Reset(SaveDir);
+	}
+
+	// The program quits and starts again on the same save.
+	static void Restart() {
+		EngineHost.Reset(SaveDir);
+	}
+
+	[Fact]
+	public void SwipeMovesThePartyThroughRoomsRunningTheirEvents() {
+		Start();
+		GameController gc = WorldScene.Build(2, Character.Steven, Character.Garnet);
+		Room first = gc.roomMap.rooms[0], second = gc.roomMap.rooms[1];
+		second.isSecret = true;
+		tk2dSprite secret = WorldScene.Add<tk2dSprite>("Secret", second.transform, second.transform.position);
+		second.secretSprites.Add(secret);
+		RoomEvent roomEvent = second.gameObject.AddComponent<RoomEvent>();
+		roomEvent.guid = "event-1";
+		roomEvent.onlyOnce = true;
+		second.onEnterRoomEvents.Add(roomEvent);
+		Assert.True(EngineHost.RunUntil(() => gc.isInputEnabled, 2f));
+
+		WorldScene.Swipe(-100f);
+		Assert.Same(second, gc.curRoom);
+		Assert.False(gc.isInputEnabled);
+		Assert.True(EngineHost.RunUntil(() => gc.isInputEnabled, 10f));
+		Assert.Equal(second.roomData.waypointWest.transform.position, gc.leader.transform.position);
+		Assert.Equal(second.transform.position.x, GameCamera.instance.position.x);
+		Assert.True(roomEvent.isComplete);
+		Assert.True(PlayerGameState.instance.IsRoomEventCompleted("event-1"));
+		Assert.Contains(second.roomData.guid, PlayerGameState.instance.data.levels[""].hiddenRoomsEntered);
+		Assert.Equal(0f, secret.color.a);
+		// The follower catches up on its own.
+		Assert.True(EngineHost.RunUntil(() => Vector3.Distance(gc.party[1].transform.position, gc.leader.transform.position) <= gc.party[1].follow.minDistance, 2f));
+
+		WorldScene.Swipe(100f);
+		Assert.True(EngineHost.RunUntil(() => gc.isInputEnabled, 10f));
+		Assert.Same(first, gc.curRoom);
+		Assert.Equal(1, second.entryCount);
+		Assert.True(EngineHost.RunUntil(() => secret.color.a > 0.999f, 3f));
+	}
+
+	[Fact]
+	public void NoMoveToAClosedSideOrWhileInputIsHeld() {
+		Start();
+		GameController gc = WorldScene.Build(2, Character.Steven);
+		Assert.True(EngineHost.RunUntil(() => gc.isInputEnabled, 2f));
+		Room first = gc.curRoom;
+
+		WorldScene.Swipe(100f);
+		Assert.Same(first, gc.curRoom);
+		first.roomData.eastLocked = true;
+		WorldScene.Swipe(-100f);
+		Assert.Same(first, gc.curRoom);
+		first.roomData.eastLocked = false;
+		object holder = new object();
+		gc.DisableInput(holder);
+		WorldScene.Swipe(-100f);
+		Assert.Same(first, gc.curRoom);
+		gc.EnableInput(holder);
+		WorldScene.Swipe(-100f);
+		Assert.NotSame(first, gc.curRoom);
+	}
+
+	[Fact]
+	public void InventoryCountsSurviveASaveAndARestart() {
+		Start();
+		Item potion = ScriptableObject.CreateInstance<Item>();
+		potion.uid = 7;
+		PlayerInventory.instance.AddItem(potion, 3, false);
+		PlayerInventory.instance.RemoveItem(potion, 1, false);
+		PlayerInventory.instance.AddCurrency(30, false);
+		PlayerInventory.instance.AddKey(KeyType.Blue, 1, false);
+		Assert.Equal(2, PlayerInventory.instance.GetNumItems(potion));
+		SaveUtility.Save();
+		PlayerInventory.instance.RemoveItem(potion, 1, false);
+
+		// The boot reads the items and currency back; keys come back with the inventory.
+		Restart();
+		Assert.Equal(2, SaveUtility.GetInt("item_" + potion.uid, 0));
+		PlayerInventory.instance.AddItem(potion, SaveUtility.GetInt("item_" + potion.uid, 0), false);
+		PlayerInventory.instance.SetCurrency(SaveUtility.GetInt("currency", 0), false);
+		Assert.Equal(2, PlayerInventory.instance.GetNumItems(potion));
+		Assert.Equal(30, PlayerInventory.instance.currency);
+		Assert.Equal(1, PlayerInventory.instance.GetNumKeys(KeyType.Blue));
+	}
+
+	[Fact]
+	public void CurrencyStaysWithinItsMaximumAndItemsWithinTheirStack() {
+		Start();
+		Item gem = ScriptableObject.CreateInstance<Item>();
+		gem.stackLimit = 2;
+		PlayerInventory inventory = PlayerInventory.instance;
+		inventory.SetMaxCurrency(50, false);
+		inventory.AddCurrency(80, false);
+		Assert.True(inventory.IsCurrencyMaxed());
+		Assert.Equal(50, inventory.currency);
+		inventory.RemoveCurrency(70, false);
+		Assert.Equal(0, inventory.currency);
+		inventory.AddItem(gem, 5, false);
+		Assert.Equal(2, inventory.GetNumItems(gem));
+		inventory.RemoveItem(gem, 2, false);
+		Assert.DoesNotContain(gem, inventory.ItemList);
+	}
+
+	[Fact]
+	public void PoolHandsOutACopyOfAPrefabAndTakesItBack() {
+		Start();
+		ObjectPool pool = Placeholder.Create<ObjectPool>("ObjectPool");
+		GameObject prefab = new GameObject("Spark");
+		prefab.SetActive(false);
+		prefab.AddComponent<LinkPosition>().offset = new Vector3(0f, 5f, 0f);
+		pool.objectPrefabs.Add(prefab);
+
+		LinkPosition copy = pool.GetObjectByComponent<LinkPosition>("Spark");
+		Assert.NotSame(prefab, copy.gameObject);
+		Assert.Equal("Spark", copy.name);
+		Assert.True(copy.gameObject.activeSelf);
+		Assert.Equal(new Vector3(0f, 5f, 0f), copy.offset);
+		ObjectPool.PoolObject2(copy.gameObject);
+		Assert.False(copy.gameObject.activeSelf);
+		Assert.Same(pool.transform, copy.transform.parent);
+		Assert.Same(copy.gameObject, pool.GetObjectForType("Spark", true, new Vector3(1f, 2f, 0f)));
+		Assert.Equal(new Vector3(1f, 2f, 0f), copy.transform.position);
+		Assert.Null(pool.GetObjectForType("Spark", true));
+		Assert.Null(pool.GetObjectForType("Nothing"));
+	}
+
+	[Fact]
+	public void GroupMuteIsKeptAndReadBack() {
+		Start();
+		GFAudioManager audio = GFAudioManager.instance;
+		audio.Init();
+		AudioClip clip = AudioClip.Create("music", 441000, 1, 44100, false);
+		AudioSource music = audio.PlayClip(clip, "exploreMusic", 1f, true, 0f, 0, GFAudioManager.MUSIC_GROUP);
+		AudioSource sound = audio.PlayClip(clip);
+		audio.MuteGroup(GFAudioManager.MUSIC_GROUP, true);
+		Assert.True(music.mute);
+		Assert.False(sound.mute);
+		Assert.True(audio.IsGroupMuted(GFAudioManager.MUSIC_GROUP));
+		Assert.False(audio.IsGroupMuted(GFAudioManager.SFX_GROUP));
+		Assert.True(audio.IsPlaying("exploreMusic"));
+		audio.FadeOut("exploreMusic", 0.5f);
+		EngineHost.Run(0.6f);
+		Assert.False(audio.IsPlaying("exploreMusic"));
+
+		Restart();
+		GFAudioManager.instance.Init();
+		Assert.True(GFAudioManager.instance.IsGroupMuted(GFAudioManager.MUSIC_GROUP));
+		Assert.True(GFAudioManager.instance.PlayClip(clip, 1f, false, 0f, 128, GFAudioManager.MUSIC_GROUP).mute);
+	}
+
+	// An opened chest and an unlocked light door, as their own Start finds them after a restart.
+	static TreasureChest Chest(string guid) {
+		GameObject go = new GameObject("Chest");
+		go.SetActive(false);
+		AEAnimationControllerTk2d animator = go.AddComponent<AEAnimationControllerTk2d>();
+		go.AddComponent<tk2dUIItem>();
+		go.AddComponent<BoxCollider2D>();
+		TreasureChest chest = go.AddComponent<TreasureChest>();
+		chest.guid = guid;
+		go.SetActive(true);
+		animator.AddClip("open", 20);
+		return chest;
+	}
+
+	static LightDoor Door(string guid) {
+		LightDoor door = Placeholder.Create<LightDoor>("LightDoor");
+		door.guid = guid;
+		door.direction = Direction.East;
+		door.room.roomData.eastLocked = true;
+		return door;
+	}
+
+	[Fact]
+	public void OpenedChestAndUnlockedDoorStaySoAfterARestart() {
+		Start();
+		PlayerGameState.instance.UnlockLightDoor("door-1", false);
+		PlayerGameState.instance.OpenChest("chest-1", true);
+
+		Restart();
+		PlayerGameState.instance.SetData(SaveUtility.LoadPlayerGameStateData(), false);
+		TreasureChest chest = Chest("chest-1");
+		LightDoor door = Door("door-1");
+		EngineHost.Frame();
+		Assert.True(chest.isOpen);
+		Assert.False(chest.uiItem.enabled);
+		Assert.False(door.room.roomData.eastLocked);
+		Assert.False(door.gameObject.activeSelf);
+		Assert.False(door.keyPad.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void SettingsCanTurnOffKeepingChestsAndDoors() {
+		Start();
+		GameSettings settings = GameSettings.instance ?? ScriptableObject.CreateInstance<GameSettings>();
+		settings.saveOpenedChests = settings.saveUnlockedDoors = false;
+		try {
+			PlayerGameState.instance.UnlockLightDoor("door-2", false);
+			PlayerGameState.instance.OpenChest("chest-2", true);
+		} finally {
+			settings.saveOpenedChests = settings.saveUnlockedDoors = true;
+		}
+
+		Restart();
+		PlayerGameState.instance.SetData(SaveUtility.LoadPlayerGameStateData(), false);
+		LightDoor door = Door("door-2");
+		EngineHost.Frame();
+		Assert.False(PlayerGameState.instance.IsChestOpen("chest-2"));
+		Assert.True(door.room.roomData.eastLocked);
+		Assert.True(door.gameObject.activeSelf);
+	}
+}
