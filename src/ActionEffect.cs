@@ -71,7 +71,7 @@ public class ActionEffect : MonoBehaviour {
 		if(!string.IsNullOrEmpty(_action.actionNameKey)) {
 			text = Language.Get(_action.actionNameKey, "ITEMS,ABILITIES,ACHIEVEMENTS");
 		}
-		GUILabelManager.instance.ShowLabel(text, TextAnchor.UpperCenter, new Vector3(0f, -10f, 0f), ACTION_NAME_TIME, true, "UI", "GUI");
+		GUILabelManager.instance.ShowLabel(text, TextAnchor.UpperCenter, new Vector3(0f, -10f, 0f), ACTION_NAME_TIME, false, "UI", "GUI");
 		yield return new WaitForSeconds(ACTION_NAME_TIME);
 	}
 

@@ -103,8 +103,11 @@ public class GameController : MonoBehaviour {
 		EnableInput(roomEvent);
 	}
 
+	/// <summary>
+	/// Only the scene's current controller answers the (static) selector's event.
+	/// </summary>
 	private void HandleActionSelected(PlayerCharacter character, IAction action) {
-		if (PlayerActionSelector.mode == PlayerActionSelectorMode.Explore && isInputEnabled) {
+		if (instance == this && PlayerActionSelector.mode == PlayerActionSelectorMode.Explore && isInputEnabled) {
 			HandleOutsideActionSelected(character, action);
 		}
 	}
@@ -151,10 +154,11 @@ public class GameController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Outside battle the action selector (the backpack) follows the lock; in battle the battle
-	/// states run it.
+	/// Swiping follows the lock, and so does the action selector (the backpack) outside battle;
+	/// in battle the battle states run it.
 	/// </summary>
 	private void RefreshInput() {
+		GameCamera.instance.roomSwipeController.enabled = isInputEnabled;
 		if (!leader.battleChar.inBattle) {
 			PlayerActionSelector.isEnabled = isInputEnabled;
 		}

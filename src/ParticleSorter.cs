@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Sets the sorting layer and order of a particle system's renderer on the same object.
+/// Sets the sorting layer and order of the particle system's renderer on the same object.
 /// </summary>
+[RequireComponent(typeof(Renderer))]
 public class ParticleSorter : MonoBehaviour {
 	public string sortingLayerName = "Default";
 	[SerializeField]

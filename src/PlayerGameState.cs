@@ -4,12 +4,13 @@ using UnityEngine;
 /// <summary>
 /// The player's progress: levels and chapters unlocked and finished, lights gained, and what was
 /// opened, solved or triggered in each level. A bool "save" argument writes the save at once.
-/// GameSettings can turn off keeping opened chests, unlocked doors and completed events.
+/// It starts as last saved. GameSettings can turn off keeping opened chests, unlocked doors and
+/// completed events.
 /// </summary>
 public class PlayerGameState : MonoBehaviour {
 	private static PlayerGameState _instance;
 
-	private PlayerGameStateData _data = new PlayerGameStateData();
+	private PlayerGameStateData _data;
 	private PlayerInventory _activeInventory;
 	private Level _activeLevel;
 
@@ -19,6 +20,7 @@ public class PlayerGameState : MonoBehaviour {
 				GameObject go = new GameObject("PlayerGameState");
 				DontDestroyOnLoad(go);
 				_instance = go.AddComponent<PlayerGameState>();
+				_instance._data = SaveUtility.LoadPlayerGameStateData();
 			}
 			return _instance;
 		}

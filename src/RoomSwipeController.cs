@@ -23,11 +23,18 @@ public class RoomSwipeController : MonoBehaviour {
 		get { return _isDragging; }
 	}
 
+	/// <summary>
+	/// A swipe under way ends when swiping is turned off (GameController does so while input is
+	/// held by an object or a running event) and while the game is paused.
+	/// </summary>
+	void OnDisable() {
+		_isDown = false;
+		_isDragging = false;
+	}
+
 	void Update() {
-		// Input taken by something else (a held object, a running event) cancels the swipe.
-		if (!GameController.instance.isInputEnabled) {
-			_isDown = false;
-			_isDragging = false;
+		if (PauseManager.instance.isPaused) {
+			OnDisable();
 			return;
 		}
 		Vector3 drag = Input.mousePosition - _downPosition;

@@ -50,6 +50,7 @@ public static class WorldScene {
 		}
 		bc.characterName = who.ToString();
 		bc.animator = Add<AEAnimationControllerTk2dNew>("Animator", go.transform, position);
+		Placeholder.Fill(bc.animator, 1);
 		bc.uiItem = bc.animator.gameObject.AddComponent<tk2dUIItem>();
 		bc.sortable = bc.animator.gameObject.AddComponent<SortableAEAnimationControllerTk2d>();
 		go.AddComponent<DirectionControls>();
@@ -152,11 +153,16 @@ public class WorldTests {
 		Assert.NotSame(first, gc.curRoom);
 	}
 
+	static Item NewItem(int uid) {
+		Item item = ScriptableObject.CreateInstance<Item>();
+		item.uid = uid;
+		return item;
+	}
+
 	[Fact]
 	public void InventoryCountsSurviveASaveAndARestart() {
 		Start();
-		Item potion = ScriptableObject.CreateInstance<Item>();
-		potion.uid = 7;
+		Item potion = NewItem(7);
 		PlayerInventory.instance.AddItem(potion, 3, false);
 		PlayerInventory.instance.RemoveItem(potion, 1, false);
 		PlayerInventory.instance.AddCurrency(30, false);
@@ -165,9 +171,10 @@ public class WorldTests {
 		SaveUtility.Save();
 		PlayerInventory.instance.RemoveItem(potion, 1, false);
 
-		// The boot reads the items and currency back; keys come back with the inventory.
+		// The boot reads the items and currency back (the item assets load anew); keys come back
+		// with the inventory.
 		Restart();
-		Assert.Equal(2, SaveUtility.GetInt("item_" + potion.uid, 0));
+		potion = NewItem(7);
 		PlayerInventory.instance.AddItem(potion, SaveUtility.GetInt("item_" + potion.uid, 0), false);
 		PlayerInventory.instance.SetCurrency(SaveUtility.GetInt("currency", 0), false);
 		Assert.Equal(2, PlayerInventory.instance.GetNumItems(potion));
@@ -178,7 +185,7 @@ public class WorldTests {
 	[Fact]
 	public void CurrencyStaysWithinItsMaximumAndItemsWithinTheirStack() {
 		Start();
-		Item gem = ScriptableObject.CreateInstance<Item>();
+		Item gem = NewItem(11);
 		gem.stackLimit = 2;
 		PlayerInventory inventory = PlayerInventory.instance;
 		inventory.SetMaxCurrency(50, false);
@@ -283,7 +290,10 @@ public class WorldTests {
 	[Fact]
 	public void SettingsCanTurnOffKeepingChestsAndDoors() {
 		Start();
-		GameSettings settings = GameSettings.instance ?? ScriptableObject.CreateInstance<GameSettings>();
+		GameSettings settings = GameSettings.instance;
+		if (settings == null) {
+			settings = ScriptableObject.CreateInstance<GameSettings>();
+		}
 		settings.saveOpenedChests = settings.saveUnlockedDoors = false;
 		try {
 			PlayerGameState.instance.UnlockLightDoor("door-2", false);

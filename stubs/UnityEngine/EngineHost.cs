@@ -11,7 +11,8 @@ namespace UnityEngine {
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Component> tickers = new List<Component>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal static readonly HashSet<Object> pendingDestroy = new HashSet<Object>();
+		internal static readonly List<ScriptableObject> assets = new List<ScriptableObject>();
+		internal static readonly List<Object> pendingDestroy = new List<Object>();
 		internal static readonly Dictionary<object, Action> scenes = new Dictionary<object, Action>();
 		internal static readonly List<object> pendingLoads = new List<object>();
 		internal static readonly List<AsyncOperation> asyncLoads = new List<AsyncOperation>();
@@ -22,9 +23,11 @@ namespace UnityEngine {
 
 		public static void Reset(string dataPath = null, int seed = 0) {
 			foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
-			objects.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); pendingDestroy.Clear();
+			foreach (var a in assets) a.destroyed = true;
+			objects.Clear(); assets.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); pendingDestroy.Clear();
 			scenes.Clear(); pendingLoads.Clear(); asyncLoads.Clear(); held.Clear(); hold = 0; frameCount = 0;
 			Time.Reset();
+			deltaTime = 1f / 60f;
 			Input.Reset();
 			Random.rng = new System.Random(seed);
 			Application.loadedLevel = 0;
@@ -36,6 +39,7 @@ namespace UnityEngine {
 
 		public static void Frame(float dt = -1) {
 			if (dt < 0) dt = deltaTime;
+			frameCount++;
 			Time.BeginFrame(dt);
 			foreach (var l in pendingLoads.ToArray()) { pendingLoads.Remove(l); Load(l, false); }
 			foreach (var op in asyncLoads.ToArray()) {
@@ -49,21 +53,23 @@ namespace UnityEngine {
 			foreach (var t in tickers.ToArray()) if (t.Running) ((ITick)t).Tick();
 			Call("LateUpdate");
 			foreach (var c in coroutines.ToArray()) c.Resume(true);
-			foreach (var o in pendingDestroy.ToArray()) DestroyNow(o);
-			pendingDestroy.Clear();
+			while (pendingDestroy.Count > 0) {
+				var list = pendingDestroy.ToArray();
+				pendingDestroy.Clear();
+				foreach (var o in list) DestroyNow(o);
+			}
 			Input.EndFrame();
 			Time.EndFrame();
-			frameCount++;
 		}
 		static void Call(string message) {
 			foreach (var mb in behaviours.ToArray()) if (mb.started && mb.live && mb.Running) Messages.Send(mb, message);
 		}
 
 		public static void Run(float seconds) {
-			for (float t = 0; t < seconds - 1e-5f; t += deltaTime) Frame();
+			for (int n = (int)Math.Ceiling(seconds / deltaTime - 1e-3); n > 0; n--) Frame();
 		}
 		public static bool RunUntil(Func<bool> condition, float maxSeconds) {
-			for (float t = 0; t < maxSeconds; t += deltaTime) { if (condition()) return true; Frame(); }
+			for (int n = (int)Math.Ceiling(maxSeconds / deltaTime - 1e-3); n > 0; n--) { if (condition()) return true; Frame(); }
 			return condition();
 		}
 

@@ -56,7 +56,6 @@ namespace UnityEngine {
 
 		public T GetComponent<T>() { foreach (var c in components) if (c is T t && !c.destroyed) return t; return default; }
 		public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-		public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
 		public T GetComponentInChildren<T>(bool includeInactive = false) {
 			var a = GetComponentsInChildren<T>(includeInactive);
 			return a.Length > 0 ? a[0] : default;
@@ -88,7 +87,6 @@ namespace UnityEngine {
 		public string tag { get => go.tag; set => go.tag = value; }
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type type) => go.GetComponent(type);
-		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
@@ -101,7 +99,6 @@ namespace UnityEngine {
 			get => _enabled;
 			set { if (_enabled == value) return; _enabled = value; EnabledChanged(); }
 		}
-		public bool isActiveAndEnabled => _enabled && go != null && go.activeInHierarchy;
 		internal virtual void EnabledChanged() { }
 	}
 }

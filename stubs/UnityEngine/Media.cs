@@ -6,7 +6,6 @@ using System.Linq;
 namespace UnityEngine {
 	public struct AnimatorStateInfo {
 		public float normalizedTime { get; internal set; }
-		public float length => 1f;
 	}
 
 	public sealed class Animator : Behaviour, ITick {
@@ -67,21 +66,20 @@ namespace UnityEngine {
 
 	public sealed class AudioSource : Behaviour {
 		[SerializeField] AudioClip _clip;
-		[SerializeField] float _volume = 1f, _pitch = 1f;
+		[SerializeField] float _volume = 1f;
 		[SerializeField] bool _loop, _mute;
 		[SerializeField] int _priority = 128;
 		float _start = -1;
 		public AudioClip clip { get => _clip; set => _clip = value; }
 		public float volume { get => _volume; set => _volume = Mathf.Clamp01(value); }
-		public float pitch { get => _pitch; set => _pitch = value; }
 		public bool loop { get => _loop; set => _loop = value; }
 		public bool mute { get => _mute; set => _mute = value; }
 		public int priority { get => _priority; set => _priority = value; }
 		public void Play() => _start = Time.unscaledTime;
 		public void PlayDelayed(float delay) => _start = Time.unscaledTime + delay;
 		public void Stop() => _start = -1;
-		public bool isPlaying => _start >= 0 && _clip != null && isActiveAndEnabled && Time.unscaledTime >= _start
-			&& (_loop || Time.unscaledTime - _start < _clip.length / Mathf.Max(_pitch, 0.01f));
+		public bool isPlaying => _start >= 0 && _clip != null && Running && Time.unscaledTime >= _start
+			&& (_loop || Time.unscaledTime - _start < _clip.length);
 	}
 
 	public sealed class ParticleSystem : Component, ITick {
@@ -93,12 +91,8 @@ namespace UnityEngine {
 		float _due;
 		public int maxParticles { get => _maxParticles; set => _maxParticles = value; }
 		public bool enableEmission { get => _emission; set => _emission = value; }
-		public float emissionRate { get => _rate; set => _rate = value; }
-		public float startLifetime { get => _lifetime; set => _lifetime = value; }
 		public int particleCount => _ages.Count;
-		public bool isPlaying => _playing;
 		public void Play() => _playing = true;
-		public void Stop() => _playing = false;
 		public void Clear() => _ages.Clear();
 		public void Emit(int count) { for (int i = 0; i < count && _ages.Count < _maxParticles; i++) _ages.Add(0); }
 		void ITick.Tick() {

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	[Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, NotEditable = 8 }
+	[Flags] public enum HideFlags { None = 0, HideInHierarchy = 1 }
 
 	public class Object {
 		string _name = "";
@@ -19,7 +19,7 @@ namespace UnityEngine {
 		public override int GetHashCode() => base.GetHashCode();
 		public override string ToString() => name + " (" + GetType().Name + ")";
 
-		public static void Destroy(Object obj) { if (obj) EngineHost.pendingDestroy.Add(obj); }
+		public static void Destroy(Object obj) { if (obj && !EngineHost.pendingDestroy.Contains(obj)) EngineHost.pendingDestroy.Add(obj); }
 		public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object obj) {
 			if (obj is Component c) obj = c.gameObject;
@@ -59,6 +59,7 @@ namespace UnityEngine {
 	}
 
 	public class ScriptableObject : Object {
+		public ScriptableObject() { EngineHost.assets.Add(this); }
 		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
 		public static ScriptableObject CreateInstance(Type type) {
 			var so = (ScriptableObject)Serializer.New(type);

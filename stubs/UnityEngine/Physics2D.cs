@@ -58,13 +58,11 @@ namespace UnityEngine {
 
 	public struct RaycastHit2D {
 		public Collider2D collider { get; internal set; }
-		public Vector2 point { get; internal set; }
 		public float distance { get; internal set; }
-		public Transform transform => collider?.transform;
 	}
 
 	public static class Physics2D {
-		public const int DefaultRaycastLayers = ~4;
+		internal const int DefaultRaycastLayers = ~4;
 		static IEnumerable<Collider2D> Colliders(int mask) => EngineHost.objects.Where(g => g.activeInHierarchy && (mask & (1 << g.layer)) != 0)
 			.SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled && !c.destroyed).ToArray();
 
@@ -74,7 +72,7 @@ namespace UnityEngine {
 			var hits = new List<RaycastHit2D>();
 			foreach (var c in Colliders(layerMask)) {
 				float t = Enter(c, origin, d, len);
-				if (t >= 0) hits.Add(new RaycastHit2D { collider = c, point = origin + d * t, distance = t });
+				if (t >= 0) hits.Add(new RaycastHit2D { collider = c, distance = t });
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}

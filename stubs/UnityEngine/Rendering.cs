@@ -29,7 +29,7 @@ namespace UnityEngine {
 
 	public class Material : Object {
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-		public Shader shader { get; set; }
+		Shader shader;
 		public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
 		public Material(Material source) { shader = source.shader; name = source.name; foreach (var p in source.colors) colors[p.Key] = p.Value; }
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }

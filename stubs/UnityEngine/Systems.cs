@@ -33,7 +33,7 @@ namespace UnityEngine {
 		public static string deviceModel => "Engine stand-in";
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 	public enum SystemLanguage { English = 10 }
 
 	public static class Application {
@@ -77,13 +77,10 @@ namespace UnityEngine {
 			System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(values));
 		}
 		public static bool HasKey(string key) => values.ContainsKey(key);
-		public static void DeleteKey(string key) => values.Remove(key);
 		public static void DeleteAll() => values.Clear();
 		public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 		public static void SetInt(string key, int value) => values[key] = value;
-		public static void SetFloat(string key, float value) => values[key] = value;
 		public static void SetString(string key, string value) => values[key] = value;
 	}
 
@@ -111,10 +108,9 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32, LeftControl = 306 }
+	public enum KeyCode { None = 0, LeftControl = 306 }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch {
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public TouchPhase phase { get; set; }
 	}
@@ -136,7 +132,6 @@ namespace UnityEngine {
 		public static bool GetButtonDown(string name) => named.Contains(name) && !prevNamed.Contains(name);
 		public static bool GetButtonUp(string name) => !named.Contains(name) && prevNamed.Contains(name);
 		public static Touch[] touches => (Touch[])touchList.Clone();
-		public static int touchCount => touchList.Length;
 		public static string[] GetJoystickNames() => new string[0];
 	}
 

@@ -22,7 +22,7 @@ namespace UnityEngine {
 			set => lr = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
 		}
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
+		internal Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
 
 		public Vector3 TransformPoint(Vector3 p) {
 			var q = lp + lr * Vector3.Scale(ls, p);
@@ -50,7 +50,6 @@ namespace UnityEngine {
 			bool nowActive = go.activeInHierarchy;
 			if (nowActive && !wasActive) EngineHost.Wake(go); else if (wasActive && !nowActive) EngineHost.Sleep(go);
 		}
-		public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public Transform Find(string path) {
