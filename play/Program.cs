@@ -1,8 +1,131 @@
 using System;
+using UnityEngine;
 
+// The start: does the engine's part. It loads the boot scene (GamePreparation with its assets from
+// Resources/), whose Start loads scene 2, the level; then each line typed stands for a touch of the
+// player, and the game's log goes to the console.
 public static class Program {
-	public static int Main (string[] args) {
-		Console.WriteLine("The start is not written yet.");
+	public static int Main(string[] args) {
+		Start();
+		EngineHost.RunUntil(() => GameController.instance != null && GameController.instance.isInputEnabled, 60f);
+		string line;
+		while ((line = Console.ReadLine()) != null) {
+			string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) {
+				continue;
+			}
+			string arg = words.Length > 1 ? words[1].Trim() : "";
+			float seconds;
+			if (words[0] == "quit") {
+				break;
+			} else if (words[0] == "tap" && arg != "") {
+				Tap(arg);
+			} else if (words[0] == "swipe" && (arg == "east" || arg == "west")) {
+				// The finger drags the other way, pulling the next room into view.
+				WorldScene.Swipe(arg == "east" ? -100f : 100f);
+			} else if (words[0] == "wait" && float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds) && seconds >= 0f) {
+				EngineHost.Run(seconds);
+			} else {
+				Console.WriteLine("Unknown command: " + line.Trim() + " (tap <object name>, swipe east|west, wait <seconds>, quit)");
+				continue;
+			}
+			Show();
+		}
 		return 0;
+	}
+
+	// What the engine does on launch: the prefabs, the scenes of the build (0 the boot, 2 the level),
+	// and the first scene loaded.
+	public static void Start() {
+		BattleScene.Stock();
+		EngineHost.RegisterScene(0, "Boot", Boot);
+		EngineHost.RegisterScene(2, "Level", Level);
+		Application.LoadLevel(0);
+	}
+
+	// The boot scene (it wakes once built): GamePreparation given its assets, the video player under
+	// its own parent.
+	static void Boot() {
+		GamePreparation preparation = new GameObject("GamePreparation").AddComponent<GamePreparation>();
+		preparation.gameSettings = Resources.Load<GameSettings>("GameSettings");
+		preparation.itemDatabase = Resources.Load<ItemDatabase>("ItemDatabase");
+		preparation.levelDatabase = Resources.Load<LevelDatabase>("LevelDatabase");
+		preparation.videoManager = WorldScene.Add<MediaPlayerCtrl>("VideoManager", new GameObject("Videos").transform, Vector3.zero);
+	}
+
+	// The level: the party of four with their abilities in the start room; a chest in the room to
+	// the east; two scorpions in the room after it.
+	static void Level() {
+		BattleScene scene = new BattleScene(3, Character.Steven, Character.Garnet, Character.Amethyst, Character.Pearl);
+		PlayerGameState.instance.SetActiveLevel(LevelDatabase.instance.levels[0]);
+		string[] abilities = { "Steven_Ukulele", "Garnet_Punch", "Amethyst_Whip", "Pearl_Spear" };
+		for (int i = 0; i < abilities.Length; i++) {
+			scene.game.party[i].GetComponent<BattleCharacter>().abilities.Add(Resources.Load<Ability>("Abilities/" + abilities[i]));
+		}
+		Room chestRoom = scene.game.roomMap.rooms[1], battleRoom = scene.game.roomMap.rooms[2];
+		GameObject chest = new GameObject("Chest");
+		chest.transform.parent = chestRoom.transform;
+		chest.transform.position = chestRoom.transform.position + new Vector3(60f, 0f, 0f);
+		chest.AddComponent<tk2dUIItem>();
+		chest.AddComponent<BoxCollider2D>();
+		AEAnimationControllerTk2d animator = chest.AddComponent<AEAnimationControllerTk2d>();
+		animator.AddClip("idle", 4);
+		animator.AddClip("open", 20);
+		TreasureChest treasure = chest.AddComponent<TreasureChest>();
+		treasure.guid = "chest-1";
+		treasure.items.Add(ItemDatabase.instance.GetItemByName("Heal Potion"));
+		treasure.interactiveRoomObject = chest.AddComponent<InteractiveRoomObject>();
+		treasure.interactiveRoomObject.uiItem = treasure.uiItem = chest.GetComponent<tk2dUIItem>();
+		Ability sting = Resources.Load<Ability>("Abilities/Scorpion_Sting");
+		BattleCharacter[] enemies = { scene.Enemy(battleRoom, "Scorpion_1", "attack"), scene.Enemy(battleRoom, "Scorpion_2", "attack") };
+		foreach (BattleCharacter enemy in enemies) {
+			enemy.stats.baseHitPoints = 20;
+			enemy.xpReward = 10;
+			enemy.abilities.Add(sting);
+		}
+		scene.Encounter(battleRoom, enemies);
+		scene.game.transform.parent.gameObject.SetActive(true);
+	}
+
+	// What the screen shows (there is no rendering): the room, hit points, the battle's state and
+	// stars, the open ring's actions and the backpack.
+	static void Show() {
+		GameController game = GameController.instance;
+		BattleController battle = game.battleController;
+		Converter<BattleCharacter, string> hitPoints = c => c.name + " " + c.stats.hitPoints + "/" + c.stats.calculatedHitPoints;
+		string screen = "[" + game.curRoom.name + "] " + string.Join(", ", game.partyBC.ConvertAll(hitPoints));
+		if (battle.battleRunning) {
+			screen += " | " + battle.stateType + ", stars " + battle.starCount + " | " + string.Join(", ", battle.enemies.ConvertAll(hitPoints));
+		}
+		ActionSelector ring = PlayerActionSelector.instance.actionSelector;
+		if (ring.gameObject.activeSelf) {
+			screen += " | ring: " + string.Join(", ", ring.GetAllActionButtons().FindAll(b => b.gameObject.activeSelf && b.action != null).ConvertAll(b => b.action.actionName)) + ", itemsButton";
+		}
+		PlayerInventory backpack = PlayerInventory.instance;
+		screen += " | backpack: " + (backpack.ItemList.Count == 0 ? "empty" : string.Join(", ", backpack.ItemList.ConvertAll(i => i.itemName + " x" + backpack.GetNumItems(i))));
+		Console.WriteLine(screen);
+	}
+
+	// A touch on the screen that lands on the named object: a click on its own uiItem, else its
+	// nearest one below or above (an object without one, as the tap star, takes the touch as it is).
+	// A name that no object has may be that of an action on the open ring.
+	static void Tap(string name) {
+		GameObject target = EngineHost.Find(name);
+		tk2dUIItem item = target == null ? null : target.GetComponent<tk2dUIItem>() ?? target.GetComponentInChildren<tk2dUIItem>() ?? target.GetComponentInParent<tk2dUIItem>();
+		if (target == null && PlayerActionSelector.instance.actionSelector.gameObject.activeSelf) {
+			ActionButton button = PlayerActionSelector.GetActionButtonByName(name);
+			item = button == null ? null : button.uiItem;
+		}
+		if (target == null && item == null) {
+			Console.WriteLine("Nothing to tap named " + name);
+			return;
+		}
+		EngineHost.SetMouse(new Vector3(400f, 200f, 0f), true);
+		EngineHost.Frame();
+		if (item != null) {
+			item.SimulateClick();
+		}
+		EngineHost.SetMouse(new Vector3(400f, 200f, 0f), false);
+		EngineHost.Frame();
 	}
 }

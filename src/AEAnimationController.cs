@@ -4,8 +4,8 @@ using UnityEngine;
 
 // Plays one of its child clips (AfterEffectAnimation objects, by their object's name) at a time.
 // When a clip that doesn't loop completes, the next queued clip plays, or else the default clip
-// when returnToDefault is set. A clip played with canBeInterrupted false ignores other Play calls
-// until it completes.
+// when returnToDefault is set (a default clip that doesn't loop stays on its end). A clip played
+// with canBeInterrupted false ignores other Play calls until it completes.
 public class AEAnimationController : MonoBehaviour {
 	public class QueuedClip {
 		public string clipName;
@@ -16,7 +16,8 @@ public class AEAnimationController : MonoBehaviour {
 	[SerializeField] protected bool _useUnscaledTime;
 	public bool returnToDefault = true;
 	public bool hideAnimationObjects;
-	protected List<AEClipTemplate> _clips = new List<AEClipTemplate>();
+	// Kept with the prefab, so a copy that hasn't woken yet still knows its clips and default one.
+	[SerializeField] protected List<AEClipTemplate> _clips = new List<AEClipTemplate>();
 	protected Dictionary<string, AEClipTemplate> _clipDictionary = new Dictionary<string, AEClipTemplate>();
 	protected List<QueuedClip> _clipQueue = new List<QueuedClip>();
 	protected AEClipTemplate _currentClip;
@@ -27,7 +28,7 @@ public class AEAnimationController : MonoBehaviour {
 	public event Action<AEAnimationController> OnAnimationChange;
 
 	public AEClipTemplate currentClip { get { return _currentClip; } }
-	public AEClipTemplate defaultClip { get { return _defaultClip; } set { SetDefaultClip(value); } }
+	public AEClipTemplate defaultClip { get { return _defaultClip ?? _clips.Find(c => c.defaultClip); } set { SetDefaultClip(value); } }
 
 	public bool useUnscaledTime {
 		get { return _useUnscaledTime; }
@@ -205,7 +206,7 @@ public class AEAnimationController : MonoBehaviour {
 			QueuedClip next = _clipQueue[0];
 			_clipQueue.RemoveAt(0);
 			Play(next.clipName, next.forcePlay, next.canBeInterrupted);
-		} else if (returnToDefault && _defaultClip != null) {
+		} else if (returnToDefault && _defaultClip != null && _currentClip != _defaultClip) {
 			PlayDefault();
 		}
 	}

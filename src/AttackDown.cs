@@ -1,9 +1,10 @@
 /// <summary>
-/// Lowers the holder's attack modifier by 0.5 for its rounds, through the StatModifier.
+/// Lowers the holder's attack modifier by the game settings' attackDownModifier for its rounds,
+/// through the StatModifier.
 /// </summary>
 public class AttackDown : StatusEffect {
 	public override void Apply() {
-		AddStatModifier(CharacterStatsType.Attack, -0.5f);
+		AddStatModifier(CharacterStatsType.Attack, GameSettings.instance.attackDownModifier);
 	}
 
 	public override bool lasting { get { return false; } }

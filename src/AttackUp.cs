@@ -1,9 +1,10 @@
 /// <summary>
-/// Raises the holder's attack modifier by 0.5 for its rounds, through the StatModifier.
+/// Raises the holder's attack modifier by the game settings' attackUpModifier for its rounds,
+/// through the StatModifier.
 /// </summary>
 public class AttackUp : StatusEffect {
 	public override void Apply() {
-		AddStatModifier(CharacterStatsType.Attack, 0.5f);
+		AddStatModifier(CharacterStatsType.Attack, GameSettings.instance.attackUpModifier);
 	}
 
 	public override bool lasting { get { return false; } }

@@ -133,6 +133,11 @@ public class BattleCharacter : MonoBehaviour {
 		if(Death != null) {
 			Death(this);
 		}
+		// The foe whose fall wins a battle with an end event stays up for it: that event plays its death.
+		BattleController battle = BattleController.instance;
+		if(battle != null && battle.battleFinished && battle.encounter.endEvent != null && battle.startingEnemies.Contains(this)) {
+			return;
+		}
 		PlayDeath();
 	}
 

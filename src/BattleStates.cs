@@ -688,8 +688,8 @@ public class WaitingForEnemyTurnState : IBattleState {
 
 /// <summary>
 /// The battle is won: the GUI and music go, each standing party member gets the starting enemies'
-/// XP and leaves battle; then the encounter's end event plays and the battle is cleaned up. Loot
-/// is gathered by the LootDrops themselves when this state is entered.
+/// XP; then the encounter's end event plays, the party leaves battle and the battle is cleaned up.
+/// Loot is gathered by the LootDrops themselves when this state is entered.
 /// </summary>
 public class VictoryState : IBattleState {
 	protected BattleController _controller;
@@ -713,9 +713,6 @@ public class VictoryState : IBattleState {
 			}
 			// Level-up rewards are offered by the room once its event is over.
 			battleChar.level.AddXP(xp);
-			battleChar.inBattle = false;
-			battleChar.animator.defaultClip = _controller.party[i].animator.GetClipByName("idle");
-			battleChar.PlayIdle(true);
 		}
 
 		SequenceComplete();
@@ -728,6 +725,15 @@ public class VictoryState : IBattleState {
 	private IEnumerator EndBattle () {
 		if (_controller.encounter.endEvent != null) {
 			yield return _controller.StartCoroutine(_controller.encounter.endEvent.Play(_controller));
+		}
+		// The party leaves battle after the end event, whose scripted turns still use the battle ring.
+		for (int i = 0; i < _controller.party.Count; i++) {
+			BattleCharacter battleChar = _controller.party[i].battleChar;
+			if (!battleChar.stats.isDead) {
+				battleChar.inBattle = false;
+				battleChar.animator.defaultClip = _controller.party[i].animator.GetClipByName("idle");
+				battleChar.PlayIdle(true);
+			}
 		}
 		yield return _controller.StartCoroutine(_controller.CleanUp());
 	}

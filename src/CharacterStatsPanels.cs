@@ -62,6 +62,10 @@ public class CharacterStatsPanels : MonoBehaviour {
 			selected.isEquipped = true;
 			badgeCollection.ForceDeselectBadge();
 		}
+		// The grid (when shown) dims the badge now worn and frees the one taken off.
+		if (badgeCollection.scrollableArea.gameObject.activeSelf) {
+			badgeCollection.ForceListUpdate();
+		}
 		Refresh(panel);
 	}
 }

@@ -113,8 +113,8 @@ public class GameController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Uses an item outside battle: the leader uses it up on the chosen character, or on the whole
-	/// party when it targets all.
+	/// Uses an item outside battle: the leader uses it up on the chosen character, or on all the
+	/// gems when it targets all (item effects feed gems: their voices, their health panels).
 	/// </summary>
 	public void HandleOutsideActionSelected(PlayerCharacter character, IAction action, bool closeSelector = true) {
 		if (closeSelector) {
@@ -123,7 +123,7 @@ public class GameController : MonoBehaviour {
 		Consumable item = action as Consumable;
 		PlayerGameState.instance.activeInventory.RemoveItem(item, 1, true);
 		numItemsUsed++;
-		List<BattleCharacter> targets = item.targetCount == TargetCount.All ? partyBC : new List<BattleCharacter>() { character.battleChar };
+		List<BattleCharacter> targets = item.targetCount == TargetCount.All ? partyBC.FindAll(bc => bc is GemBC) : new List<BattleCharacter>() { character.battleChar };
 		ActionEffect effect = ObjectPool.instance.GetObjectForType(item.effect.name, false, character.transform.position).GetComponent<ActionEffect>();
 		effect.Init(leader.battleChar, targets, null, item);
 		StartCoroutine(WaitForActionEffect(effect));

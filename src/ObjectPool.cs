@@ -62,8 +62,12 @@ public class ObjectPool : MonoBehaviour {
 		return obj;
 	}
 
-	public T GetObjectByComponent<T>(string objectType, bool onlyPooled = false) where T : Component {
-		GameObject obj = GetObjectForType(objectType, onlyPooled);
+	/// <summary>
+	/// A copy as GetObjectForType gives it; callers passing false get it inactive, set it up and then
+	/// activate it.
+	/// </summary>
+	public T GetObjectByComponent<T>(string objectType, bool active = true) where T : Component {
+		GameObject obj = GetObjectForType(objectType, false, default(Vector3), active);
 		return obj == null ? null : obj.GetComponent<T>();
 	}
 

@@ -39,7 +39,7 @@ public class OrangeBossMeteorAttack : ActionEffect
 		OrangeBossMeteor meteor = null;
 		for (int i = 0; i < count; i++)
 		{
-			meteor = ObjectPool.instance.GetObjectByComponent<OrangeBossMeteor>("OrangeBossMeteor");
+			meteor = ObjectPool.instance.GetObjectByComponent<OrangeBossMeteor>("OrangeBossMeteor", false);
 			meteor.character = _targets[i];
 			meteor.Hit += HandleMeteorHit;
 			meteor.BonusCheck += HandleBonusCheck;

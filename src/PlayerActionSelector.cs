@@ -115,12 +115,14 @@ public class PlayerActionSelector : MonoBehaviour {
 		}
 	}
 
-	// The chosen action closes the ring, unless deselecting is locked (then the listener closes it).
+	// The chosen action closes the ring, unless deselecting is locked (then the listener closes it);
+	// it closes first, so the backpack's outro doesn't cut into an item effect the listener starts.
 	private void HandleActionSelected(IAction action) {
-		if (ActionSelected != null) {
-			ActionSelected(_current, action);
-		}
+		PlayerCharacter character = _current;
 		Close(false);
+		if (ActionSelected != null) {
+			ActionSelected(character, action);
+		}
 	}
 
 	private void HandleDescriptionDisplayed(IAction action) {

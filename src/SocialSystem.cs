@@ -14,6 +14,10 @@ public static class SocialSystem {
 		}
 	}
 
+	public static IEnumerable<string> unlocked {
+		get { return _unlocked; }
+	}
+
 	public static bool IsAchievementUnlocked(string id) {
 		return _unlocked.Contains(id);
 	}

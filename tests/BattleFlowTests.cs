@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,7 +6,7 @@ using Xunit;
 // and enemy turns play their effects from the pool, and the battle ends in victory, loss or escape.
 // Garnet fights alone (baseAttack 10, no defense) against a scorpion whose attack opens a block window.
 public class BattleFlowTests {
-	GameController game;
+	BattleScene scene;
 	BattleController battle;
 	EncounterEvent encounterEvent;
 	PlayerCharacter garnet;
@@ -15,160 +14,45 @@ public class BattleFlowTests {
 	Ability attack;
 	Ability escape;
 
-	static void Set(object o, string field, object value) {
-		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
-	}
-
-	static GameObject Inactive(string name) {
-		GameObject g = new GameObject(name);
-		g.SetActive(false);
-		return g;
-	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component {
-		GameObject g = new GameObject(name);
-		g.transform.SetParent(parent.transform, false);
-		return typeof(T) == typeof(Transform) ? (T)(Component)g.transform : g.AddComponent<T>();
-	}
-
-	static T Prefab<T>(ObjectPool pool, string name, int depth = 2) where T : Component {
-		T c = Inactive(name).AddComponent<T>();
-		Placeholder.Fill(c, depth);
-		pool.objectPrefabs.Add(c.gameObject);
-		return c;
-	}
-
-	static BattleCharacter Fighter(string name, int hitPoints, params string[] clips) {
-		GameObject g = Inactive(name);
-		g.AddComponent<DirectionControls>();
-		g.AddComponent<MovementControls>();
-		CharacterLevel level = g.AddComponent<CharacterLevel>();
-		level.levelTable.xpToNextLevel.Add(100);
-		BattleCharacter bc = g.AddComponent<BattleCharacter>();
-		GameObject animator = new GameObject("animator");
-		animator.transform.SetParent(g.transform, false);
-		bc.animator = animator.AddComponent<AEAnimationControllerTk2dNew>();
-		Placeholder.Fill(bc.animator, 1);
-		Placeholder.Fill(bc, 2);
-		bc.characterName = name;
-		bc.stats.baseHitPoints = hitPoints;
-		bc.stats.baseAttack = 10;
-		foreach (string clip in new[] { "idle", "idle_battle", "idle_hurt", "hit", "activate", "death", "run_side", "jump" }) {
-			bc.animator.AddClip(clip, 4, clip.StartsWith("idle"));
-		}
-		foreach (string clip in clips) {
-			bc.animator.AddClip(clip, 6);
-		}
-		return bc;
-	}
-
-	static Ability NewAbility(string name, ActionEffect effect, TargetType targetType) {
-		Ability a = ScriptableObject.CreateInstance<Ability>();
-		a.name = name;
-		Set(a, "_effect", effect);
-		Set(a, "_targetType", targetType);
-		Set(a, "_canUseInBattle", true);
-		return a;
-	}
-
 	// Builds the scene and enters the room: the encounter starts the battle, which waits for the
 	// player's first action.
 	void Enter(int garnetHitPoints = 30, int scorpionHitPoints = 30, bool scorpionAttacks = true) {
 		EngineHost.Reset(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "battle-tests"));
-		ActionEffect.noTapAttemptsDefense = ActionEffect.noTapAttemptsOffense = 0;
-		if (GameSettings.instance == null) {
-			ScriptableObject.CreateInstance<GameSettings>();
-		}
-		ObjectPool pool = Placeholder.Create<ObjectPool>("ObjectPool");
-		foreach (string banner in new[] { "AttackText", "DefendText", "BattleText" }) {
-			Prefab<AEAnimationTk2dNew>(pool, banner).Build(10, 30f);
-		}
-		foreach (string numbers in new[] { "Hit_Numbers_Pink", "Hit_Numbers_Orange", "Hit_Numbers_Green" }) {
-			GameObject g = Inactive(numbers);
-			new GameObject("text").AddComponent<tk2dTextMesh>().transform.SetParent(g.transform, false);
-			pool.objectPrefabs.Add(g);
-		}
-		Prefab<tk2dTextMesh>(pool, "GUILabel");
-		Prefab<TargetCursor>(pool, "TargetCursor");
-		Prefab<TapStar>(pool, "Gui_Star_Tap");
-		Prefab<BattleMessage>(pool, "BattleMessage");
-
-		AmethystBasicAttack combo = Prefab<AmethystBasicAttack>(pool, "Combo");
+		scene = new BattleScene(1, Character.Garnet);
+		battle = scene.battle;
+		AmethystBasicAttack combo = scene.Prefab<AmethystBasicAttack>("Combo");
 		combo.initialAttack = new TimedAttack { animationName = "attack1", hitFrame = 2, bonusTime = 0.5f, damageModifier = 1f };
 		combo.finalAttack = new TimedAttack { animationName = "attack2", hitFrame = 2, bonusTime = 0.5f, damageModifier = 1f };
 		combo.maxAttacks = 2;
-		attack = NewAbility("Whip", combo, TargetType.Enemy);
-		Set(attack, "_starCost", 1);
-		escape = NewAbility("Escape", Prefab<ActionEffect>(pool, "EscapeEffect"), TargetType.Self);
-		IndigoScorpionBasicAttack sting = Prefab<IndigoScorpionBasicAttack>(pool, "Sting");
-		sting.hitFrame = 4;
+		attack = BattleScene.NewAbility("Whip", combo, TargetType.Enemy, 1);
+		escape = BattleScene.NewAbility("Escape", scene.Prefab<ActionEffect>("EscapeEffect"), TargetType.Self);
 
-		GameObject gui = Inactive("GUICamera");
-		GUICamera guiCamera = gui.AddComponent<GUICamera>();
-		guiCamera.anchorUpperCenter = Child<Transform>(gui, "anchorUpperCenter");
-		guiCamera.anchorMiddleCenter = Child<Transform>(gui, "anchorMiddleCenter");
-		guiCamera.anchorLowerCenter = Child<Transform>(gui, "anchorLowerCenter");
-		guiCamera.battleGUI = Child<BattleGUI>(gui, "battleGUI");
-		Placeholder.Fill(guiCamera.battleGUI, 2);
-		guiCamera.gameOverScreen = Child<PauseScreen>(gui, "gameOverScreen");
-		guiCamera.gameOverScreen.gameObject.SetActive(false);
-		guiCamera.battleGUI.stevenGUI.starCountText.text = "0";
-		gui.SetActive(true);
-		GameObject cam = Inactive("GameCamera");
-		cam.AddComponent<Camera>();
-		cam.AddComponent<tk2dCamera>();
-		cam.AddComponent<Shaker>();
-		Placeholder.Fill(cam.AddComponent<GameCamera>(), 3);
-		cam.SetActive(true);
-
-		garnet = Fighter("Garnet", garnetHitPoints, "attack1", "attack2").gameObject.AddComponent<PlayerCharacter>();
-		garnet.character = Character.Garnet;
-		scorpion = Fighter("Scorpion", scorpionHitPoints, "attack");
+		garnet = scene.Member(Character.Garnet);
+		BattleCharacter fighter = garnet.GetComponent<BattleCharacter>();
+		fighter.stats.baseHitPoints = garnetHitPoints;
+		fighter.abilities.Add(attack);
+		fighter.abilities.Add(escape);
+		Room room = scene.game.roomMap.rooms[0];
+		scorpion = scene.Enemy(room, "Scorpion", "attack");
+		scorpion.stats.baseHitPoints = scorpionHitPoints;
 		scorpion.xpReward = 30;
 		if (scorpionAttacks) {
-			scorpion.abilities.Add(NewAbility("Sting", sting, TargetType.Enemy));
+			scorpion.abilities.Add(Resources.Load<Ability>("Abilities/Scorpion_Sting"));
 		}
-		scorpion.transform.position = new Vector3(150, 0, 0);
-
-		GameObject level = Inactive("Level");
-		game = level.AddComponent<GameController>();
-		battle = level.AddComponent<BattleController>();
-		Placeholder.Fill(battle, 1);
-		game.battleController = battle;
-		game.party.Add(garnet);
-		game.roomMap = new GameObject("RoomMap").AddComponent<RoomMap>();
-		Room room = Inactive("Room").AddComponent<Room>();
-		room.roomMap = game.roomMap;
-		game.roomMap.startRoom = room;
-		encounterEvent = room.gameObject.AddComponent<EncounterEvent>();
-		encounterEvent.encounter = new Encounter { playBattleMusic = false, playBattleStartSound = false, drawWeaponVOSounds = new List<string>() };
-		encounterEvent.encounter.battleChars.Add(scorpion);
-		room.onEnterRoomEvents.Add(encounterEvent);
-		garnet.gameObject.SetActive(true);
-		scorpion.gameObject.SetActive(true);
-		level.SetActive(true);
-		room.gameObject.SetActive(true);
-		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.SelectingAction, 10f));
+		encounterEvent = scene.Encounter(room, scorpion);
+		Assert.True(scene.Enter());
 	}
 
-	// What SelectingActionState does with the ring's choice, then a tap on the scorpion.
 	void Use(Ability ability) {
-		battle.ChangeState(BattleState.SelectingTargets, garnet, ability);
-		if (ability.targetType == TargetType.Enemy) {
-			scorpion.uiItem.SimulateDown();
-		}
+		scene.Use(garnet, ability, ability.targetType == TargetType.Enemy ? new[] { scorpion } : new BattleCharacter[0]);
 	}
 
 	void EndTurn() {
-		GUICamera.instance.battleGUI.endTurnButton.uiItem.SimulateClick();
+		scene.EndTurn();
 	}
 
-	// Taps once the effect's tap star shows.
 	static void TapTheStar() {
-		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<TapStar>() != null && Object.FindObjectOfType<TapStar>().animator.enabled, 10f));
-		EngineHost.SetMouse(Vector3.zero, true);
-		EngineHost.Frame();
-		EngineHost.SetMouse(Vector3.zero, false);
+		Assert.True(BattleScene.TapTheStar());
 	}
 
 	int HitPoints(BattleCharacter c) {

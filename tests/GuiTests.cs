@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,10 +10,6 @@ public class GuiTests {
 	BattleController battle;
 	PlayerCharacter garnet;
 	ActionSelector ring;
-
-	static void Set(object o, string field, object value) {
-		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
-	}
 
 	static GameObject Inactive(string name) {
 		GameObject g = new GameObject(name);
@@ -29,13 +24,6 @@ public class GuiTests {
 		return c;
 	}
 
-	// A component on a new child of an inactive object, so it wakes with its parent.
-	static T Child<T>(GameObject parent, string name) where T : Component {
-		GameObject g = new GameObject(name);
-		g.transform.SetParent(parent.transform, false);
-		return g.AddComponent<T>();
-	}
-
 	// Runs a coroutine of the game and tells when it has ended.
 	static IEnumerator Then(IEnumerator routine, Action done) {
 		yield return routine;
@@ -46,104 +34,27 @@ public class GuiTests {
 		EngineHost.Reset(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gui-tests"));
 		pool = Placeholder.Create<ObjectPool>("ObjectPool");
 		Prefab<tk2dTextMesh>("GUILabel");
-		GameObject gui = Inactive("GUICamera");
-		GUICamera guiCamera = gui.AddComponent<GUICamera>();
-		foreach (string anchor in new[] { "anchorUpperCenter", "anchorMiddleCenter", "anchorLowerCenter" }) {
-			Set(guiCamera, anchor, new GameObject(anchor).transform);
-		}
-		guiCamera.battleGUI = Child<BattleGUI>(gui, "battleGUI");
-		Placeholder.Fill(guiCamera.battleGUI, 2);
-		guiCamera.battleGUI.stevenGUI.starCountText.text = "0";
-		gui.SetActive(true);
-		ScriptableObject.CreateInstance<ItemDatabase>();
-	}
-
-	static Ability NewAbility(string name, int starCost, ActionEffect effect) {
-		Ability a = ScriptableObject.CreateInstance<Ability>();
-		a.name = name;
-		Set(a, "_starCost", starCost);
-		Set(a, "_effect", effect);
-		Set(a, "_targetType", TargetType.Enemy);
-		Set(a, "_canUseInBattle", true);
-		return a;
-	}
-
-	static BattleCharacter Fighter(string name) {
-		GameObject g = Inactive(name);
-		g.AddComponent<DirectionControls>();
-		g.AddComponent<MovementControls>();
-		g.AddComponent<CharacterLevel>().levelTable.xpToNextLevel.Add(100);
-		BattleCharacter bc = g.AddComponent<BattleCharacter>();
-		bc.animator = Child<AEAnimationControllerTk2dNew>(g, "animator");
-		Placeholder.Fill(bc.animator, 1);
-		Placeholder.Fill(bc, 2);
-		bc.characterName = name;
-		bc.stats.baseHitPoints = 30;
-		foreach (string clip in new[] { "idle", "idle_battle", "hit", "death", "run_side", "cbbp_intro", "cbbp_idle", "cbbp_outro" }) {
-			bc.animator.AddClip(clip, 4, clip.StartsWith("idle"));
-		}
-		return bc;
 	}
 
 	// Garnet, who carries the backpack here, meets a scorpion; the battle waits for the player's action.
 	void EnterBattle() {
-		Reset();
-		if (GameSettings.instance == null) {
-			ScriptableObject.CreateInstance<GameSettings>();
-		}
-		foreach (string banner in new[] { "AttackText", "DefendText", "BattleText" }) {
-			Prefab<AEAnimationTk2dNew>(banner).Build(10, 30f);
-		}
-		Prefab<TargetCursor>("TargetCursor");
-		Prefab<ActionButton>("ActionButton");
-		GameObject cam = Inactive("GameCamera");
-		cam.AddComponent<Camera>();
-		cam.AddComponent<tk2dCamera>();
-		Placeholder.Fill(cam.AddComponent<GameCamera>(), 3);
-		cam.SetActive(true);
-
-		GameObject selector = Inactive("PlayerActionSelector");
-		ring = Child<ActionSelector>(selector, "ring");
-		ring.descriptionPrefab = Inactive("bubble");
-		Placeholder.Fill(ring.descriptionPrefab.AddComponent<ActionDescriptionBubble>(), 2);
-		Placeholder.Fill(ring, 2);
-		ring.star.gameObject.AddComponent<LinkToSortableTk2d>();
-		ring.selectionConeLink.sortable = null;
-		selector.AddComponent<PlayerActionSelector>().actionSelector = ring;
-		selector.SetActive(true);
-
-		BattleCharacter bc = Fighter("Garnet");
-		bc.abilities.Add(NewAbility("Whip", 1, Prefab<ActionEffect>("WhipEffect")));
-		bc.abilities.Add(NewAbility("Fusion", 10, Prefab<ActionEffect>("FusionEffect")));
-		garnet = bc.gameObject.AddComponent<PlayerCharacter>();
-		garnet.character = Character.Garnet;
+		EngineHost.Reset(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gui-tests"));
+		BattleScene scene = new BattleScene(1, Character.Garnet);
+		pool = scene.pool;
+		battle = scene.battle;
+		ring = scene.ring;
+		garnet = scene.Member(Character.Garnet);
 		garnet.canUseItems = true;
+		BattleCharacter fighter = garnet.GetComponent<BattleCharacter>();
+		fighter.abilities.Add(BattleScene.NewAbility("Whip", scene.Prefab<ActionEffect>("WhipEffect"), TargetType.Enemy, 1));
+		fighter.abilities.Add(BattleScene.NewAbility("Fusion", scene.Prefab<ActionEffect>("FusionEffect"), TargetType.Enemy, 10));
 		Consumable fruit = ScriptableObject.CreateInstance<Consumable>();
 		fruit.itemName = "Star Fruit";
 		fruit.canUseInBattle = true;
 		PlayerInventory.instance.AddItem(fruit, 1, false);
-		BattleCharacter scorpion = Fighter("Scorpion");
-		scorpion.transform.position = new Vector3(150, 0, 0);
-
-		GameObject level = Inactive("Level");
-		GameController game = level.AddComponent<GameController>();
-		battle = level.AddComponent<BattleController>();
-		Placeholder.Fill(battle, 1);
-		game.battleController = battle;
-		game.party.Add(garnet);
-		game.roomMap = new GameObject("RoomMap").AddComponent<RoomMap>();
-		Room room = Inactive("Room").AddComponent<Room>();
-		room.roomMap = game.roomMap;
-		game.roomMap.startRoom = room;
-		EncounterEvent encounterEvent = room.gameObject.AddComponent<EncounterEvent>();
-		encounterEvent.encounter = new Encounter { playBattleMusic = false, playBattleStartSound = false, drawWeaponVOSounds = new System.Collections.Generic.List<string>() };
-		encounterEvent.encounter.battleChars.Add(scorpion);
-		room.onEnterRoomEvents.Add(encounterEvent);
-		garnet.gameObject.SetActive(true);
-		scorpion.gameObject.SetActive(true);
-		level.SetActive(true);
-		room.gameObject.SetActive(true);
-		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.SelectingAction, 10f));
+		Room room = scene.game.roomMap.rooms[0];
+		scene.Encounter(room, scene.Enemy(room, "Scorpion"));
+		Assert.True(scene.Enter());
 	}
 
 	static void Tap(string actionName) {
@@ -245,10 +156,8 @@ public class GuiTests {
 	[Fact]
 	public void TheLevelUpPopupOffersTheRewardsAndTheChosenOneRaisesTheStat() {
 		Reset();
-		BattleCharacter bc = Fighter("Garnet");
-		PlayerCharacter pc = bc.gameObject.AddComponent<PlayerCharacter>();
-		pc.character = Character.Garnet;
-		bc.gameObject.SetActive(true);
+		PlayerCharacter pc = WorldScene.Member(Character.Garnet, null, Vector3.zero);
+		BattleCharacter bc = pc.battleChar;
 		CharacterLevel.Table table = bc.level.levelTable;
 		table.numChoices = 2;
 		table.xpToNextLevel.Add(200);
@@ -277,10 +186,10 @@ public class GuiTests {
 		Assert.False(popup.rewardButtons[2].gameObject.activeSelf);
 
 		popup.rewardButtons[0].uiItem.SimulateClick();
-		Assert.Equal(3f, bc.stats.baseAttack);
+		Assert.Equal(12f, bc.stats.baseAttack);
 		Assert.True(EngineHost.RunUntil(() => done, 3f));
 		Assert.Equal(2, bc.level.data.lastRewardLevel);
-		Assert.Equal("ATTACK: 3", popup.rewardButtons[0].curStatNameTextMesh.text);
+		Assert.Equal("ATTACK: 12", popup.rewardButtons[0].curStatNameTextMesh.text);
 		// A unique reward taken is not offered again.
 		bc.level.AddXP(100);
 		Assert.DoesNotContain(table.rewards[0], bc.level.GetRewardChoices());

@@ -16,6 +16,7 @@ namespace UnityEngine {
 		internal static readonly Dictionary<object, Action> scenes = new Dictionary<object, Action>();
 		internal static readonly List<object> pendingLoads = new List<object>();
 		internal static readonly List<AsyncOperation> asyncLoads = new List<AsyncOperation>();
+		internal static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
 		internal static int frameCount, hold;
 		static readonly List<GameObject> held = new List<GameObject>();
 		// Other stand-ins clear their static state here.
@@ -25,7 +26,7 @@ namespace UnityEngine {
 			foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
 			foreach (var a in assets) a.destroyed = true;
 			objects.Clear(); assets.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); pendingDestroy.Clear();
-			scenes.Clear(); pendingLoads.Clear(); asyncLoads.Clear(); held.Clear(); hold = 0; frameCount = 0;
+			scenes.Clear(); pendingLoads.Clear(); asyncLoads.Clear(); registered.Clear(); held.Clear(); hold = 0; frameCount = 0;
 			Time.Reset();
 			deltaTime = 1f / 60f;
 			Input.Reset();
@@ -89,6 +90,11 @@ namespace UnityEngine {
 			var list = held.ToArray(); held.Clear();
 			foreach (var g in list) if (g && g.activeInHierarchy) Wake(g);
 		}
+
+		// A prefab or asset that the game's JSON assets name in their reference fields (the engine's asset references).
+		public static void RegisterAsset(Object asset) => registered[asset.name] = asset;
+		// The first live, active object of that name (the host's taps find what they touch by name).
+		public static GameObject Find(string name) => objects.Find(g => g && g.activeInHierarchy && g.name == name);
 
 		// Input set by the host, read through Input.
 		public static void SetMouse(Vector3 screenPosition, bool buttonDown) { Input.mouse = screenPosition; Input.buttons[0] = buttonDown; }

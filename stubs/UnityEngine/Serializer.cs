@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: what its serializer does (empty values on creation, field copies for Instantiate, asset JSON).
+// Stand-in for the Unity engine: what its serializer does (empty values on creation, field copies for Instantiate, asset JSON and its references).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -97,11 +97,13 @@ namespace UnityEngine {
 			TypeNameHandling = TypeNameHandling.Auto, ContractResolver = new Resolver(), ObjectCreationHandling = ObjectCreationHandling.Replace
 		};
 		class Resolver : DefaultContractResolver {
-			protected override List<MemberInfo> GetSerializableMembers(Type t) =>
-				Fields(t).Where(f => !typeof(Object).IsAssignableFrom(f.FieldType) || typeof(ScriptableObject).IsAssignableFrom(f.FieldType)).Cast<MemberInfo>().ToList();
+			protected override List<MemberInfo> GetSerializableMembers(Type t) => Fields(t).Cast<MemberInfo>().ToList();
 			protected override JsonProperty CreateProperty(MemberInfo m, MemberSerialization ms) {
 				var p = base.CreateProperty(m, ms);
 				p.Readable = p.Writable = true;
+				var t = ((FieldInfo)m).FieldType;
+				if (typeof(Object).IsAssignableFrom(t)) p.Converter = Reference.Instance;
+				else if ((t.IsArray || IsList(t)) && typeof(Object).IsAssignableFrom(t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0])) p.ItemConverter = Reference.Instance;
 				return p;
 			}
 			protected override JsonObjectContract CreateObjectContract(Type t) {
@@ -113,6 +115,24 @@ namespace UnityEngine {
 				if (typeof(ScriptableObject).IsAssignableFrom(t))
 					c.OnDeserializedCallbacks.Add((o, ctx) => { ApplyEmpty(o); Messages.Send((Object)o, "OnEnable"); });
 				return c;
+			}
+		}
+
+		// A reference field given as a name: the prefab or asset the host registered under it (a prefab's
+		// component of the field's type); an inline object is read as before.
+		class Reference : JsonConverter {
+			internal static readonly Reference Instance = new Reference();
+			public override bool CanConvert(Type t) => typeof(Object).IsAssignableFrom(t);
+			public override bool CanWrite => false;
+			public override void WriteJson(JsonWriter w, object v, JsonSerializer s) => throw new NotSupportedException();
+			public override object ReadJson(JsonReader r, Type t, object existing, JsonSerializer s) {
+				if (r.TokenType == JsonToken.Null) return null;
+				if (r.TokenType != JsonToken.String) return s.Deserialize(r, t);
+				var name = (string)r.Value;
+				if (!EngineHost.registered.TryGetValue(name, out var o) || !o) { Debug.LogWarning("No asset named " + name + " for a " + t.Name); return null; }
+				if (t.IsInstanceOfType(o)) return o;
+				var g = o is Component c ? c.gameObject : o as GameObject;
+				return t == typeof(GameObject) ? g : g != null && typeof(Component).IsAssignableFrom(t) ? g.GetComponent(t) : null;
 			}
 		}
 	}

@@ -1,6 +1,8 @@
 // Stands in for 2D Toolkit's tk2dBaseSprite: keeps what is set on it (sprite, colour, scale, order, flip); draws nothing.
 using UnityEngine;
 
+// The renderer comes with the sprite (as the real one requires it), so a sprite that never woke still has one.
+[RequireComponent(typeof(MeshRenderer))]
 public abstract class tk2dBaseSprite : MonoBehaviour {
 	public enum Anchor { LowerLeft, LowerCenter, LowerRight, MiddleLeft, MiddleCenter, MiddleRight, UpperLeft, UpperCenter, UpperRight }
 
@@ -12,12 +14,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour {
 	[SerializeField] Color _color = Color.white;
 	[SerializeField] Vector3 _scale = Vector3.one;
 	tk2dSpriteCollectionData _collection;
-
-	protected virtual void Awake() {
-		if (GetComponent<Renderer>() == null) {
-			gameObject.AddComponent<MeshRenderer>();
-		}
-	}
 
 	public tk2dSpriteCollectionData Collection { get { return _collection; } set { _collection = value; } }
 	public Color color { get { return _color; } set { _color = value; } }

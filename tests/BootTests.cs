@@ -1,0 +1,40 @@
+using UnityEngine;
+using Xunit;
+
+// The boot (issue 10), started as the program starts it: GamePreparation reads the saved items,
+// currency and game state, and only then lets the level (scene 2) start.
+public class BootTests : EngineTest {
+	[Fact]
+	public void TheBootLoadsTheSaveBeforeTheLevelStarts() {
+		BattleScene.Stock();
+		ItemDatabase items = Resources.Load<ItemDatabase>("ItemDatabase");
+		PlayerInventory.instance.AddItem(items.GetItemByName("Star Fruit"), 3, false);
+		PlayerInventory.instance.SetMaxCurrency(200, false);
+		PlayerInventory.instance.SetCurrency(150, false);
+		SaveUtility.Save();
+
+		EngineHost.Reset(dataPath);
+		Program.Start();
+		int levelStarts = 0, currencyAtStart = -1;
+		EngineHost.RegisterScene(2, "Level", () => {
+			levelStarts++;
+			currencyAtStart = PlayerInventory.instance.currency;
+		});
+		Assert.True(EngineHost.RunUntil(() => levelStarts > 0, 5f));
+
+		Assert.Equal(2, GamePreparation.scale);
+		Assert.Equal("2x", tk2dSystem.CurrentPlatform);
+		// 150 needs the saved maximum (the default is 100), which caps the currency at 200.
+		Assert.Equal(150, currencyAtStart);
+		PlayerInventory.instance.AddCurrency(100, false);
+		Assert.Equal(200, PlayerInventory.instance.currency);
+		// Only the saved item is in the backpack; the reloaded database's item is the one counted.
+		Item fruit = ItemDatabase.instance.GetItemByName("Star Fruit");
+		Assert.Equal(new[] { fruit }, PlayerInventory.instance.ItemList);
+		Assert.Equal(3, PlayerInventory.instance.GetNumItems(fruit));
+		Assert.Same(PlayerInventory.instance, PlayerGameState.instance.activeInventory);
+		Assert.Null(EngineHost.Find("Videos"));
+		EngineHost.Run(1f);
+		Assert.Equal(1, levelStarts);
+	}
+}
