@@ -4,16 +4,14 @@ using UnityEngine;
 /// Damage at each round end, with an orange pulse on the holder.
 /// </summary>
 public class Burn : StatusEffect {
-	private DamageOverTime _dot;
 	private BattleCharacter.TintTween _tint;
 
 	public override void Apply() {
-		_dot = StartDamageOverTime();
+		DamageEachRound(GameSettings.instance.burnDamage, GameSettings.instance.burnDamageIsPercent);
 		_tint = _character.AddTint(new Color(1f, 0.45f, 0f, 0.6f));
 	}
 
 	public override void Remove() {
-		StopDamageOverTime(_dot);
 		_character.RemoveTint(_tint);
 	}
 

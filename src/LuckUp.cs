@@ -1,13 +1,13 @@
 /// <summary>
-/// Doubles the holder's luck (its luck modifier +1) while it lasts.
+/// Raises the holder's luck modifier by GameSettings.luckUpModifier while it lasts.
 /// </summary>
 public class LuckUp : StatusEffect {
 	public override void Apply() {
-		_character.stats.AddToStatModifier(CharacterStatsType.Luck, 1f);
+		_character.stats.AddToStatModifier(CharacterStatsType.Luck, GameSettings.instance.luckUpModifier);
 	}
 
 	public override void Remove() {
-		_character.stats.AddToStatModifier(CharacterStatsType.Luck, -1f);
+		_character.stats.AddToStatModifier(CharacterStatsType.Luck, -GameSettings.instance.luckUpModifier);
 	}
 
 	public override StatusEffectType type { get { return StatusEffectType.Buff; } }

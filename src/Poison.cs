@@ -4,16 +4,14 @@ using UnityEngine;
 /// Damage at each round end, with a green pulse on the holder.
 /// </summary>
 public class Poison : StatusEffect {
-	private DamageOverTime _dot;
 	private BattleCharacter.TintTween _tint;
 
 	public override void Apply() {
-		_dot = StartDamageOverTime();
+		DamageEachRound(GameSettings.instance.poisonDamage, GameSettings.instance.poisonDamageIsPercent);
 		_tint = _character.AddTint(new Color(0.3f, 1f, 0.2f, 0.6f));
 	}
 
 	public override void Remove() {
-		StopDamageOverTime(_dot);
 		_character.RemoveTint(_tint);
 	}
 

@@ -14,6 +14,7 @@ public class StatusEffect {
 
 	protected BattleCharacter _character;
 	protected int _rounds;
+	private int _roundDamage;
 	private string _iconSpriteName;
 
 	public void Init(BattleCharacter character, int rounds, string iconSprite) {
@@ -27,9 +28,15 @@ public class StatusEffect {
 	public virtual void Remove() {}
 
 	/// <summary>
-	/// Counts one round down; true once no rounds are left.
+	/// Deals the round's damage, if any, and counts one round down; true once no rounds are left.
 	/// </summary>
 	public bool Tick() {
+		if(_roundDamage > 0 && !_character.stats.isDead) {
+			_character.DoDamage(new DamageResult(_roundDamage, false), false);
+			if(_character.stats.isDead) {
+				_character.MarkAsDead();
+			}
+		}
 		if(_rounds > 0) {
 			_rounds--;
 			if(RoundsUpdated != null) {
@@ -56,21 +63,11 @@ public class StatusEffect {
 	}
 
 	/// <summary>
-	/// Damage at each round end while the effect lasts, through a DamageOverTime component.
+	/// Damage at each round end while the effect lasts: amount hit points, or amount percent of the
+	/// holder's full hit points (as GameSettings gives them for poison and burn).
 	/// </summary>
-	protected DamageOverTime StartDamageOverTime() {
-		if(BattleController.instance == null) {
-			return null;
-		}
-		DamageOverTime dot = _character.gameObject.AddComponent<DamageOverTime>();
-		dot.Init(BattleController.instance, _rounds);
-		return dot;
-	}
-
-	protected void StopDamageOverTime(DamageOverTime dot) {
-		if(dot != null) {
-			UnityEngine.Object.Destroy(dot);
-		}
+	protected void DamageEachRound(int amount, bool isPercent) {
+		_roundDamage = isPercent ? Mathf.CeilToInt(_character.stats.calculatedHitPoints * amount * 0.01f) : amount;
 	}
 
 	public virtual StatusEffectType type { get { return StatusEffectType.Debuff; } }

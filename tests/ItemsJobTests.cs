@@ -213,11 +213,9 @@ public class ItemsJobTests : EngineTest {
 		scene.EndTurn();
 		Assert.True(EngineHost.RunUntil(() => scene.battle.stateType == BattleState.SelectingAction, 10f));
 		Assert.Equal(1, enemy.stats.hitPoints);
-		Assert.NotNull(enemy.GetComponent<DamageOverTime>());
 		scene.EndTurn();
 		Assert.True(EngineHost.RunUntil(() => !scene.battle.battleRunning, 10f));
 		Assert.Equal(BattleResult.Victory, scene.battle.battleResult);
-		Assert.Null(enemy.GetComponent<DamageOverTime>());
 	}
 
 	[Fact]
