@@ -366,8 +366,8 @@ public class BattleController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Ends the battle: standing enemies (after an escape) go back to the pool, the party's hooks
-	/// and GUI are released, BattleEnded is raised and BeginBattle returns.
+	/// Ends the battle: BattleEnded is raised, standing enemies (after an escape) go back to the
+	/// pool, the party's hooks and GUI are released and BeginBattle returns.
 	/// </summary>
 	public IEnumerator CleanUp() {
 		if(_curState != null) {
@@ -375,6 +375,10 @@ public class BattleController : MonoBehaviour {
 			_curState = null;
 		}
 		_stateType = BattleState.NullState;
+		// Raised before the enemies go back to the pool, so what holds on to them can let go first.
+		if(BattleEnded != null) {
+			BattleEnded();
+		}
 		for(int i = enemies.Count - 1; i >= 0; i--) {
 			PoolEnemy(enemies[i]);
 		}
@@ -384,9 +388,6 @@ public class BattleController : MonoBehaviour {
 		}
 		GUICamera.instance.battleGUI.Reset();
 		_battleRunning = false;
-		if(BattleEnded != null) {
-			BattleEnded();
-		}
 		yield break;
 	}
 }
