@@ -726,13 +726,12 @@ public class VictoryState : IBattleState {
 		if (_controller.encounter.endEvent != null) {
 			yield return _controller.StartCoroutine(_controller.encounter.endEvent.Play(_controller));
 		}
-		// The party leaves battle after the end event, whose scripted turns still use the battle ring.
+		// The party puts its weapons away after the end event, whose scripted turns still use the
+		// battle ring.
 		for (int i = 0; i < _controller.party.Count; i++) {
 			BattleCharacter battleChar = _controller.party[i].battleChar;
 			if (!battleChar.stats.isDead) {
-				battleChar.inBattle = false;
-				battleChar.animator.defaultClip = _controller.party[i].animator.GetClipByName("idle");
-				battleChar.PlayIdle(true);
+				battleChar.PlayDeactivate();
 			}
 		}
 		yield return _controller.StartCoroutine(_controller.CleanUp());

@@ -6,7 +6,6 @@ using UnityEngine;
 /// </summary>
 public class SocialWatcher : MonoBehaviour {
 	private static SocialWatcher _instance;
-	private bool _isSignedIn;
 
 	public static SocialWatcher instance {
 		get {
@@ -19,12 +18,7 @@ public class SocialWatcher : MonoBehaviour {
 		}
 	}
 
-	public bool isSignedIn {
-		get { return _isSignedIn; }
-	}
-
 	public void Init() {
-		_isSignedIn = true;
 		Debug.Log("Signed in to the achievement service");
 	}
 }
