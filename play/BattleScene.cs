@@ -73,8 +73,10 @@ public class BattleScene {
 	}
 
 	// The standard prefabs, made once for the engine's world: banners, hit numbers, labels, cursors,
-	// the tap star, the projectile target and the tutorial hand, messages, the gem death, the ring's buttons, the item and status sprites, the effects of the
-	// party's and the scorpion's abilities (Resources/Abilities) and of the items (ItemDatabase).
+	// the tap star, the projectile target and the tutorial hand, messages, the gem death and health
+	// panel, the ring's buttons, the item and status sprites, the effects of the party's and the
+	// scorpion's abilities (Resources/Abilities) and of the items (ItemDatabase), the dialogue box
+	// and the level-up menu.
 	public static List<GameObject> Stock() {
 		if (_stock != null && _stock[0]) {
 			return _stock;
@@ -96,6 +98,7 @@ public class BattleScene {
 		made.Add(star.particlePrefab.transform);
 		made.Add(Make<BattleMessage>("BattleMessage"));
 		made.Add(Make<GemDeath>("Gem_Death"));
+		made.Add(Make<GemGUI>("GemGUI", 3));
 		made.Add(Make<ActionButton>("ActionButton"));
 		made.Add(Make<tk2dSprite>("GameSpriteSprite").gameObject.AddComponent<tk2dTintAdapter>());
 		made.Add(Make<ProjectileTarget>("Projectile_Target"));
@@ -145,6 +148,15 @@ public class BattleScene {
 			box.choiceButtons.Add(choice);
 		}
 		made.Add(box);
+		// The level-up menu, with a reward button for each of up to three choices.
+		LevelUpPopup levelUp = Make<LevelUpPopup>("LevelUp_Menu");
+		for (int i = 0; i < 3; i++) {
+			LevelUpRewardButton button = WorldScene.Add<LevelUpRewardButton>("reward" + i, levelUp.transform, Vector3.zero);
+			button.animName = "pick";
+			Placeholder.Fill(button, 2);
+			levelUp.rewardButtons.Add(button);
+		}
+		made.Add(levelUp);
 		return _stock = made.ConvertAll(c => c.gameObject);
 	}
 
@@ -158,13 +170,44 @@ public class BattleScene {
 		return WorldScene.Fighter<T>(name, room.transform, at, clips);
 	}
 
-	// The room's encounter against the enemies (no music or start sound).
+	// An enemy's prefab in the pool (asleep), with its health bar and blank clips of the given frames.
+	public T EnemyPrefab<T>(string name, int frames, params string[] clips) where T : BattleCharacter {
+		Transform shelf = new GameObject("shelf").transform;
+		shelf.gameObject.SetActive(false);
+		T bc = WorldScene.Fighter<T>(name, shelf, Vector3.zero);
+		Placeholder.Create<EnemyHealthBar>("HealthBar", bc.transform, 3);
+		foreach (string clip in clips) {
+			bc.animator.AddClip(clip, frames);
+		}
+		bc.gameObject.SetActive(false);
+		bc.transform.parent = null;
+		pool.objectPrefabs.Add(bc.gameObject);
+		return bc;
+	}
+
+	// The room's encounter against the enemies.
 	public EncounterEvent Encounter(Room room, params BattleCharacter[] enemies) {
 		EncounterEvent e = room.gameObject.AddComponent<EncounterEvent>();
-		e.encounter = new Encounter { playBattleMusic = false, playBattleStartSound = false, drawWeaponVOSounds = new List<string>() };
-		e.encounter.battleChars.AddRange(enemies);
+		e.encounter = NewEncounter(enemies);
 		room.onEnterRoomEvents.Add(e);
 		return e;
+	}
+
+	// An encounter against the enemies, without music or start sound.
+	public static Encounter NewEncounter(params BattleCharacter[] enemies) {
+		Encounter e = new Encounter { playBattleMusic = false, playBattleStartSound = false, drawWeaponVOSounds = new List<string>() };
+		e.battleChars.AddRange(enemies);
+		return e;
+	}
+
+	// Steven's line; with answers, then his question that offers them.
+	public static Conversation NewConversation(string text, params string[] answers) {
+		Conversation c = ScriptableObject.CreateInstance<Conversation>();
+		c.lines.Add(new Conversation.Line { speaker = "STEVEN", text = text });
+		if (answers.Length > 0) {
+			c.lines.Add(new Conversation.Line { speaker = "STEVEN", text = "WHICH", choices = new List<string>(answers) });
+		}
+		return c;
 	}
 
 	public static Ability NewAbility(string name, ActionEffect effect, TargetType targetType, int starCost = 0, TargetCount targetCount = TargetCount.Single) {
@@ -209,6 +252,13 @@ public class BattleScene {
 		GUICamera.instance.battleGUI.endTurnButton.uiItem.SimulateClick();
 	}
 
+	// Ends the turn; true once the enemies have acted and the next round waits for the player.
+	public bool NextRound() {
+		EndTurn();
+		return EngineHost.RunUntil(() => battle.stateType == BattleState.WaitingForEnemyTurn, 5f)
+			&& EngineHost.RunUntil(() => battle.stateType == BattleState.SelectingAction, 30f);
+	}
+
 	// Runs frames until done, tapping through the dialogue box on the way; a question gets the
 	// answer of that index. False if done doesn't come.
 	public static bool Talk(System.Func<bool> done, float maxSeconds, int answer = 0) {
@@ -228,9 +278,7 @@ public class BattleScene {
 		if (!EngineHost.RunUntil(() => Object.FindObjectOfType<TapStar>() != null && Object.FindObjectOfType<TapStar>().animator.enabled, 10f)) {
 			return false;
 		}
-		EngineHost.SetMouse(Vector3.zero, true);
-		EngineHost.Frame();
-		EngineHost.SetMouse(Vector3.zero, false);
+		WorldScene.Press();
 		return true;
 	}
 }

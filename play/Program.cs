@@ -62,20 +62,8 @@ public static class Program {
 		for (int i = 0; i < abilities.Length; i++) {
 			scene.game.party[i].GetComponent<BattleCharacter>().abilities.Add(Resources.Load<Ability>("Abilities/" + abilities[i]));
 		}
-		Room chestRoom = scene.game.roomMap.rooms[1], battleRoom = scene.game.roomMap.rooms[2];
-		GameObject chest = new GameObject("Chest");
-		chest.transform.parent = chestRoom.transform;
-		chest.transform.position = chestRoom.transform.position + new Vector3(60f, 0f, 0f);
-		chest.AddComponent<tk2dUIItem>();
-		chest.AddComponent<BoxCollider2D>();
-		AEAnimationControllerTk2d animator = chest.AddComponent<AEAnimationControllerTk2d>();
-		animator.AddClip("idle", 4);
-		animator.AddClip("open", 20);
-		TreasureChest treasure = chest.AddComponent<TreasureChest>();
-		treasure.guid = "chest-1";
-		treasure.items.Add(ItemDatabase.instance.GetItemByName("Heal Potion"));
-		treasure.interactiveRoomObject = chest.AddComponent<InteractiveRoomObject>();
-		treasure.interactiveRoomObject.uiItem = treasure.uiItem = chest.GetComponent<tk2dUIItem>();
+		Room battleRoom = scene.game.roomMap.rooms[2];
+		WorldScene.Chest("chest-1", scene.game.roomMap.rooms[1], new Vector3(60f, 0f, 0f)).items.Add(ItemDatabase.instance.GetItemByName("Heal Potion"));
 		Ability sting = Resources.Load<Ability>("Abilities/Scorpion_Sting");
 		BattleCharacter[] enemies = { scene.Enemy(battleRoom, "Scorpion_1", "attack"), scene.Enemy(battleRoom, "Scorpion_2", "attack") };
 		foreach (BattleCharacter enemy in enemies) {

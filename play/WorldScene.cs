@@ -6,7 +6,7 @@ using UnityEngine;
 // side of their centre; the party stands in the first room, leader first.
 public static class WorldScene {
 	// The blank clips every fighter has (the idles loop), and those of the party's attacks, backpack and chests.
-	static readonly string[] Clips = { "idle", "idle_battle", "idle_hurt", "hit", "activate", "death", "run_side", "jump" };
+	static readonly string[] Clips = { "idle", "idle_battle", "idle_hurt", "hit", "activate", "death", "run_side" };
 	static readonly string[] MemberClips = { "attack1", "attack2", "ukulele", "revive", "shrug", "cbbp_intro", "cbbp_idle", "cbbp_outro",
 		"cbbp_itemSelect", "searchChest", "itemCollect_intro", "itemCollect_hold", "itemCollect_outro" };
 
@@ -22,6 +22,7 @@ public static class WorldScene {
 		gc.battleController = Add<BattleController>("BattleController", level, Vector3.zero);
 		Placeholder.Fill(gc.battleController, 1);
 		GameCamera cam = Add<GameCamera>("GameCamera", level, new Vector3(0f, 0f, -10f));
+		cam.tag = "MainCamera";
 		cam.gameObject.AddComponent<Camera>();
 		cam.gameObject.AddComponent<tk2dCamera>();
 		cam.gameObject.AddComponent<Shaker>();
@@ -64,7 +65,7 @@ public static class WorldScene {
 	}
 
 	// A party member: Steven leads as a StevenBC; the gems are GemBCs that follow him.
-	public static PlayerCharacter Member(Character who, Transform parent, Vector3 position) {
+	static PlayerCharacter Member(Character who, Transform parent, Vector3 position) {
 		string name = who.ToString();
 		BattleCharacter bc = who == Character.Steven ? (BattleCharacter)Fighter<StevenBC>(name, parent, position, MemberClips) : Fighter<GemBC>(name, parent, position, MemberClips);
 		if (bc is GemBC) {
@@ -77,9 +78,9 @@ public static class WorldScene {
 		return pc;
 	}
 
-	// A fighter with its stats, blank clips (Clips, four frames, and the given ones, ten), a level
-	// table of one level and its taps on the animator; base attack 10, hit points 30. It wakes
-	// at once unless its parent sleeps.
+	// A fighter with its stats, blank clips (Clips, four frames; the given ones, ten; a jump as long
+	// as MovementControls' own, 0.5 s), a level table of one level and its taps on the animator;
+	// base attack 10, hit points 30. It wakes at once unless its parent sleeps.
 	public static T Fighter<T>(string name, Transform parent, Vector3 position, params string[] clips) where T : BattleCharacter {
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
@@ -104,8 +105,24 @@ public static class WorldScene {
 		foreach (string clip in clips) {
 			bc.animator.AddClip(clip, 10);
 		}
+		bc.animator.AddClip("jump", 15);
 		go.SetActive(true);
 		return bc;
+	}
+
+	// A treasure chest in the room that a tap opens (its lid's idle and open clips blank); its
+	// items are to be added.
+	public static TreasureChest Chest(string guid, Room room, Vector3 offset) {
+		AEAnimationControllerTk2d lid = Add<AEAnimationControllerTk2d>("Chest", room.transform, room.transform.position + offset);
+		lid.AddClip("idle", 4, true);
+		lid.AddClip("open", 20);
+		tk2dUIItem uiItem = lid.gameObject.AddComponent<tk2dUIItem>();
+		lid.gameObject.AddComponent<BoxCollider2D>();
+		TreasureChest chest = lid.gameObject.AddComponent<TreasureChest>();
+		chest.guid = guid;
+		chest.interactiveRoomObject = lid.gameObject.AddComponent<InteractiveRoomObject>();
+		chest.interactiveRoomObject.uiItem = uiItem;
+		return chest;
 	}
 
 	public static T Add<T>(string name, Transform parent, Vector3 position) where T : Component {
@@ -113,6 +130,14 @@ public static class WorldScene {
 		go.transform.parent = parent;
 		go.transform.position = position;
 		return typeof(T) == typeof(Transform) ? (T)(Component)go.transform : go.AddComponent<T>();
+	}
+
+	// A touch anywhere: the mouse held down for a frame.
+	public static void Press() {
+		EngineHost.SetMouse(Vector3.zero, true);
+		EngineHost.Frame();
+		EngineHost.SetMouse(Vector3.zero, false);
+		EngineHost.Frame();
 	}
 
 	// A drag of the mouse over three frames, from x 400 to x 400 + dx.

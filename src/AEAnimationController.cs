@@ -62,12 +62,12 @@ public class AEAnimationController : MonoBehaviour {
 	}
 
 	// Makes a blank clip of the given frames (see AfterEffectAnimation.Build) a child clip.
-	public AEClipTemplate AddClip(string clipName, int frames, bool loop = false, float frameRate = 30f) {
+	public AEClipTemplate AddClip(string clipName, int frames, bool loop = false) {
 		GameObject go = new GameObject(clipName);
 		go.transform.parent = transform;
 		AfterEffectAnimation anim = go.AddComponent<AEAnimationTk2dNew>();
 		anim.Loop = loop;
-		anim.Build(frames, frameRate);
+		anim.Build(frames);
 		return AddClip(anim);
 	}
 

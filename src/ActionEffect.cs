@@ -81,7 +81,6 @@ public class ActionEffect : MonoBehaviour {
 	public virtual void Done() {
 		Reset();
 		_isActive = false;
-		checkForBonusTap = false;
 		_caster = null;
 		_targets = null;
 		_battleController = null;
@@ -207,7 +206,6 @@ public class ActionEffect : MonoBehaviour {
 	}
 
 	private void DoDamage(List<BattleCharacter> casters, BattleCharacter target, float damageModifier, bool blocked) {
-		DamageResult result = casters.Count == 1 ? BattleHelper.CalculateDamage(casters[0], target, damageModifier) : BattleHelper.CalculateDamage(casters, target, damageModifier);
-		target.DoDamage(result, blocked, casters, _action);
+		target.DoDamage(BattleHelper.CalculateDamage(casters, target, damageModifier), blocked, casters, _action);
 	}
 }

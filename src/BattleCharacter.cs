@@ -11,15 +11,6 @@ using Holoville.HOTween;
 /// the running one and calls that one's finisher.
 /// </summary>
 public class BattleCharacter : MonoBehaviour {
-
-	/// <summary>
-	/// A colour pulse on the animator's tint, kept while a status effect lasts.
-	/// </summary>
-	public class TintTween {
-		public Tweener tween;
-		public Color from;
-	}
-
 	public AEAnimationControllerTk2d animator;
 	public CharacterStats stats;
 	public Sortable sortable;
@@ -590,10 +581,9 @@ public class BattleCharacter : MonoBehaviour {
 		if(_curTintTween != null) {
 			_curTintTween.tween.Pause();
 		}
-		TintTween tint = new TintTween();
-		tint.from = new Color(pulseColor.r, pulseColor.g, pulseColor.b, 0f);
+		TintTween tint = new TintTween(new Color(pulseColor.r, pulseColor.g, pulseColor.b, 0f), pulseColor);
 		animatorNew.tintColor = tint.from;
-		tint.tween = HOTween.To(animatorNew, 0.75f, new TweenParms().Prop("tintColor", pulseColor).Ease(EaseType.EaseInOutSine).Loops(-1, LoopType.Yoyo));
+		tint.tween = HOTween.To(animatorNew, tint.time, new TweenParms().Prop("tintColor", tint.to).Ease(EaseType.EaseInOutSine).Loops(-1, LoopType.Yoyo));
 		_tintTweens.Add(tint);
 		_curTintTween = tint;
 		UpdateIdleState();
@@ -607,9 +597,6 @@ public class BattleCharacter : MonoBehaviour {
 		tint.tween.Kill();
 		if(_curTintTween == tint) {
 			_curTintTween = _tintTweens.Count > 0 ? _tintTweens[_tintTweens.Count - 1] : null;
-			if(_curTintTween != null) {
-				_curTintTween.tween.Pause();
-			}
 		}
 		UpdateIdleState();
 	}

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Damage at each round end, with an orange pulse on the holder.
 /// </summary>
 public class Burn : StatusEffect {
-	private BattleCharacter.TintTween _tint;
+	private TintTween _tint;
 
 	public override void Apply() {
 		DamageEachRound(GameSettings.instance.burnDamage, GameSettings.instance.burnDamageIsPercent);

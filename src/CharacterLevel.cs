@@ -108,7 +108,8 @@ public class CharacterLevel : MonoBehaviour {
 		OnUpdated();
 	}
 
-	// Ability upgrades and wallet upgrades are kept in data.rewards, where their users read them.
+	// Ability upgrades are kept in data.rewards, where BattleCharacter reads them. A wallet upgrade is
+	// only recorded there: nothing gives the size of the bigger wallet.
 	private void ApplyReward(LevelUpReward reward) {
 		data.rewards.Add(reward.id);
 		switch (reward.type) {

@@ -59,7 +59,9 @@ public class CharacterStats : MonoBehaviour {
 	}
 
 	private void AddBonus(Dictionary<CharacterColor, float> bonuses, CharacterColor color, float value) {
-		bonuses[color] = GetBonus(bonuses, color) - 1 + value;
+		float bonus;
+		bonuses.TryGetValue(color, out bonus);
+		bonuses[color] = bonus + value;
 	}
 
 	/// <summary>

@@ -16,6 +16,8 @@ public class ConfirmationPopup : MonoBehaviour {
 
 	public static ConfirmationPopup Show(string message, string yesLabel, string noLabel) {
 		ConfirmationPopup popup = ObjectPool.instance.GetObjectByComponent<ConfirmationPopup>("ConfirmationPopup", false);
+		popup.transform.parent = GUICamera.instance.anchorMiddleCenter;
+		popup.transform.localPosition = Vector3.zero;
 		popup.messageText.text = message;
 		popup.yesText.text = yesLabel;
 		popup.noText.text = noLabel;

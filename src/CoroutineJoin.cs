@@ -24,11 +24,10 @@ public class CoroutineJoin {
 	/// Starts the queued routines on owner and waits for every routine started so far.
 	/// </summary>
 	public IEnumerator Start(MonoBehaviour owner) {
-		List<IEnumerator> routines = new List<IEnumerator>(_pending);
-		_pending.Clear();
-		for(int i = 0; i < routines.Count; i++) {
-			Run(routines[i], owner);
+		for(int i = 0; i < _pending.Count; i++) {
+			Run(_pending[i], owner);
 		}
+		_pending.Clear();
 		return Wait();
 	}
 

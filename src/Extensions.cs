@@ -5,14 +5,12 @@ using UnityEngine;
 /// </summary>
 public static class Extensions {
 	/// <summary>
-	/// "RRGGBB" or "RRGGBBAA", with or without a leading '#'.
+	/// An opaque colour from "RRGGBB".
 	/// </summary>
 	public static Color HexToColor(this string hex) {
-		hex = hex.TrimStart('#');
-		float a = hex.Length >= 8 ? System.Convert.ToInt32(hex.Substring(6, 2), 16) / 255f : 1f;
 		return new Color(System.Convert.ToInt32(hex.Substring(0, 2), 16) / 255f,
 			System.Convert.ToInt32(hex.Substring(2, 2), 16) / 255f,
-			System.Convert.ToInt32(hex.Substring(4, 2), 16) / 255f, a);
+			System.Convert.ToInt32(hex.Substring(4, 2), 16) / 255f, 1f);
 	}
 
 	public static void SetLayerRecursively(this GameObject gameObject, int layer) {

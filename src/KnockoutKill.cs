@@ -7,5 +7,5 @@ public class KnockoutKill : StatusEffect {
 		_character.MarkAsDead();
 	}
 
-	public override bool knocksOut { get { return true; } }
+	public override bool lasting { get { return false; } }
 }

@@ -95,8 +95,9 @@ public class MovementControls : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Jumps in an arc, taking jumpDuration divided by timeScale; faceTarget turns toward the
-	/// landing spot first, playAnimation plays the "jump" clip when there is one.
+	/// Jumps in an arc; faceTarget turns toward the landing spot first. With playAnimation and a
+	/// "jump" clip the jump lasts that clip (attacks time their hits by its duration), otherwise
+	/// jumpDuration; timeScale speeds both up.
 	/// </summary>
 	public IEnumerator JumpToTimed(Vector3 position, bool faceTarget = true, bool playAnimation = true, float timeScale = 1f) {
 		int id = ++_moveId;
@@ -106,10 +107,14 @@ public class MovementControls : MonoBehaviour {
 		if (faceTarget) {
 			_direction.FacePosition(position);
 		}
+		float duration = jumpDuration;
 		if (playAnimation && _animator.ContainsClip("jump")) {
+			AfterEffectAnimation jump = _animator.GetClipByName("jump").anim;
+			jump.timeScale = timeScale;
+			duration = jump.duration;
 			_animator.Play("jump", false, true, false);
 		}
-		float duration = jumpDuration / timeScale;
+		duration /= timeScale;
 		for (float t = 0f; t < duration; t += Time.deltaTime) {
 			if (id != _moveId) {
 				yield break;

@@ -14,15 +14,13 @@ public class ObjectPool : MonoBehaviour {
 	public List<GameObject> objectPrefabs = new List<GameObject>();
 
 	private Dictionary<string, List<GameObject>> _pooled = new Dictionary<string, List<GameObject>>();
-	private bool _isInitialized;
 
 	void Awake() {
 		instance = this;
-		_isInitialized = true;
 	}
 
 	public bool isInitialized {
-		get { return _isInitialized; }
+		get { return instance == this; }
 	}
 
 	public bool HasType(string objectType) {

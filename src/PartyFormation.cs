@@ -25,14 +25,15 @@ public class PartyFormation : MonoBehaviour {
 	};
 
 	/// <summary>
-	/// The followers run to their spots at the leader, facing the leader's way; ends when all
-	/// have arrived.
+	/// The followers run to their spots behind the leader (mirrored when it faces west), facing
+	/// the leader's way; ends when all have arrived.
 	/// </summary>
 	public IEnumerator MoveIntoFormation(List<BattleCharacter> party) {
 		BattleCharacter leader = party[0];
+		Vector3 mirror = new Vector3(leader.direction.direction == Direction.West ? -1f : 1f, 1f, 1f);
 		for (int i = 1; i < party.Count; i++) {
 			party[i].movement.CancelRunTo();
-			party[i].StartCoroutine(party[i].movement.RunTo(leader.transform.position + offsets[i - 1], leader.direction.direction));
+			party[i].StartCoroutine(party[i].movement.RunTo(leader.transform.position + Vector3.Scale(offsets[i - 1], mirror), leader.direction.direction));
 		}
 		while (party.Exists(c => c.movement.isRunning)) {
 			yield return null;

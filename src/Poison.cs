@@ -4,7 +4,7 @@ using UnityEngine;
 /// Damage at each round end, with a green pulse on the holder.
 /// </summary>
 public class Poison : StatusEffect {
-	private BattleCharacter.TintTween _tint;
+	private TintTween _tint;
 
 	public override void Apply() {
 		DamageEachRound(GameSettings.instance.poisonDamage, GameSettings.instance.poisonDamageIsPercent);

@@ -1,4 +1,4 @@
 /// <summary>
 /// Symbol of a tap platform; its lower-case name picks the platform and key sprites.
 /// </summary>
-public enum PuzzleDoorTapPlatformType { Circle, Triangle, Square, Diamond }
+public enum PuzzleDoorTapPlatformType { Circle, Triangle, Square }

@@ -1,6 +1,4 @@
 // The factor by which a clip's art was scaled down when exported; composition sizes are divided by it.
 public enum SpriteScale {
-	x1 = 1,
-	x2 = 2,
 	x4 = 4
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// One hit of a combo attack: its clip, sounds, the frame that hits, the tap window that chains the
-/// next hit, and the damage and shake it adds.
+/// next hit, its damage modifier and the camera shake.
 /// </summary>
 [System.Serializable]
 public class TimedAttack {

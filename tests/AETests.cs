@@ -2,15 +2,14 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The After-Effects clip runtime (issue 8): clips of blank compositions at 30 frames a second,
-// played by a controller on the engine stand-in's frame loop (60 frames a second).
-public class AETests {
+// The After-Effects clip runtime: clips of blank compositions at 30 frames a second, played by a
+// controller on the engine stand-in's frame loop (60 frames a second).
+public class AETests : EngineTest {
 	static AEAnimationControllerTk2dNew Steven() {
 		return Steven<AEAnimationControllerTk2dNew>();
 	}
 
 	static T Steven<T>() where T : AEAnimationControllerTk2d {
-		EngineHost.Reset(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ae-tests"));
 		T c = Placeholder.Create<T>("Steven");
 		c.AddClip("idle", 4, true);
 		c.AddClip("attack", 6);

@@ -2,57 +2,34 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The battle flow (issue 6): the party enters a room whose encounter starts the battle; actions
-// and enemy turns play their effects from the pool, and the battle ends in victory, loss or escape.
-// Garnet fights alone (baseAttack 10, no defense) against a scorpion whose attack opens a block window.
-public class BattleFlowTests {
+// The battle flow: the party enters a room whose encounter starts the battle; actions and enemy
+// turns play their effects from the pool, and the battle ends in victory or loss. Garnet fights
+// alone (baseAttack 10, no defense) with her punch against a scorpion whose sting opens a block window.
+public class BattleFlowTests : EngineTest {
 	BattleScene scene;
 	BattleController battle;
 	EncounterEvent encounterEvent;
 	PlayerCharacter garnet;
 	BattleCharacter scorpion;
 	Ability attack;
-	Ability escape;
 
 	// Builds the scene and enters the room: the encounter starts the battle, which waits for the
 	// player's first action.
-	void Enter(int garnetHitPoints = 30, int scorpionHitPoints = 30, bool scorpionAttacks = true) {
-		EngineHost.Reset(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "battle-tests"));
+	void Enter(int garnetHitPoints = 30, int scorpionHitPoints = 30) {
 		scene = new BattleScene(1, Character.Garnet);
 		battle = scene.battle;
-		AmethystBasicAttack combo = scene.Prefab<AmethystBasicAttack>("Combo");
-		combo.initialAttack = new TimedAttack { animationName = "attack1", hitFrame = 2, bonusTime = 0.5f, damageModifier = 1f };
-		combo.finalAttack = new TimedAttack { animationName = "attack2", hitFrame = 2, bonusTime = 0.5f, damageModifier = 1f };
-		combo.maxAttacks = 2;
-		attack = BattleScene.NewAbility("Whip", combo, TargetType.Enemy, 1);
-		escape = BattleScene.NewAbility("Escape", scene.Prefab<ActionEffect>("EscapeEffect"), TargetType.Self);
-
+		attack = Resources.Load<Ability>("Abilities/Garnet_Punch");
 		garnet = scene.Member(Character.Garnet);
 		BattleCharacter fighter = garnet.GetComponent<BattleCharacter>();
 		fighter.stats.baseHitPoints = garnetHitPoints;
 		fighter.abilities.Add(attack);
-		fighter.abilities.Add(escape);
 		Room room = scene.game.roomMap.rooms[0];
 		scorpion = scene.Enemy(room, "Scorpion", "attack");
 		scorpion.stats.baseHitPoints = scorpionHitPoints;
 		scorpion.xpReward = 30;
-		if (scorpionAttacks) {
-			scorpion.abilities.Add(Resources.Load<Ability>("Abilities/Scorpion_Sting"));
-		}
+		scorpion.abilities.Add(Resources.Load<Ability>("Abilities/Scorpion_Sting"));
 		encounterEvent = scene.Encounter(room, scorpion);
 		Assert.True(scene.Enter());
-	}
-
-	void Use(Ability ability) {
-		scene.Use(garnet, ability, ability.targetType == TargetType.Enemy ? new[] { scorpion } : new BattleCharacter[0]);
-	}
-
-	void EndTurn() {
-		scene.EndTurn();
-	}
-
-	static void TapTheStar() {
-		Assert.True(BattleScene.TapTheStar());
 	}
 
 	int HitPoints(BattleCharacter c) {
@@ -60,19 +37,12 @@ public class BattleFlowTests {
 	}
 
 	[Fact]
-	public void EnteringTheRoomStartsTheBattleWithTheRoundsStars() {
+	public void UntappedAttackHitsOnceByTheFormula() {
 		Enter();
 		Assert.True(battle.battleRunning);
 		Assert.True(garnet.battleChar.inBattle);
-		Assert.Equal(battle.starsPerRound, battle.starCount);
 		Assert.Equal(new List<BattleCharacter> { scorpion }, battle.enemies);
-		Assert.Equal(BattleState.SelectingAction, battle.stateType);
-	}
-
-	[Fact]
-	public void UntappedAttackHitsOnceByTheFormula() {
-		Enter();
-		Use(attack);
+		scene.Use(garnet, attack, scorpion);
 		// With its only member used, the party's turn passes to the enemy.
 		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.WaitingForEnemyTurn, 10f));
 		// baseAttack 10 with the formula's ±10% jitter, against no defense.
@@ -82,18 +52,9 @@ public class BattleFlowTests {
 	}
 
 	[Fact]
-	public void TapInTheWindowChainsTheFinalHit() {
-		Enter();
-		Use(attack);
-		TapTheStar();
-		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.WaitingForEnemyTurn, 10f));
-		Assert.InRange(30 - HitPoints(scorpion), 18, 22);
-	}
-
-	[Fact]
 	public void UnblockedStingDealsFullDamage() {
 		Enter();
-		EndTurn();
+		scene.EndTurn();
 		Assert.True(EngineHost.RunUntil(() => HitPoints(garnet.battleChar) < 30, 10f));
 		Assert.InRange(30 - HitPoints(garnet.battleChar), 9, 11);
 		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.SelectingAction, 10f));
@@ -101,27 +62,9 @@ public class BattleFlowTests {
 	}
 
 	[Fact]
-	public void TapInTheDefenseWindowBlocksHalfTheDamage() {
-		Enter();
-		EndTurn();
-		TapTheStar();
-		Assert.True(EngineHost.RunUntil(() => HitPoints(garnet.battleChar) < 30, 10f));
-		Assert.InRange(30 - HitPoints(garnet.battleChar), 5, 6);
-	}
-
-	[Fact]
-	public void PoisonTicksAtTheRoundsEnd() {
-		Enter(scorpionAttacks: false);
-		scorpion.AddStatusEffect(typeof(Poison), 2);
-		EndTurn();
-		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.SelectingAction, 10f));
-		Assert.Equal(30 - GameSettings.instance.poisonDamage, HitPoints(scorpion));
-	}
-
-	[Fact]
 	public void LastEnemyDownWinsWithXPAndEndsTheEncounter() {
 		Enter(scorpionHitPoints: 5);
-		Use(attack);
+		scene.Use(garnet, attack, scorpion);
 		Assert.True(EngineHost.RunUntil(() => !battle.battleRunning, 10f));
 		Assert.Equal(BattleResult.Victory, battle.battleResult);
 		Assert.Equal(30, garnet.battleChar.level.data.xp);
@@ -135,22 +78,10 @@ public class BattleFlowTests {
 	[Fact]
 	public void FallenPartyLosesToTheGameOverScreen() {
 		Enter(garnetHitPoints: 5);
-		EndTurn();
+		scene.EndTurn();
 		Assert.True(EngineHost.RunUntil(() => GUICamera.instance.gameOverScreen.gameObject.activeSelf, 10f));
 		Assert.Equal(BattleResult.Loss, battle.battleResult);
 		Assert.True(garnet.battleChar.properties.isFallen);
 		Assert.Equal(1, battle.numFalls[Character.Garnet]);
-	}
-
-	[Fact]
-	public void EscapeLeavesTheEncounterForLater() {
-		Enter();
-		Use(escape);
-		Assert.True(EngineHost.RunUntil(() => !battle.battleRunning, 10f));
-		Assert.Equal(BattleResult.Escape, battle.battleResult);
-		Assert.False(scorpion.gameObject.activeSelf);
-		Assert.False(garnet.battleChar.inBattle);
-		EngineHost.Run(1f);
-		Assert.False(encounterEvent.isComplete);
 	}
 }

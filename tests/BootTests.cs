@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// The boot (issue 10), started as the program starts it: GamePreparation reads the saved items,
-// currency and game state, and only then lets the level (scene 2) start.
+// The boot, started as the program starts it: GamePreparation reads the saved items, currency, keys
+// and game state, and only then lets the level (scene 2) start.
 public class BootTests : EngineTest {
 	[Fact]
 	public void TheBootLoadsTheSaveBeforeTheLevelStarts() {
@@ -11,6 +11,7 @@ public class BootTests : EngineTest {
 		PlayerInventory.instance.AddItem(items.GetItemByName("Star Fruit"), 3, false);
 		PlayerInventory.instance.SetMaxCurrency(200, false);
 		PlayerInventory.instance.SetCurrency(150, false);
+		PlayerInventory.instance.AddKey(KeyType.Blue, 1, false);
 		SaveUtility.Save();
 
 		EngineHost.Reset(dataPath);
@@ -32,6 +33,7 @@ public class BootTests : EngineTest {
 		Item fruit = ItemDatabase.instance.GetItemByName("Star Fruit");
 		Assert.Equal(new[] { fruit }, PlayerInventory.instance.ItemList);
 		Assert.Equal(3, PlayerInventory.instance.GetNumItems(fruit));
+		Assert.Equal(1, PlayerInventory.instance.GetNumKeys(KeyType.Blue));
 		Assert.Same(PlayerInventory.instance, PlayerGameState.instance.activeInventory);
 		Assert.Null(EngineHost.Find("Videos"));
 		EngineHost.Run(1f);

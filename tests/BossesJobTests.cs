@@ -17,21 +17,6 @@ public class BossesJobTests : EngineTest {
 		battle = scene.battle;
 	}
 
-	// A foe's prefab in the pool, with its health bar and blank clips of the given frames.
-	T Prefab<T>(string name, int frames, params string[] clips) where T : BattleCharacter {
-		Transform shelf = new GameObject("shelf").transform;
-		shelf.gameObject.SetActive(false);
-		T bc = WorldScene.Fighter<T>(name, shelf, Vector3.zero);
-		Placeholder.Create<EnemyHealthBar>("HealthBar", bc.transform, 3);
-		foreach (string clip in clips) {
-			bc.animator.AddClip(clip, frames);
-		}
-		bc.gameObject.SetActive(false);
-		bc.transform.parent = null;
-		scene.pool.objectPrefabs.Add(bc.gameObject);
-		return bc;
-	}
-
 	// The scene's marker where a foe of the event stands.
 	static EnemyDefinition Marker(Component prefab, float x) {
 		EnemyDefinition marker = new GameObject("Marker").AddComponent<EnemyDefinition>();
@@ -45,19 +30,14 @@ public class BossesJobTests : EngineTest {
 	T Event<T>(Component boss) where T : RoomEvent {
 		T e = room.gameObject.AddComponent<T>();
 		typeof(T).GetField("bossDefinition").SetValue(e, Marker(boss, 150f));
-		typeof(T).GetField("encounter").SetValue(e, new Encounter { playBattleMusic = false, playBattleStartSound = false, drawWeaponVOSounds = new List<string>() });
+		typeof(T).GetField("encounter").SetValue(e, BattleScene.NewEncounter());
 		room.onEnterRoomEvents.Add(e);
 		return e;
 	}
 
 	// A line, then a question when answers are given.
 	static Conversation Talk(params string[] answers) {
-		Conversation c = ScriptableObject.CreateInstance<Conversation>();
-		c.lines.Add(new Conversation.Line { speaker = "STEVEN", text = "HELLO" });
-		if (answers.Length > 0) {
-			c.lines.Add(new Conversation.Line { speaker = "STEVEN", text = "WHICH", choices = new List<string>(answers) });
-		}
-		return c;
+		return BattleScene.NewConversation("HELLO", answers);
 	}
 
 	// Wakes the level: the party stands in the boss's room, whose event runs (its talk tapped
@@ -67,28 +47,15 @@ public class BossesJobTests : EngineTest {
 		Assert.True(BattleScene.Talk(() => battle.stateType == BattleState.SelectingAction, maxSeconds));
 	}
 
-	// The player ends the turn; the foes act, and the next round waits for the player.
-	void EnemyTurn() {
-		scene.EndTurn();
-		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.WaitingForEnemyTurn, 5f));
-		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.SelectingAction, 30f));
-	}
-
 	// Garnet's punch, which the player gives the boss.
 	Ability Punch() {
 		BattleCharacter garnet = scene.Member(Character.Garnet).GetComponent<BattleCharacter>();
-		garnet.animator.AddClip("attack1", 6);
-		garnet.animator.AddClip("attack2", 6);
 		garnet.abilities.Add(Resources.Load<Ability>("Abilities/Garnet_Punch"));
 		return garnet.abilities[0];
 	}
 
-	// What the end events need: Steven's collect clips, the prism sprite and the boss's death particles.
+	// What the end events need: the boss's death particles.
 	void EndEventProps(BattleCharacter boss) {
-		AEAnimationController steven = scene.Member(Character.Steven).GetComponent<BattleCharacter>().animator;
-		foreach (string clip in new[] { "itemCollect_intro", "itemCollect_hold", "itemCollect_outro" }) {
-			steven.AddClip(clip, 6);
-		}
 		boss.effects.deathParticlePrefab = scene.Prefab<BossDeathParticles>("BossDeathParticles").gameObject;
 	}
 
@@ -141,7 +108,7 @@ public class BossesJobTests : EngineTest {
 		body.tail1 = (IndigoBossTailGem)rig.battleCharacters[1];
 		body.tail2 = (IndigoBossTailGem)rig.battleCharacters[2];
 		body.tail3 = (IndigoBossTailGem)rig.battleCharacters[3];
-		Prefab<BattleCharacter>("IndigoScorpion", 6);
+		scene.EnemyPrefab<BattleCharacter>("IndigoScorpion", 6);
 		scene.Prefab<MeshRenderer>("Indigo_NPC_Death_Particle", 0).gameObject.AddComponent<ParticleSorter>();
 		EndEventProps(body);
 		IndigoBossEvent indigo = Event<IndigoBossEvent>(rig);
@@ -153,7 +120,7 @@ public class BossesJobTests : EngineTest {
 
 	// The Orange boss in the pool and its room event; its intro runs to frame 210.
 	OrangeBossEvent OrangeFight(out BattleCharacter boss) {
-		boss = Prefab<BattleCharacter>("OrangeBoss", 50, "attackBeam", "attackMeteor");
+		boss = scene.EnemyPrefab<BattleCharacter>("OrangeBoss", 50, "attackBeam", "attackMeteor");
 		boss.animator.AddClip("intro", 210);
 		boss.stats.baseHitPoints = 5;
 		return Event<OrangeBossEvent>(boss);
@@ -167,7 +134,7 @@ public class BossesJobTests : EngineTest {
 	// The Red boss (20 hit points) in the pool and its room event: its phases end at 12, 6 and 2
 	// hit points, the last with three questions.
 	RedBossEvent RedFight(out RedBossBC boss) {
-		boss = Prefab<RedBossBC>("RedBoss", 110, "centi_intro", "centi_transform");
+		boss = scene.EnemyPrefab<RedBossBC>("RedBoss", 110, "centi_intro", "centi_transform");
 		boss.animator.AddClip("colorShift", 30);
 		boss.animator.AddClip("dialogueCorrect", 20);
 		boss.characterName = "Red Boss";
@@ -184,7 +151,7 @@ public class BossesJobTests : EngineTest {
 
 	// The whale in the pool, with the clips of its closed and open mouth, and its room event.
 	BlueBossEvent BlueFight(out BlueBossBC whale) {
-		whale = Prefab<BlueBossBC>("BlueBoss", 60, "intro", "attackFish", "mouthOpen", "suckUp", "mouthClose", "attackParalyze");
+		whale = scene.EnemyPrefab<BlueBossBC>("BlueBoss", 60, "intro", "attackFish", "mouthOpen", "suckUp", "mouthClose", "attackParalyze");
 		foreach (string clip in new[] { "idle_battle_mouthOpen", "idle_hurt_mouthOpen", "hit_mouthOpen", "death_mouthOpen" }) {
 			whale.animator.AddClip(clip, 4, clip.StartsWith("idle"));
 		}
@@ -229,7 +196,7 @@ public class BossesJobTests : EngineTest {
 
 		// Its next turn sucks the fish back up and closes the mouth.
 		whale.abilities[0] = BattleScene.NewAbility("SuckUp", scene.Prefab<BlueBossSuckUp>("SuckUp"), TargetType.Self);
-		EnemyTurn();
+		Assert.True(scene.NextRound());
 		Assert.Empty(whale.fishList);
 		Assert.Equal(BlueBossState.MouthClosed, whale.state);
 		Assert.Equal(defense, whale.stats.defenseModifier);
@@ -245,10 +212,10 @@ public class BossesJobTests : EngineTest {
 	[Fact]
 	public void TheGreenBossBattleEndsOnlyWithTheBossAndAFlawlessWinUnlocksTheAchievement() {
 		Scene(Character.Steven, Character.Garnet);
-		GreenBossBC boss = Prefab<GreenBossBC>("GreenBoss", 90, "intro", "attack");
+		GreenBossBC boss = scene.EnemyPrefab<GreenBossBC>("GreenBoss", 90, "intro", "attack");
 		boss.characterName = "Green Boss";
 		boss.stats.baseHitPoints = 5;
-		GreenGemBC gem = Prefab<GreenGemBC>("GreenGem", 6);
+		GreenGemBC gem = scene.EnemyPrefab<GreenGemBC>("GreenGem", 6);
 		gem.stats.baseHitPoints = 5;
 		scene.Prefab<GreenGemDeath>("GreenGemDeath").anim.Build(6, 30f);
 		EndEventProps(boss);
@@ -269,7 +236,7 @@ public class BossesJobTests : EngineTest {
 		scene.Use(garnet, punch, battle.enemies[1]);
 		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.SelectingAction, 10f));
 		Assert.Equal(2, battle.enemies.Count);
-		EnemyTurn();
+		Assert.True(scene.NextRound());
 
 		// The boss down is, with a gem still standing; nobody fell, so the achievement unlocks.
 		scene.Use(garnet, punch, boss);
@@ -282,12 +249,15 @@ public class BossesJobTests : EngineTest {
 	[Fact]
 	public void TheGreenBossTeaseRaisesAGemAndLeavesThePartyToFightIt() {
 		Scene(Character.Steven, Character.Garnet);
-		GreenBossBC boss = Prefab<GreenBossBC>("GreenBoss", 90, "intro", "attack");
-		GreenGemBC gem = Prefab<GreenGemBC>("GreenGem", 6);
+		GreenBossBC boss = scene.EnemyPrefab<GreenBossBC>("GreenBoss", 90, "intro", "attack");
+		GreenGemBC gem = scene.EnemyPrefab<GreenGemBC>("GreenGem", 6);
 		GreenBossTeaseEvent tease = Event<GreenBossTeaseEvent>(boss);
 		tease.gemDefinition = Marker(gem, 120f);
 		tease.preBattleConversation = Talk();
+		scene.game.explorationMusic = AudioClip.Create("explore", 4410000, 1, 44100, false);
 		Enter(30f);
+		// The exploration music faded out for the boss.
+		Assert.False(GFAudioManager.instance.IsPlaying("exploreMusic"));
 		Assert.IsType<GreenGemBC>(Assert.Single(battle.enemies));
 		// The boss ran off and went back to the pool.
 		Assert.False(Assert.Single(room.GetComponentsInChildren<GreenBossBC>(true)).gameObject.activeSelf);
@@ -347,14 +317,14 @@ public class BossesJobTests : EngineTest {
 		Assert.Equal(2, body.tailCount);
 
 		// The boss's turn: its count runs out, so the tail grows back and rejoins; another tail charges.
-		EnemyTurn();
+		Assert.True(scene.NextRound());
 		Assert.Equal(3, body.tailCount);
 		Assert.Contains(body.tail2, battle.enemies);
 		Assert.Equal(IndigoBossTailState.Charging, body.tail1.state);
 
 		// Charged, it fires its beam at a member: no block, full damage.
 		body.tail1.abilities[0] = BattleScene.NewAbility("Beam", beam, TargetType.Enemy);
-		EnemyTurn();
+		Assert.True(scene.NextRound());
 		Assert.Equal(IndigoBossTailState.Idle, body.tail1.state);
 		Assert.Contains(battle.players, p => p.stats.hitPoints < 30);
 	}
@@ -525,16 +495,16 @@ public class BossesJobTests : EngineTest {
 		boss.animator.AddClip("attack_indigo_enemy", 50);
 		boss.minionPositions.Add(WorldScene.Add<Transform>("minion", boss.transform, new Vector3(-60f, -20f, 0f)));
 		boss.abilities.Add(BattleScene.NewAbility("Shift", scene.Prefab<RedBossColorShift>("Shift"), TargetType.Self));
-		Prefab<BattleCharacter>("RedScorpion", 6);
+		scene.EnemyPrefab<BattleCharacter>("RedScorpion", 6);
 		Enter(40f);
 		boss = (RedBossBC)battle.enemies[0];
 		CharacterColor before = boss.color;
 
-		EnemyTurn();
+		Assert.True(scene.NextRound());
 		Assert.NotEqual(before, boss.color);
 
 		boss.abilities[0] = BattleScene.NewAbility("Spawn", scene.Prefab<RedBossIndigoSpawnMinion>("Spawn"), TargetType.Self);
-		EnemyTurn();
+		Assert.True(scene.NextRound());
 		Assert.Equal(2, battle.enemies.Count);
 		Assert.Equal("RedScorpion", battle.enemies[1].name);
 		Assert.Equal(boss.minionPositions[0].position, battle.enemies[1].transform.position);
@@ -564,7 +534,7 @@ public class BossesJobTests : EngineTest {
 			Assert.True(BattleScene.Talk(() => boss.color == CharacterColor.Yellow, 20f));
 			if (phase < 2) {
 				Assert.True(BattleScene.Talk(() => !boss.properties.isInvincible && Object.FindObjectOfType<DialogueTree>() == null, 20f));
-				EnemyTurn();
+				Assert.True(scene.NextRound());
 			}
 		}
 		Assert.True(BattleScene.Talk(() => red.done, 30f));
@@ -595,7 +565,7 @@ public class BossesJobTests : EngineTest {
 		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.SelectingAction, 20f));
 		Assert.InRange(60 - garnet.stats.hitPoints, 9, 11);
 		Assert.False(garnet.properties.isParalyzed);
-		EnemyTurn();
+		Assert.True(scene.NextRound());
 		Assert.InRange(60 - garnet.stats.hitPoints, 27, 33);
 		Assert.True(garnet.properties.isParalyzed);
 	}

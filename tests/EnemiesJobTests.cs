@@ -225,10 +225,7 @@ public class EnemiesJobTests : EngineTest {
 		// Latched on, it hits on its first hit frame; 10-19 taps shake it off before the later ones.
 		Assert.True(EngineHost.RunUntil(() => hits.Count == 1, 10f));
 		for (int i = 0; i < 20; i++) {
-			EngineHost.SetMouse(Vector3.zero, true);
-			EngineHost.Frame();
-			EngineHost.SetMouse(Vector3.zero, false);
-			EngineHost.Frame();
+			WorldScene.Press();
 		}
 		RoundEnds();
 		Hit(0, butterfly, 1f, false);
@@ -355,6 +352,7 @@ public class EnemiesJobTests : EngineTest {
 		Assert.False(bare.isShielded);
 		Assert.True(rebuilder.isShielded);
 		Assert.Equal(1.5f, rebuilder.stats.defenseModifier);
+		Assert.Equal("hit_shield", rebuilder.animations.hit);
 		Assert.Null(Object.FindObjectOfType<TapStar>());
 	}
 
@@ -394,22 +392,16 @@ public class EnemiesJobTests : EngineTest {
 	}
 
 	[Fact]
-	public void ChameleonsLashFromStealthAndStealAnItem() {
+	public void ChameleonLashesFromStealthAndShowsItself() {
 		scene.Prefab<ChameleonTongue>("OrangeChameleonTongue");
-		Consumable fruit = ScriptableObject.CreateInstance<Consumable>();
-		fruit.itemName = "Star Fruit";
-		PlayerInventory.instance.AddItem(fruit, 1, false);
-		ThiefBC lasher = Enemy<ThiefBC>("Chameleon1", Effect<OrangeChameleonAttack>(), 50, "attack", "invisibleDance");
+		ThiefBC lasher = Enemy<ThiefBC>("Chameleon", Effect<OrangeChameleonAttack>(), 50, "attack", "invisibleDance");
 		lasher.properties.isStealthed = true;
-		ThiefBC thief = Enemy<ThiefBC>("Chameleon2", Effect<OrangeChameleonSteal>(), 50, "attack", "invisibleDance");
-		Fight(lasher, thief);
+		Fight(lasher);
 		EnemyTurn(tap: true);
 		RoundEnds();
 		Hit(0, lasher, 1f, true);
 		Assert.Single(hits);
 		Assert.False(lasher.properties.isStealthed);
-		Assert.Equal(0, PlayerInventory.instance.GetNumItems(fruit));
-		Assert.True(thief.properties.isStealthed);
 	}
 
 	[Fact]

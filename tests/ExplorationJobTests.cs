@@ -45,12 +45,6 @@ public class ExplorationJobTests : EngineTest {
 		scene.Prefab<ParticleSystem>("KeyParticle_Blue");
 	}
 
-	static Conversation Talk(string text) {
-		Conversation talk = ScriptableObject.CreateInstance<Conversation>();
-		talk.lines.Add(new Conversation.Line { speaker = "STEVEN", text = text });
-		return talk;
-	}
-
 	// The dialogue box once it shows the line.
 	static DialogueTree Dialogue(string text) {
 		DialogueTree tree = null;
@@ -101,7 +95,7 @@ public class ExplorationJobTests : EngineTest {
 	public void ConversationEventPlaysOnEntryAndPoolsItsDialogue() {
 		Level();
 		ConversationEvent talk = room.gameObject.AddComponent<ConversationEvent>();
-		talk.conversation = Talk("LOOK_A_DOOR");
+		talk.conversation = BattleScene.NewConversation("LOOK_A_DOOR");
 		room.onEnterRoomEvents.Add(talk);
 		Wake();
 		WorldScene.Swipe(-100f);
@@ -116,23 +110,14 @@ public class ExplorationJobTests : EngineTest {
 		Assert.Same(scene.pool.gameObject, tree.transform.parent.gameObject);
 	}
 
-	// An enemy prefab in the pool worth 25 xp, with its health bar.
-	BattleCharacter EnemyPrefab(string name) {
-		Transform prefabs = new GameObject("Prefabs").transform;
-		prefabs.gameObject.SetActive(false);
-		BattleCharacter enemy = WorldScene.Fighter<BattleCharacter>(name, prefabs, Vector3.zero);
-		enemy.xpReward = 25;
-		Placeholder.Fill(WorldScene.Add<EnemyHealthBar>("HealthBar", enemy.transform, Vector3.zero), 2);
-		scene.pool.objectPrefabs.Add(enemy.gameObject);
-		return enemy;
-	}
-
 	[Fact]
 	public void EncounterSpawnsItsEnemiesAndHoldsTheFollowersUntilTheBattleEnds() {
 		Level();
 		EncounterEvent encounter = scene.Encounter(room);
 		EnemyDefinition definition = At<EnemyDefinition>("Scorpion", new Vector3(150f, 0f, 0f));
-		definition.enemyPrefab = EnemyPrefab("Scorpion").gameObject;
+		BattleCharacter prefab = scene.EnemyPrefab<BattleCharacter>("Scorpion", 0);
+		prefab.xpReward = 25;
+		definition.enemyPrefab = prefab.gameObject;
 		definition.level = 6;
 		definition.scale = 1.5f;
 		definition.direction = Direction.West;
@@ -159,6 +144,9 @@ public class ExplorationJobTests : EngineTest {
 
 		scene.Use(garnet, escape);
 		Assert.True(EngineHost.RunUntil(() => game.isInputEnabled, 10f));
+		Assert.Equal(BattleResult.Escape, scene.battle.battleResult);
+		Assert.False(enemy.gameObject.activeSelf);
+		Assert.False(garnet.battleChar.inBattle);
 		Assert.True(garnet.follow.enabled);
 		Assert.True(GFAudioManager.instance.IsPlaying("exploreMusic"));
 		Assert.False(encounter.isComplete);
@@ -246,7 +234,6 @@ public class ExplorationJobTests : EngineTest {
 		Level();
 		PlayerCharacter garnet = scene.Member(Character.Garnet);
 		garnet.gameObject.AddComponent<GemHealthTap>();
-		scene.Prefab<GemGUI>("GemGUI");
 		HealingPool pool = Tappable<HealingPool>("HealingPool", new Vector3(0f, 60f, 0f));
 		pool.uiItem = pool.GetComponent<tk2dUIItem>();
 		pool.animator = pool.gameObject.AddComponent<Animator>();
@@ -480,10 +467,7 @@ public class ExplorationJobTests : EngineTest {
 		once.guid = "event-1";
 		once.onlyOnce = true;
 		room.onEnterRoomEvents.Add(once);
-		LevelUpPopup popup = scene.Prefab<LevelUpPopup>("LevelUp_Menu");
-		LevelUpRewardButton button = WorldScene.Add<LevelUpRewardButton>("Reward", popup.transform, Vector3.zero);
-		Placeholder.Fill(button);
-		popup.rewardButtons.Add(button);
+		LevelUpPopup popup = null;
 		CharacterLevel level = scene.Member(Character.Garnet).GetComponent<CharacterLevel>();
 		level.levelTable.xpToNextLevel.Add(200);
 		level.levelTable.rewards.Add(new LevelUpReward(1) { type = LevelUpRewardType.Stat, statType = CharacterStatsType.Attack, statValueInt = 2 });
@@ -514,12 +498,9 @@ public class ExplorationJobTests : EngineTest {
 	public void ChestTheRoomWaitsForGivesItsItemsAtTheLidsFrame() {
 		Level();
 		KeyParticles();
-		AEAnimationControllerTk2d lid = Tappable<AEAnimationControllerTk2d>("Chest", new Vector3(60f, 0f, 0f));
-		InteractiveRoomObject gate = lid.gameObject.AddComponent<InteractiveRoomObject>();
-		gate.uiItem = lid.GetComponent<tk2dUIItem>();
-		TreasureChest chest = lid.gameObject.AddComponent<TreasureChest>();
-		chest.guid = "chest-1";
-		chest.interactiveRoomObject = gate;
+		TreasureChest chest = WorldScene.Chest("chest-1", room, new Vector3(60f, 0f, 0f));
+		InteractiveRoomObject gate = chest.interactiveRoomObject;
+		AEAnimationControllerTk2d lid = chest.GetComponent<AEAnimationControllerTk2d>();
 		Item potion = ItemDatabase.instance.GetItemByName("Heal Potion");
 		chest.items.AddRange(new[] { potion, ItemDatabase.instance.GetItemByName("Blue Key") });
 		chest.itemCounts.AddRange(new[] { 2, 1 });
@@ -527,8 +508,6 @@ public class ExplorationJobTests : EngineTest {
 		wait.treasureChest = chest;
 		room.onEnterRoomEvents.Add(wait);
 		Wake();
-		lid.AddClip("idle", 4, true);
-		lid.AddClip("open", 20);
 		WorldScene.Swipe(-100f);
 		Assert.True(EngineHost.RunUntil(() => gate.itemEnabled, 10f));
 		Assert.False(game.isInputEnabled);
@@ -633,8 +612,8 @@ public class ExplorationJobTests : EngineTest {
 		scene.Prefab<BossDeathParticles>("Prism_Death_Particle_Violet");
 		VioletPrismCreatureEvent violet = room.gameObject.AddComponent<VioletPrismCreatureEvent>();
 		violet.prismCreaturePrefab = spot;
-		violet.conversation1 = Talk("WHO_ARE_YOU");
-		violet.conversation2 = Talk("IT_GAVE_US_ITS_LIGHT");
+		violet.conversation1 = BattleScene.NewConversation("WHO_ARE_YOU");
+		violet.conversation2 = BattleScene.NewConversation("IT_GAVE_US_ITS_LIGHT");
 		room.onEnterRoomEvents.Add(violet);
 		Wake();
 		WorldScene.Swipe(-100f);
@@ -711,8 +690,8 @@ public class ExplorationJobTests : EngineTest {
 		Level();
 		YellowPrismCreatureFirstEvent yellow = room.gameObject.AddComponent<YellowPrismCreatureFirstEvent>();
 		yellow.prismCreaturePrefab = PrismCreature("YellowPrismCreature");
-		yellow.conversation1 = Talk("WAIT");
-		yellow.conversation2 = Talk("IT_GOT_AWAY");
+		yellow.conversation1 = BattleScene.NewConversation("WAIT");
+		yellow.conversation2 = BattleScene.NewConversation("IT_GOT_AWAY");
 		room.onEnterRoomEvents.Add(yellow);
 		Wake();
 		WorldScene.Swipe(-100f);

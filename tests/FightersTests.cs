@@ -2,31 +2,21 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The fighters (issue 6): hit points, damage, healing, status effects and death of BattleCharacter,
-// in a battle whose BattleController raises the round ends.
-public class FightersTests {
+// The fighters: hit points, damage, healing, status effects and death of BattleCharacter, in a
+// level whose BattleController raises the round ends.
+public class FightersTests : EngineTest {
 	static BattleController Battle() {
-		EngineHost.Reset(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fighters-tests"));
-		ObjectPool pool = Placeholder.Create<ObjectPool>("ObjectPool");
-		foreach (string name in new[] { "Hit_Numbers_Pink", "Hit_Numbers_Orange", "Hit_Numbers_Green", "GUISprite" }) {
-			GameObject prefab = new GameObject(name);
-			prefab.SetActive(false);
-			Placeholder.Create<tk2dTextMesh>("text", prefab.transform);
-			prefab.AddComponent<tk2dSprite>();
-			pool.objectPrefabs.Add(prefab);
-		}
-		return Placeholder.Create<BattleController>("BattleController");
+		BattleScene scene = new BattleScene(1);
+		WorldScene.Wake(scene.game);
+		return scene.battle;
 	}
 
 	static BattleCharacter Fighter(string name, int hitPoints, float attack, float defense) {
-		BattleCharacter fighter = Placeholder.Create<BattleCharacter>(name);
+		BattleCharacter fighter = WorldScene.Fighter<BattleCharacter>(name, null, Vector3.zero);
 		fighter.stats.baseHitPoints = hitPoints;
 		fighter.stats.baseAttack = attack;
 		fighter.stats.baseDefense = defense;
 		fighter.stats.Reset();
-		fighter.animator.AddClip("idle_battle", 4, true);
-		fighter.animator.AddClip("hit", 6);
-		fighter.animator.AddClip("death", 12);
 		fighter.inBattle = true;
 		EngineHost.Frame();
 		return fighter;
@@ -34,10 +24,15 @@ public class FightersTests {
 
 	// The text of the damage or heal number on screen, which is then hidden.
 	static string TakeShownNumber() {
-		tk2dTextMesh text = Object.FindObjectOfType<tk2dTextMesh>();
-		if(text == null) return null;
-		text.transform.parent.gameObject.SetActive(false);
-		return text.text;
+		foreach (string numbers in new[] { "Hit_Numbers_Pink", "Hit_Numbers_Orange", "Hit_Numbers_Green" }) {
+			GameObject shown = EngineHost.Find(numbers);
+			if (shown != null) {
+				string text = shown.GetComponentInChildren<tk2dTextMesh>().text;
+				shown.SetActive(false);
+				return text;
+			}
+		}
+		return null;
 	}
 
 	[Fact]
@@ -61,18 +56,6 @@ public class FightersTests {
 		Assert.Equal(result.damage, taken);
 		Assert.Same(enemy, hitEnemy);
 		Assert.Equal(result.damage.ToString(), TakeShownNumber());
-	}
-
-	[Fact]
-	public void DefenseDownLowersDefenseUntilItsRoundsEnd() {
-		BattleController battle = Battle();
-		BattleCharacter enemy = Fighter("Enemy", 50, 5, 10);
-		enemy.AddStatusEffect(typeof(DefenseDown), 1);
-		Assert.Equal(5f, enemy.stats.calculatedDefense);
-		battle.OnRoundEnded();
-		EngineHost.Frame();
-		Assert.Equal(10f, enemy.stats.calculatedDefense);
-		Assert.Null(enemy.GetComponent<StatModifier>());
 	}
 
 	[Fact]

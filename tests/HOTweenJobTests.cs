@@ -1,17 +1,10 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // The jobs that come in with the HOTween, Language and other asset stand-ins, run through the game's own code.
-public class HOTweenJobTests {
-	static void Reset() {
-		EngineHost.Reset(Path.Combine(Path.GetTempPath(), "hotween-tests-" + Guid.NewGuid().ToString("N")));
-	}
-
+public class HOTweenJobTests : EngineTest {
 	[Fact]
 	public void SimpleBounceBouncesWhilePausedAndRestsWhenDisabled() {
-		Reset();
 		SimpleBounce bounce = Placeholder.Create<SimpleBounce>("Arrow");
 		Time.timeScale = 0f;
 		EngineHost.Run(0.3f);
@@ -27,7 +20,6 @@ public class HOTweenJobTests {
 
 	[Fact]
 	public void TargetCursorBouncesInGameTimeAndStopsGreyWhenDisabled() {
-		Reset();
 		TargetCursor cursor = Placeholder.Create<TargetCursor>("Cursor");
 		Transform arrow = cursor.sprite.transform;
 		Time.timeScale = 0f;
@@ -48,7 +40,6 @@ public class HOTweenJobTests {
 
 	[Fact]
 	public void TutorialHighlighterFadesTheTintInWhilePausedAndHideStopsIt() {
-		Reset();
 		TutorialHighlighter highlighter = Placeholder.Create<TutorialHighlighter>("Highlighter");
 		Time.timeScale = 0f;
 		highlighter.Show(0.5f);
@@ -67,7 +58,6 @@ public class HOTweenJobTests {
 
 	[Fact]
 	public void TutorialCameraDarkensAroundAHighlightAndClearsAfterIt() {
-		Reset();
 		TutorialCamera tutorialCamera = Placeholder.Create<TutorialCamera>("TutorialCamera");
 		GameObject chest = new GameObject("Chest");
 		new GameObject("Lid").transform.SetParent(chest.transform, false);
@@ -88,7 +78,6 @@ public class HOTweenJobTests {
 
 	[Fact]
 	public void WatchShowsTheSpriteInEnglishAndTheTextInAnotherLanguage() {
-		Reset();
 		WatchCN watch = Placeholder.Create<WatchCN>("Watch");
 		Assert.True(watch.sprite.gameObject.activeSelf);
 		Assert.False(watch.textMesh.gameObject.activeSelf);
@@ -103,28 +92,21 @@ public class HOTweenJobTests {
 
 	[Fact]
 	public void ChestItemShowsTheNameFromTheCurrentLanguageSheet() {
-		Reset();
-		string sheet = Path.Combine(AppContext.BaseDirectory, "Resources", "Languages", "FR", "ITEMS.json");
-		Directory.CreateDirectory(Path.GetDirectoryName(sheet));
-		File.WriteAllText(sheet, "{\"ITEM_BAGEL_NAME\": \"Sandwich bagel\"}");
-		try {
-			TreasureChestItem chestItem = Placeholder.Create<TreasureChestItem>("ChestItem");
-			chestItem.itemCountText.transform.localPosition = new Vector3(0f, -20f, 0f);
-			Item bagel = ScriptableObject.CreateInstance<Item>();
-			bagel.itemName = "Bagel Sandwich";
-			bagel.itemNameKey = "ITEM_BAGEL_NAME";
-			bagel.spriteName = "item_bagel";
-			chestItem.SetItem(bagel, 3);
-			Assert.Equal("ITEM_BAGEL_NAME", chestItem.itemNameText.text);
-			Assert.Equal("x3", chestItem.itemCountText.text);
-			Language.SwitchLanguage(LanguageCode.FR);
-			chestItem.SetItem(bagel, 1);
-			Assert.Equal("SANDWICH BAGEL", chestItem.itemNameText.text);
-			Assert.Equal("item_bagel", chestItem.itemSprite.spriteName);
-			Assert.False(chestItem.itemCountText.gameObject.activeSelf);
-			Assert.Equal(-15f, chestItem.itemNameText.transform.localPosition.y);
-		} finally {
-			File.Delete(sheet);
-		}
+		Resource("Languages/FR/ITEMS.json", "{\"ITEM_BAGEL_NAME\": \"Sandwich bagel\"}");
+		TreasureChestItem chestItem = Placeholder.Create<TreasureChestItem>("ChestItem");
+		chestItem.itemCountText.transform.localPosition = new Vector3(0f, -20f, 0f);
+		Item bagel = ScriptableObject.CreateInstance<Item>();
+		bagel.itemName = "Bagel Sandwich";
+		bagel.itemNameKey = "ITEM_BAGEL_NAME";
+		bagel.spriteName = "item_bagel";
+		chestItem.SetItem(bagel, 3);
+		Assert.Equal("ITEM_BAGEL_NAME", chestItem.itemNameText.text);
+		Assert.Equal("x3", chestItem.itemCountText.text);
+		Language.SwitchLanguage(LanguageCode.FR);
+		chestItem.SetItem(bagel, 1);
+		Assert.Equal("SANDWICH BAGEL", chestItem.itemNameText.text);
+		Assert.Equal("item_bagel", chestItem.itemSprite.spriteName);
+		Assert.False(chestItem.itemCountText.gameObject.activeSelf);
+		Assert.Equal(-15f, chestItem.itemNameText.transform.localPosition.y);
 	}
 }

@@ -73,13 +73,6 @@ public class HeroesJobTests : EngineTest {
 		return (T)o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
 	}
 
-	static void Tap() {
-		EngineHost.SetMouse(Vector3.zero, true);
-		EngineHost.Frame();
-		EngineHost.SetMouse(Vector3.zero, false);
-		EngineHost.Frame();
-	}
-
 	// A drag across the game world, pressed for three frames.
 	static void Swipe(Vector3 from, Vector3 to) {
 		Camera cam = Camera.main;
@@ -148,7 +141,7 @@ public class HeroesJobTests : EngineTest {
 		// Each moving reticle is tapped while it marks the chosen enemy.
 		foreach (string reticle in new[] { "punchTarget1", "punchTarget2" }) {
 			Assert.True(EngineHost.RunUntil(() => Playing<GarnetRocketPunch>() is GarnetRocketPunch p && Private<GarnetRocketPunchTarget>(p, reticle).curTarget == enemies[0], 30f));
-			Tap();
+			WorldScene.Press();
 		}
 		Played(ability);
 		// Two fists ×1.5 on the locked enemy; ×0.5 splash twice on its neighbour, none on the buried one.
@@ -173,7 +166,7 @@ public class HeroesJobTests : EngineTest {
 		Enter();
 		Use(Character.Garnet, ability, enemies[0]);
 		Assert.True(EngineHost.RunUntil(() => Playing<ShieldBreakerMeter>() is ShieldBreakerMeter m && m.animator.currentClip.name == "idle" && m.animator.currentAnim.currentFrame == 5, 10f));
-		Tap();
+		WorldScene.Press();
 		Played(ability);
 		// Great: a hit ×1 besides the defense down (−0.5) for 3 rounds.
 		Assert.InRange(Lost(enemies[0]), 9, 11);
@@ -194,7 +187,7 @@ public class HeroesJobTests : EngineTest {
 		List<TapStar> stars = null;
 		Assert.True(EngineHost.RunUntil(() => Playing<AmethystBasicAttack>() is AmethystBasicAttack a && (stars = Private<List<TapStar>>(a, "tapStars")).TrueForAll(s => s.animator.enabled), 10f));
 		Assert.Equal(new[] { enemies[0].center, enemies[1].center }, stars.ConvertAll(s => s.transform.position));
-		Tap();
+		WorldScene.Press();
 		Played(ability);
 		// Both enemies took the first hit (×1) and the chained final one (×2).
 		Assert.All(enemies, e => Assert.InRange(Lost(e), 27, 33));
@@ -245,7 +238,7 @@ public class HeroesJobTests : EngineTest {
 		Assert.True(EngineHost.RunUntil(() => Playing<AmethystSpinAttackGUI>() is AmethystSpinAttackGUI gui && gui.fill.gameObject.activeSelf, 10f));
 		// Four taps fill the bar to 40, past the good line; the 3 s timer runs from the first.
 		for (int i = 0; i < 4; i++) {
-			Tap();
+			WorldScene.Press();
 		}
 		Played(ability);
 		Assert.InRange(Lost(enemies[0]), 14, 17);
@@ -329,7 +322,7 @@ public class HeroesJobTests : EngineTest {
 		// One hit and no star for a second; half of it came back to Pearl (melee).
 		Assert.False(starShown);
 		Assert.InRange(Lost(enemies[0]), 9, 11);
-		Assert.InRange(Lost(Hero(Character.Pearl)), 4, 6);
+		Assert.Equal(Mathf.Max(1, Mathf.RoundToInt(Lost(enemies[0]) * 0.5f)), Lost(Hero(Character.Pearl)));
 	}
 
 	[Fact]
@@ -436,7 +429,7 @@ public class HeroesJobTests : EngineTest {
 		scene.EndTurn();
 		Assert.True(EngineHost.RunUntil(() => Lost(garnet) > 0, 10f));
 		EngineHost.Run(0.05f);
-		Tap();
+		WorldScene.Press();
 		Assert.Equal(Language.Get("TOO_LATE", "MENUS,GUI"), Playing<BattleMessage>().negativeTextMesh.text);
 		Assert.InRange(Lost(garnet), 9, 11);
 	}
@@ -455,7 +448,7 @@ public class HeroesJobTests : EngineTest {
 		Assert.NotNull(Playing<TutorialHand>());
 		EngineHost.Run(2f);
 		Assert.Equal(lost, Lost(garnet));
-		Tap();
+		WorldScene.Press();
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(EngineHost.RunUntil(() => Lost(garnet) > lost, 5f));
 		Assert.InRange(Lost(garnet) - lost, 5, 6);
@@ -474,8 +467,7 @@ public class HeroesJobTests : EngineTest {
 		Use(Character.Steven, strong);
 		Played(strong);
 		Assert.All(party, m => Assert.Equal(1f + GameSettings.instance.attackUpModifier, m.stats.attackModifier));
-		scene.EndTurn();
-		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.SelectingAction, 10f));
+		Assert.True(scene.NextRound());
 		Use(Character.Steven, lucky);
 		Played(lucky);
 		Assert.All(party, m => Assert.Equal(2f, m.stats.calculatedLuck));

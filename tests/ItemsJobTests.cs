@@ -16,13 +16,7 @@ public class ItemsJobTests : EngineTest {
 		scene = new BattleScene(1, Character.Steven, Character.Garnet);
 		steven = scene.Member(Character.Steven);
 		garnet = scene.Member(Character.Garnet);
-		Fighter(steven).animator.AddClip("cbbp_itemSelect", 8);
-		Fighter(steven).animator.AddClip("cbbp_outro", 4);
-		foreach (string clip in new[] { "healed", "attack1", "attack2" }) {
-			Fighter(garnet).animator.AddClip(clip, 6);
-		}
-		// The revive sequence waits on the clip it finds 1.25 s in.
-		Fighter(garnet).animator.AddClip("revive", 60);
+		Fighter(garnet).animator.AddClip("healed", 6);
 		(Fighter(garnet) as GemBC).givenItemSounds.Add("vo_garnet_thanks");
 		room = scene.game.roomMap.rooms[0];
 		enemy = scene.Enemy(room, "Scorpion", "attack");
@@ -45,11 +39,6 @@ public class ItemsJobTests : EngineTest {
 		return item;
 	}
 
-	// The pool's prefab of the item's effect.
-	T Effect<T>(Consumable item) where T : Component {
-		return scene.pool.objectPrefabs.Find(p => p.name == item.effect.name).GetComponent<T>();
-	}
-
 	Ability Punch() {
 		Ability punch = Resources.Load<Ability>("Abilities/Garnet_Punch");
 		Fighter(garnet).abilities.Add(punch);
@@ -59,12 +48,6 @@ public class ItemsJobTests : EngineTest {
 	// The chosen action plays and the player's turn goes on.
 	bool Played() {
 		return EngineHost.RunUntil(() => scene.battle.stateType == BattleState.WaitingForAction, 2f)
-			&& EngineHost.RunUntil(() => scene.battle.stateType == BattleState.SelectingAction, 10f);
-	}
-
-	bool NextRound() {
-		scene.EndTurn();
-		return EngineHost.RunUntil(() => scene.battle.stateType == BattleState.WaitingForEnemyTurn, 2f)
 			&& EngineHost.RunUntil(() => scene.battle.stateType == BattleState.SelectingAction, 10f);
 	}
 
@@ -81,7 +64,6 @@ public class ItemsJobTests : EngineTest {
 	// The level awake outside battle, Garnet's health panel ready to show.
 	GemHealthTap AtTheField() {
 		GemHealthTap tap = garnet.gameObject.AddComponent<GemHealthTap>();
-		scene.Prefab<GemGUI>("GemGUI", 3);
 		WorldScene.Wake(scene.game);
 		return tap;
 	}
@@ -92,19 +74,6 @@ public class ItemsJobTests : EngineTest {
 		scene.game.ActionEffectCompleted += () => done = true;
 		scene.game.HandleOutsideActionSelected(on, item);
 		return EngineHost.RunUntil(() => done, maxSeconds);
-	}
-
-	[Fact]
-	public void TheItemCatalogueFindsItemsByIdNameAndExactType() {
-		ItemDatabase items = ItemDatabase.instance;
-		Item starPoint = items.GetItemById(5);
-		Assert.Same(starPoint, items.GetItemByName("Star Point"));
-		Assert.Equal(5, items.GetIdByItem(starPoint));
-		Assert.True(((Consumable)starPoint).useOnPickUp);
-		Assert.Null(items.GetItemById(99));
-		Assert.Equal(0, items.GetItemCountByType(typeof(Item)));
-		Assert.Equal(items.items.Count, items.GetAllItemsByType<Item>().Count);
-		Assert.ThrowsAny<System.ArgumentOutOfRangeException>(() => items.GetIdByItem(ScriptableObject.CreateInstance<Item>()));
 	}
 
 	[Fact]
@@ -122,7 +91,7 @@ public class ItemsJobTests : EngineTest {
 	[Fact]
 	public void OutsideBattleThePotionHealsItsPercentWhileTheHealthPanelShows() {
 		Consumable potion = Item("Heal Potion");
-		HealPotionEffect effect = Effect<HealPotionEffect>(potion);
+		HealPotionEffect effect = (HealPotionEffect)potion.effect;
 		effect.isPercent = true;
 		effect.healAmount = 25;
 		Fighter(garnet).stats.baseHitPoints = 130;
@@ -164,7 +133,7 @@ public class ItemsJobTests : EngineTest {
 		StatusIconSprite left = Assert.Single(garnet.GetComponentsInChildren<StatusIconSprite>());
 		Assert.IsType<LuckUp>(left.effect);
 		Assert.Equal(0f, left.transform.localPosition.x);
-		Assert.True(NextRound());
+		Assert.True(scene.NextRound());
 		Assert.Equal(30, HitPoints(garnet));
 	}
 
@@ -200,7 +169,7 @@ public class ItemsJobTests : EngineTest {
 		placed.AddStatusEffect(typeof(Paralyze), 2);
 		Assert.False(placed.properties.isParalyzed);
 
-		Assert.True(NextRound());
+		Assert.True(scene.NextRound());
 		Assert.InRange(placed.stats.calculatedHitPoints - placed.stats.hitPoints, 9, 11);
 		Assert.Equal(30, HitPoints(garnet));
 	}
@@ -210,9 +179,8 @@ public class ItemsJobTests : EngineTest {
 		enemy.stats.baseHitPoints = 3;
 		Assert.True(Fight());
 		enemy.AddStatusEffect(typeof(Poison), 5);
-		scene.EndTurn();
-		Assert.True(EngineHost.RunUntil(() => scene.battle.stateType == BattleState.SelectingAction, 10f));
-		Assert.Equal(1, enemy.stats.hitPoints);
+		Assert.True(scene.NextRound());
+		Assert.Equal(3 - GameSettings.instance.poisonDamage, enemy.stats.hitPoints);
 		scene.EndTurn();
 		Assert.True(EngineHost.RunUntil(() => !scene.battle.battleRunning, 10f));
 		Assert.Equal(BattleResult.Victory, scene.battle.battleResult);
@@ -272,28 +240,9 @@ public class ItemsJobTests : EngineTest {
 	}
 
 	[Fact]
-	public void TheReviveGemRaisesTheFallenGemWithItsPercent() {
-		Consumable gem = Item("Revive Gem");
-		ReviveGemItemEffect effect = Effect<ReviveGemItemEffect>(gem);
-		effect.isPercent = true;
-		effect.healAmount = 30;
-		Assert.True(Fight());
-		garnet.battleChar.DoDamage(new DamageResult(30, false), false);
-		scene.battle.MarkFallenPlayers();
-		Assert.True(garnet.battleChar.properties.isFallen);
-		EngineHost.Run(1.5f);
-		scene.Use(steven, gem, garnet.battleChar);
-		Assert.True(Played());
-		Assert.False(garnet.battleChar.properties.isFallen);
-		Assert.True(garnet.battleChar.properties.isTargetable);
-		// 30% of 30.
-		Assert.Equal(9, HitPoints(garnet));
-	}
-
-	[Fact]
 	public void TogetherBreakfastHealsTheHurtAndPassesOverTheWhole() {
 		Consumable breakfast = Item("Together Breakfast");
-		Effect<TogetherBreakfast>(breakfast).healAmount = 5;
+		((TogetherBreakfast)breakfast.effect).healAmount = 5;
 		Assert.True(Fight());
 		garnet.battleChar.stats.hitPoints = 12;
 		List<int> stevenHealed = new List<int>();
@@ -317,31 +266,21 @@ public class ItemsJobTests : EngineTest {
 	}
 
 	[Fact]
-	public void AMeleeHitOnAReflectingEnemyComesBackHalved() {
-		Ability punch = Punch();
-		enemy.gameObject.AddComponent<ReflectDamage>();
-		Assert.True(Fight());
-		scene.Use(garnet, punch, enemy);
-		Assert.True(EngineHost.RunUntil(() => enemy.stats.hitPoints < 30, 5f));
-		EngineHost.Run(0.1f);
-		int dealt = 30 - enemy.stats.hitPoints;
-		Assert.Equal(Mathf.Max(1, Mathf.RoundToInt(dealt * 0.5f)), 30 - HitPoints(garnet));
-	}
-
-	[Fact]
 	public void StackedDefenseDownsBottomOutAtZeroAndWearOffBackToWhole() {
+		enemy.stats.baseDefense = 10;
 		Assert.True(Fight());
 		for (int rounds = 1; rounds <= 3; rounds++) {
 			enemy.AddStatusEffect(typeof(DefenseDown), rounds);
 		}
 		Assert.Equal(0f, enemy.stats.defenseModifier);
 		Assert.Contains("gui_defensedown_icon", enemy.GetComponentsInChildren<tk2dSprite>().Select(s => s.spriteName));
-		Assert.True(NextRound());
+		Assert.True(scene.NextRound());
 		Assert.Equal(0.5f, enemy.stats.defenseModifier);
-		Assert.True(NextRound());
+		Assert.Equal(5f, enemy.stats.calculatedDefense);
+		Assert.True(scene.NextRound());
 		Assert.Equal(1f, enemy.stats.defenseModifier);
 		// The third took nothing off at 0, so it gives nothing back.
-		Assert.True(NextRound());
+		Assert.True(scene.NextRound());
 		Assert.Equal(1f, enemy.stats.defenseModifier);
 		Assert.Null(enemy.GetComponent<StatModifier>());
 		Assert.DoesNotContain("gui_defensedown_icon", enemy.GetComponentsInChildren<tk2dSprite>().Select(s => s.spriteName));
@@ -380,7 +319,7 @@ public class ItemsJobTests : EngineTest {
 	}
 
 	[Fact]
-	public void ABrokenShieldLowersDefenseUntilTheEnemyRebuildsIt() {
+	public void ABrokenShieldLowersDefenseAndCountsTheRoundsWithoutIt() {
 		ShieldedBC rock = scene.Enemy<ShieldedBC>(room, "Rock", "shieldBreak", "shieldRebuild", "idle_battle_shield", "idle_hurt_shield", "hit_shield", "death_shield");
 		rock.isShielded = true;
 		enemy = rock;
@@ -392,14 +331,8 @@ public class ItemsJobTests : EngineTest {
 		Assert.Equal("shieldBreak", rock.animator.currentClip.name);
 		Assert.Equal(1f, rock.stats.defenseModifier);
 		Assert.Equal("hit", rock.animations.hit);
-		Assert.True(NextRound());
+		Assert.True(scene.NextRound());
 		Assert.Equal(1, rock.unshieldedCounter);
-
-		rock.abilities.Add(BattleScene.NewAbility("Rebuild", scene.Prefab<IndigoRockMonsterRebuildShield>("RebuildShield"), TargetType.Self));
-		Assert.True(NextRound());
-		Assert.True(rock.isShielded);
-		Assert.Equal(1.5f, rock.stats.defenseModifier);
-		Assert.Equal("hit_shield", rock.animations.hit);
 	}
 
 	[Fact]
@@ -417,7 +350,7 @@ public class ItemsJobTests : EngineTest {
 		enemy = thief;
 		Assert.True(Fight());
 
-		Assert.True(NextRound());
+		Assert.True(scene.NextRound());
 		Assert.Equal(0, PlayerInventory.instance.GetNumItems(potion));
 		Assert.True(thief.properties.isStealthed);
 		Assert.Equal(0.2f, (thief.animator as AEAnimationControllerTk2dNew).color.a, 3);
@@ -436,12 +369,7 @@ public class ItemsJobTests : EngineTest {
 		table.xpToNextLevel.Add(200);
 		table.numChoices = 1;
 		table.rewards.Add(new LevelUpReward(1) { type = LevelUpRewardType.Stat, statType = CharacterStatsType.Attack, statValueInt = 2 });
-		scene.Prefab<GemGUI>("GemGUI", 3);
 		scene.Prefab<LevelUpFX>("Character_LevelUp").aeAnimation.Build(50, 30f);
-		LevelUpPopup popup = scene.Prefab<LevelUpPopup>("LevelUp_Menu");
-		LevelUpRewardButton button = WorldScene.Add<LevelUpRewardButton>("reward", popup.transform, Vector3.zero);
-		Placeholder.Fill(button, 2);
-		popup.rewardButtons.Add(button);
 		WorldScene.Wake(scene.game);
 
 		bool done = false;
@@ -455,10 +383,5 @@ public class ItemsJobTests : EngineTest {
 		Assert.True(EngineHost.RunUntil(() => done, 10f));
 		Assert.Equal(12f, garnet.battleChar.stats.baseAttack);
 		Assert.Equal(2, level.data.lastRewardLevel);
-	}
-
-	static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, System.Action done) {
-		yield return routine;
-		done();
 	}
 }

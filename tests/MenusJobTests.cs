@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 using static BattleState;
@@ -8,31 +7,21 @@ using static Character;
 using Object = UnityEngine.Object;
 
 // GUI, tutorials and menus, each started where the game starts it: the battle's opening and turns,
-// the action ring, the battle bar, badges, the pause screen, tutorials, settings and shared effects.
-public class MenusJobTests {
-	static readonly string SaveDir = Path.Combine(Path.GetTempPath(), "menus-tests");
+// the action ring, End Turn, the battle bar, badges, the pause screen, conversations, level-ups,
+// tutorials, settings and shared effects.
+public class MenusJobTests : EngineTest {
 	BattleScene scene;
 	BattleController battle;
 	Room room;
 	BattleCharacter scorpion;
 
-	static void Reset() {
-		if (Directory.Exists(SaveDir)) {
-			Directory.Delete(SaveDir, true);
-		}
-		EngineHost.Reset(SaveDir);
-	}
-
 	// A level, still asleep, whose first room holds a scorpion that stings (its encounter if asked).
 	void Scene(bool encounter, params Character[] party) {
-		Reset();
 		scene = new BattleScene(1, party);
 		battle = scene.battle;
 		room = scene.game.roomMap.rooms[0];
-		IndigoScorpionBasicAttack sting = scene.Prefab<IndigoScorpionBasicAttack>("Sting");
-		sting.hitFrame = 4;
 		scorpion = scene.Enemy(room, "Scorpion", "attack");
-		scorpion.abilities.Add(BattleScene.NewAbility("Sting", sting, TargetType.Enemy));
+		scorpion.abilities.Add(Resources.Load<Ability>("Abilities/Scorpion_Sting"));
 		if (encounter) {
 			scene.Encounter(room, scorpion);
 		}
@@ -82,18 +71,9 @@ public class MenusJobTests {
 		return WorldScene.Add<T>(name, parent.transform, Vector3.zero);
 	}
 
-	// The clips of opening the backpack (and taking an item out).
-	static void Backpack(BattleCharacter bc) {
-		foreach (string clip in new[] { "cbbp_intro", "cbbp_idle", "cbbp_outro", "cbbp_itemSelect" }) {
-			bc.animator.AddClip(clip, 8);
-		}
-	}
-
 	// A level with the catalogue's badges, its pause button and pause screen: a panel per member
 	// (each wearing badges) and the badge grid, its tile a BadgeContentItem that is its own button.
 	PauseScreen Paused(params Character[] party) {
-		Reset();
-		Resources.Load<ItemDatabase>("ItemDatabase");
 		scene = new BattleScene(1, party);
 		GUICamera gui = scene.game.transform.parent.GetComponentInChildren<GUICamera>(true);
 		gui.pauseButton = Placeholder.Create<PauseButton>("PauseButton", gui.transform);
@@ -136,40 +116,10 @@ public class MenusJobTests {
 		Assert.True(EngineHost.RunUntil(condition, seconds));
 	}
 
-	// A touch anywhere: the mouse held for a frame.
-	static void Press() {
-		EngineHost.SetMouse(Vector3.zero, true);
-		EngineHost.Frame();
-		EngineHost.SetMouse(Vector3.zero, false);
-		EngineHost.Frame();
-	}
-
-	// A conversation of one line (the pool gets the dialogue that plays it).
-	Conversation OneLine() {
-		if (!scene.pool.HasType("DialogueTree")) {
-			scene.Prefab<DialogueTree>("DialogueTree");
-		}
-		Conversation conversation = ScriptableObject.CreateInstance<Conversation>();
-		conversation.lines.Add(new Conversation.Line { speaker = "GARNET", text = "HELLO" });
-		return conversation;
-	}
-
 	static void ReadTheLine() {
 		Until(() => Object.FindObjectOfType<DialogueTree>() != null);
 		Object.FindObjectOfType<DialogueTree>().tapArea.SimulateClick();
 		EngineHost.Frame();
-	}
-
-	// The pooled level-up menu with three reward buttons.
-	void LevelUpMenu() {
-		LevelUpPopup popup = scene.Prefab<LevelUpPopup>("LevelUp_Menu");
-		for (int i = 0; i < 3; i++) {
-			LevelUpRewardButton button = Add<LevelUpRewardButton>("Reward", popup);
-			button.popup = popup;
-			button.animName = "pick";
-			Placeholder.Fill(button, 2);
-			popup.rewardButtons.Add(button);
-		}
 	}
 
 	void Offer(Character who, params LevelUpReward[] rewards) {
@@ -179,31 +129,16 @@ public class MenusJobTests {
 		}
 	}
 
-	// A one-hit attack (its tap star untapped) that the members given can use.
-	ActionEffect Punch(params Character[] users) {
-		AmethystBasicAttack combo = scene.Prefab<AmethystBasicAttack>("Combo");
-		combo.initialAttack = new TimedAttack { animationName = "attack1", hitFrame = 2, bonusTime = 0.5f, damageModifier = 1f };
-		combo.finalAttack = new TimedAttack { animationName = "attack2", hitFrame = 2, bonusTime = 0.5f, damageModifier = 1f };
-		combo.maxAttacks = 2;
-		foreach (Character who in users) {
-			Fighter(who).animator.AddClip("attack1", 6);
-			Fighter(who).animator.AddClip("attack2", 6);
-		}
-		scene.Prefab<TutorialHand>("TutorialHand");
-		return combo;
+	// A one-hit attack (its tap star untapped): the whip's effect.
+	static ActionEffect Punch {
+		get { return Resources.Load<Ability>("Abilities/Amethyst_Whip").effect; }
 	}
 
 	// A tutorial encounter with the scorpion in the room, set up before the level wakes.
 	T Tutorial<T>() where T : EncounterEvent {
 		T e = room.gameObject.AddComponent<T>();
-		e.encounter = NewEncounter(scorpion);
+		e.encounter = BattleScene.NewEncounter(scorpion);
 		room.onEnterRoomEvents.Add(e);
-		return e;
-	}
-
-	static Encounter NewEncounter(params BattleCharacter[] enemies) {
-		Encounter e = new Encounter { playBattleMusic = false, playBattleStartSound = false, drawWeaponVOSounds = new List<string>() };
-		e.battleChars.AddRange(enemies);
 		return e;
 	}
 
@@ -217,7 +152,7 @@ public class MenusJobTests {
 		}
 		Language.SwitchLanguage(LanguageCode.FR);
 		WorldScene.Wake(scene.game);
-		battle.Init(scene.game.party, NewEncounter(scorpion), scene.game, new Dictionary<BattleState, IBattleState> { { PreparingForBattle, new PreparingForAmbushState() } });
+		battle.Init(scene.game.party, BattleScene.NewEncounter(scorpion), scene.game, new Dictionary<BattleState, IBattleState> { { PreparingForBattle, new PreparingForAmbushState() } });
 		battle.StartCoroutine(battle.BeginBattle());
 
 		Until(() => battle.stateType == WaitingForEnemyTurn);
@@ -264,6 +199,20 @@ public class MenusJobTests {
 	}
 
 	[Fact]
+	public void EndTurnGlowsOnceTheStarsAreSpentAndEndsTheTurn() {
+		Scene(true, Garnet);
+		Assert.True(scene.Enter());
+		EndTurnButton button = Bar.endTurnButton;
+		Assert.Equal(EndTurnButtonState.ActiveCold, button.state);
+		battle.RemoveStars(battle.starCount);
+		Assert.Equal(EndTurnButtonState.ActiveHot, button.state);
+		Assert.Equal(button.hotSpriteName, button.sprite.spriteName);
+		button.uiItem.SimulateClick();
+		Assert.NotEqual(SelectingAction, battle.stateType);
+		Until(() => battle.stateType == WaitingForEnemyTurn, 5f);
+	}
+
+	[Fact]
 	public void RingRefusesForHarmonyBeforeStarsBeforeUsesAndGreysABarredEscape() {
 		Scene(true, Steven, Garnet);
 		room.GetComponent<EncounterEvent>().encounter.escapeEnabled = false;
@@ -290,8 +239,10 @@ public class MenusJobTests {
 		Tap("Kick");
 		Assert.True(Shown("ONLY_ONE_FUSION"));
 		Assert.Equal(SelectingAction, battle.stateType);
+		Assert.True(scene.ring.gameObject.activeSelf);
 		Tap("Fusion");
 		Assert.Equal(SelectingTargets, battle.stateType);
+		Assert.False(scene.ring.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -299,7 +250,6 @@ public class MenusJobTests {
 		Scene(true, Steven);
 		BattleCharacter steven = Fighter(Steven);
 		steven.abilities.AddRange(new[] { NewAbility("Encourage", 0), NewAbility("Lucky", 1, "songs"), NewAbility("Strong", 1, "songs") });
-		Backpack(steven);
 		for (int i = 0; i < 6; i++) {
 			NewItem("Item" + i, i != 5);
 		}
@@ -324,6 +274,31 @@ public class MenusJobTests {
 		Assert.Equal("1/2", scene.ring.pageText.text);
 		scene.ring.previousButton.SimulateClick();
 		Assert.Equal("2/2", scene.ring.pageText.text);
+		PlayerActionSelector.GetItemsButton().uiItem.SimulateClick();
+		Until(() => Button("Encourage") != null, 2f);
+	}
+
+	[Fact]
+	public void TheRingClosesOnASecondTapUnlessDeselectingIsLocked() {
+		Scene(true, Garnet);
+		BattleCharacter garnet = Fighter(Garnet);
+		garnet.abilities.Add(NewAbility("Punch", 1));
+		Assert.True(scene.Enter());
+		int closed = 0;
+		PlayerActionSelector.Closed += () => closed++;
+		garnet.uiItem.SimulateClick();
+		PlayerActionSelector.canDeselect = false;
+		garnet.uiItem.SimulateClick();
+		GameCamera.instance.screenTouch.SimulateClick();
+		Assert.True(scene.ring.gameObject.activeSelf);
+		PlayerActionSelector.canDeselect = true;
+		GameCamera.instance.screenTouch.SimulateClick();
+		Assert.False(scene.ring.gameObject.activeSelf);
+		Assert.Equal(1, closed);
+		garnet.uiItem.SimulateClick();
+		garnet.uiItem.SimulateClick();
+		Assert.False(scene.ring.gameObject.activeSelf);
+		Assert.Equal(2, closed);
 	}
 
 	[Fact]
@@ -349,9 +324,7 @@ public class MenusJobTests {
 
 	[Fact]
 	public void TappingAGemOutsideBattleShowsItsPanelForTwoSecondsFromTheLastTap() {
-		Reset();
 		scene = new BattleScene(1, Steven, Garnet);
-		scene.Prefab<GemGUI>("GemGUI", 3);
 		GemHealthTap tap = scene.Member(Garnet).gameObject.AddComponent<GemHealthTap>();
 		WorldScene.Wake(scene.game);
 		tap.gem.uiItem.SimulateClick();
@@ -374,14 +347,14 @@ public class MenusJobTests {
 		Scene(true, Steven, Garnet);
 		BattleCharacter steven = Fighter(Steven), garnet = Fighter(Garnet);
 		garnet.stats.baseHitPoints = 5;
-		Backpack(steven);
 		// The revive clip outlasts the white flash that starts 1.25 s in.
 		garnet.animator.AddClip("revive", 60);
 		garnet.animator.AddClip("healed", 4);
-		scene.Prefab<tk2dSprite>("GameSpriteSprite");
-		Consumable gem = NewItem("Revive Gem");
-		BattleScene.Set(gem, "_targetType", TargetType.FallenAlly);
-		BattleScene.Set(gem, "_effect", scene.Prefab<ReviveGemItemEffect>("ReviveGem"));
+		Consumable gem = (Consumable)ItemDatabase.instance.GetItemByName("Revive Gem");
+		PlayerInventory.instance.AddItem(gem, 1, false);
+		ReviveGemItemEffect revive = (ReviveGemItemEffect)gem.effect;
+		revive.isPercent = true;
+		revive.healAmount = 60;
 		Assert.True(scene.Enter());
 		steven.properties.isTargetable = false;
 		GemGUI portrait = Bar.GetGemGUI(Garnet);
@@ -401,7 +374,9 @@ public class MenusJobTests {
 		scene.Use(scene.Member(Steven), gem, garnet);
 		Until(() => !garnet.properties.isFallen);
 		Assert.Equal(new[] { "revive", "complete" }, log);
-		Assert.Equal(5, garnet.stats.hitPoints);
+		Assert.True(garnet.properties.isTargetable);
+		// 60% of 5.
+		Assert.Equal(3, garnet.stats.hitPoints);
 		Assert.False(remains.gameObject.activeSelf);
 		Assert.True(((AEAnimationControllerTk2dNew)garnet.animator).spritesHolder.gameObject.activeSelf);
 		Assert.Equal("gui_charbox_garnet2", portrait.characterHead.spriteName);
@@ -524,9 +499,8 @@ public class MenusJobTests {
 	public void BadgeTutorialWalksFromThePauseButtonToWearingTheBadgeAndBack() {
 		PauseScreen screen = Paused(Steven, Garnet);
 		Badge power = Badge("Power Badge");
-		scene.Prefab<BadgeTutorialEvent>("BadgeTutorialEvent").conversation = OneLine();
+		scene.Prefab<BadgeTutorialEvent>("BadgeTutorialEvent").conversation = BattleScene.NewConversation("HELLO");
 		scene.Prefab<TutorialCamera>("TutorialCamera");
-		scene.Prefab<TutorialHand>("TutorialHand");
 		WorldScene.Wake(scene.game);
 		EngineHost.Frame();
 		scene.game.StartCoroutine(scene.game.PlayRoomEvent(scene.pool.GetObjectByComponent<RoomEvent>("BadgeTutorialEvent")));
@@ -540,17 +514,17 @@ public class MenusJobTests {
 		Assert.False(Tile(screen, 0).uiItem.enabled);
 		EngineHost.Run(0.6f);
 		Assert.True(Shown("TUTORIAL_BADGE_2"));
-		Press();
+		WorldScene.Press();
 		Assert.True(Tile(screen, 0).uiItem.enabled);
 		Tile(screen, 0).uiItem.SimulateClick();
 		EngineHost.Frame();
-		Press();
+		WorldScene.Press();
 		// Only the panels of those who may wear it take the badge.
 		Assert.False(Slot(screen, 0).uiItem.enabled);
 		Slot(screen, 1).uiItem.SimulateClick();
 		Assert.True(power.isEquipped);
 		EngineHost.Run(2.1f);
-		Press();
+		WorldScene.Press();
 		Assert.True(screen.resumeButton.enabled);
 		Assert.False(scene.game.isInputEnabled);
 		screen.resumeButton.SimulateClick();
@@ -585,7 +559,6 @@ public class MenusJobTests {
 		Scene(true, Steven);
 		BattleCharacter steven = Fighter(Steven);
 		steven.abilities.Add(NewAbility("Punch", 1));
-		Backpack(steven);
 		Consumable bomb = NewItem("Bomb");
 		BattleScene.Set(bomb, "_targetCount", TargetCount.All);
 		BattleScene.Set(bomb, "_effect", Blank);
@@ -608,10 +581,34 @@ public class MenusJobTests {
 	}
 
 	[Fact]
+	public void AConversationShowsItsLinesInOrderUntilTheLastAnswer() {
+		scene = new BattleScene(1, Steven);
+		WorldScene.Wake(scene.game);
+		bool done = false;
+		scene.game.StartCoroutine(Then(DialogueTree.Play(BattleScene.NewConversation("HELLO", "item_4", "item_5")), () => done = true));
+		EngineHost.Frame();
+
+		DialogueTree tree = Object.FindObjectOfType<DialogueTree>();
+		Assert.Equal("HELLO", tree.lineText.text);
+		Assert.False(tree.choiceButtons[0].gameObject.activeSelf);
+		tree.tapArea.SimulateClick();
+		EngineHost.Frame();
+		Assert.Equal("STEVEN", tree.speakerText.text);
+		Assert.Equal("item_5", tree.choiceButtons[1].GetComponentInChildren<tk2dTextMesh>().text);
+		// A question waits for an answer, not a tap.
+		tree.tapArea.SimulateClick();
+		EngineHost.Frame();
+		Assert.False(done);
+		tree.choiceButtons[1].SimulateClick();
+		EngineHost.Frame();
+		Assert.True(done);
+		Assert.Equal("item_5", DialogueTree.lastChoice);
+		Assert.False(tree.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void TestEventOffersTheNextMembersLevelUpEachRun() {
-		Reset();
 		scene = new BattleScene(1, Steven, Garnet, Pearl);
-		LevelUpMenu();
 		Offer(Garnet, new LevelUpReward(1) { type = LevelUpRewardType.Stat, statType = CharacterStatsType.Luck, statValueInt = 2 });
 		Offer(Pearl, new LevelUpReward(1) { type = LevelUpRewardType.Stat, statType = CharacterStatsType.Luck, statValueInt = 3 });
 		TestEvent test = scene.game.gameObject.AddComponent<TestEvent>();
@@ -629,11 +626,43 @@ public class MenusJobTests {
 	}
 
 	[Fact]
+	public void TheLevelUpPopupOffersTheRewardsAndTheChosenOneRaisesTheStat() {
+		scene = new BattleScene(1, Garnet);
+		WorldScene.Wake(scene.game);
+		PlayerCharacter pc = scene.Member(Garnet);
+		CharacterLevel level = pc.battleChar.level;
+		CharacterLevel.Table table = level.levelTable;
+		table.numChoices = 2;
+		table.xpToNextLevel.Add(200);
+		table.rewards.Add(new LevelUpReward(1) { type = LevelUpRewardType.Stat, statType = CharacterStatsType.Attack, statValueInt = 2, isForced = true, isUnique = true });
+		table.rewards.Add(new LevelUpReward(2) { type = LevelUpRewardType.Stat, statType = CharacterStatsType.Defense, statValueInt = 3 });
+		table.rewards.Add(new LevelUpReward(3) { type = LevelUpRewardType.Stat, statType = CharacterStatsType.Luck, statValueInt = 1 });
+		level.AddXP(120);
+		Assert.Equal(2, level.level);
+		Assert.Equal(20, level.xp);
+
+		LevelUpPopup popup = scene.pool.GetObjectByComponent<LevelUpPopup>("LevelUp_Menu");
+		bool done = false;
+		scene.game.StartCoroutine(Then(popup.Show(pc), () => done = true));
+		EngineHost.Frame();
+		Assert.Same(table.rewards[0], popup.rewardButtons[0].reward);
+		Assert.True(popup.rewardButtons[1].gameObject.activeSelf);
+		Assert.False(popup.rewardButtons[2].gameObject.activeSelf);
+
+		popup.rewardButtons[0].uiItem.SimulateClick();
+		Assert.Equal(12f, pc.battleChar.stats.baseAttack);
+		Until(() => done, 3f);
+		Assert.Equal(2, level.data.lastRewardLevel);
+		Assert.Equal("ATTACK: 12", popup.rewardButtons[0].curStatNameTextMesh.text);
+		// A unique reward taken is not offered again.
+		level.AddXP(100);
+		Assert.DoesNotContain(table.rewards[0], level.GetRewardChoices());
+	}
+
+	[Fact]
 	public void RewardButtonsLayOutEachKindArabicLastAndTakeOnlyACompletedTap() {
-		Reset();
 		scene = new BattleScene(1, Steven, Garnet);
 		scene.Member(Garnet).gameObject.AddComponent<CharacterBadges>();
-		LevelUpMenu();
 		Ability punch = NewAbility("Punch", 1);
 		punch.nameKey = "PUNCH_NAME";
 		punch.descriptionKey = "PUNCH_DESC";
@@ -665,7 +694,7 @@ public class MenusJobTests {
 	public void FirstBattleTutorialLetsOnlyTheTaughtMoveThroughAndIsRememberedWhenWon() {
 		Scene(false, Steven, Garnet, Amethyst, Pearl);
 		scorpion.stats.baseHitPoints = 25;
-		ActionEffect combo = Punch(Garnet, Amethyst);
+		ActionEffect combo = Punch;
 		Ability punch = BattleScene.NewAbility("Short Punch", combo, TargetType.Enemy);
 		Ability whip = BattleScene.NewAbility("Whip It Good", combo, TargetType.Enemy);
 		Ability encourage = BattleScene.NewAbility("Encourage", Blank, TargetType.Ally);
@@ -677,7 +706,7 @@ public class MenusJobTests {
 		tutorial.amethystAbility = whip;
 		tutorial.scorpionAbility = scorpion.abilities[0];
 		for (int i = 0; i < 6; i++) {
-			tutorial.conversations.Add(OneLine());
+			tutorial.conversations.Add(BattleScene.NewConversation("HELLO"));
 		}
 		Placeholder.Fill(tutorial, 1);
 		WorldScene.Wake(scene.game);
@@ -696,7 +725,7 @@ public class MenusJobTests {
 		ReadTheLine();
 		// The star counter is explained, then End Turn: the scorpion stings Pearl as scripted.
 		Until(() => Shown("TUTORIAL_BATTLE_9"), 2f);
-		Press();
+		WorldScene.Press();
 		scene.EndTurn();
 		Until(() => Fighter(Pearl).stats.hitPoints < 30);
 		ReadTheLine();
@@ -705,7 +734,7 @@ public class MenusJobTests {
 		scene.Use(scene.Member(Garnet), punch, scorpion);
 		// Three stars missed: the game stops for a reminder until a touch.
 		Until(() => Time.timeScale == 0f, 5f);
-		Press();
+		WorldScene.Press();
 		ReadTheLine();
 		Until(() => tutorial.isComplete, 5f);
 		Assert.Equal(6, tutorial.conversationIndex);
@@ -717,10 +746,10 @@ public class MenusJobTests {
 	public void ShieldBreakerTutorialAllowsOnlyThatMoveAndIsSavedWhenWon() {
 		Scene(false, Steven, Garnet);
 		scorpion.stats.baseHitPoints = 15;
-		Ability breaker = BattleScene.NewAbility("Shield Breaker", Punch(Garnet), TargetType.Enemy);
+		Ability breaker = BattleScene.NewAbility("Shield Breaker", Punch, TargetType.Enemy);
 		Fighter(Garnet).abilities.AddRange(new[] { breaker, NewAbility("Kick", 0) });
 		TutorialShieldBreakerEvent tutorial = Tutorial<TutorialShieldBreakerEvent>();
-		tutorial.conversation = OneLine();
+		tutorial.conversation = BattleScene.NewConversation("HELLO");
 		Tutorial_ShieldBreaker_SelectingActionState_2.seenDefenseDownMessage = false;
 		WorldScene.Wake(scene.game);
 		ReadTheLine();
@@ -733,7 +762,7 @@ public class MenusJobTests {
 		Assert.Equal(SelectingTargets, battle.stateType);
 		scorpion.uiItem.SimulateDown();
 		Until(() => Shown("USE_SHIELDBREAKER"), 5f);
-		Press();
+		WorldScene.Press();
 		Assert.True(Fighter(Steven).uiItemEnabled);
 		scene.Use(scene.Member(Garnet), breaker, scorpion);
 		Until(() => tutorial.isComplete);
@@ -747,9 +776,8 @@ public class MenusJobTests {
 		scorpion.abilities.Clear();
 		scorpion.gameObject.AddComponent<LootDropper>();
 		BattleCharacter steven = Fighter(Steven);
-		Ability punch = BattleScene.NewAbility("Punch", Punch(Steven), TargetType.Enemy);
+		Ability punch = BattleScene.NewAbility("Punch", Punch, TargetType.Enemy);
 		steven.abilities.Add(punch);
-		Backpack(steven);
 		Consumable fruit = NewItem("Star Fruit"), cookie = NewItem("Cookie Cat", false);
 		BattleScene.Set(fruit, "_targetType", TargetType.Self);
 		BattleScene.Set(cookie, "_canUseInExplore", true);
@@ -757,7 +785,7 @@ public class MenusJobTests {
 			BattleScene.Set(item, "_effect", Blank);
 			ItemDatabase.instance.items.Add(item);
 		}
-		Tutorial<TutorialUseItemEvent>().conversation = OneLine();
+		Tutorial<TutorialUseItemEvent>().conversation = BattleScene.NewConversation("HELLO");
 		WorldScene.Wake(scene.game);
 		ReadTheLine();
 		steven.uiItem.SimulateClick();
@@ -787,9 +815,7 @@ public class MenusJobTests {
 
 	[Fact]
 	public void NavigationTutorialPointsADragUntilThePlayerSwipes() {
-		Reset();
 		scene = new BattleScene(2, Steven);
-		scene.Prefab<TutorialHand>("TutorialHand");
 		room = scene.game.roomMap.rooms[0];
 		room.onEnterRoomEvents.Add(room.gameObject.AddComponent<TutorialNavigationEvent>());
 		WorldScene.Wake(scene.game);
@@ -804,8 +830,7 @@ public class MenusJobTests {
 	}
 
 	[Fact]
-	public void SettingsLanguageArrowsWrapAndAResetKeepsTermsAndLanguage() {
-		Reset();
+	public void SettingsLanguageArrowsWrapAndAResetAsksFirstThenKeepsTermsAndLanguage() {
 		scene = new BattleScene(1, Steven);
 		scene.Prefab<ConfirmationPopup>("ConfirmationPopup");
 		WorldScene.Wake(scene.game);
@@ -823,8 +848,22 @@ public class MenusJobTests {
 		PlayerPrefs.SetInt("AcceptedTerms", 1);
 		SaveUtility.SetInt("seenBadges", 1);
 		GameManager.difficulty = GameDifficulty.Diamond;
+		PlayerInventory.instance.AddCurrency(30, false);
+		int resets = 0;
+		menu.DataReset += () => resets++;
 		menu.resetDataButton.SimulateClick();
-		Object.FindObjectOfType<ConfirmationPopup>().yesButton.SimulateClick();
+		ConfirmationPopup popup = Object.FindObjectOfType<ConfirmationPopup>();
+		Assert.Equal("RESET_CONFIRMATION", popup.messageText.text);
+		popup.noButton.SimulateClick();
+		Assert.False(popup.gameObject.activeSelf);
+		Assert.Equal(0, resets);
+		Assert.Equal(30, PlayerInventory.instance.currency);
+
+		menu.resetDataButton.SimulateClick();
+		Assert.True(popup.gameObject.activeSelf);
+		popup.yesButton.SimulateClick();
+		Assert.Equal(1, resets);
+		Assert.Equal(0, PlayerInventory.instance.currency);
 		Assert.Equal(0, SaveUtility.GetInt("seenBadges", 0));
 		Assert.Equal(GameDifficulty.Null, GameManager.difficulty);
 		Assert.Equal(1, PlayerPrefs.GetInt("AcceptedTerms", 0));
@@ -834,7 +873,6 @@ public class MenusJobTests {
 
 	[Fact]
 	public void TermsPopupRaisesItsDocumentsAndGoesBackToThePoolOnAccept() {
-		Reset();
 		scene = new BattleScene(1, Steven);
 		scene.Prefab<ToUPPPopup>("ToU_PP_Popup");
 		WorldScene.Wake(scene.game);
@@ -855,7 +893,6 @@ public class MenusJobTests {
 
 	[Fact]
 	public void ScreenFlashFadesOutAndShakesDecayEachFrameButNotWhilePaused() {
-		Reset();
 		scene = new BattleScene(1, Steven);
 		WorldScene.Wake(scene.game);
 		ScreenFlasher flasher = GameCamera.instance.screenFlasher;
@@ -887,7 +924,6 @@ public class MenusJobTests {
 
 	[Fact]
 	public void AppleTVFocusButtonsLeaveAtOnce() {
-		Reset();
 		tk2dUIAppleTVButton focus = Placeholder.Create<tk2dUIAppleTVButton>("Focus");
 		EngineHost.Frame();
 		Assert.False(focus);
@@ -895,20 +931,13 @@ public class MenusJobTests {
 
 	[Fact]
 	public void LocalizedBannerTakesTheLanguagesCollection() {
-		Reset();
-		string file = Path.Combine(AppContext.BaseDirectory, "Resources", "Collections", "FR_SpriteCollection.json");
-		Directory.CreateDirectory(Path.GetDirectoryName(file));
-		File.WriteAllText(file, "{\"spriteNames\": [\"banner\"]}");
-		try {
-			Language.SwitchLanguage(LanguageCode.FR);
-			GameObject banner = new GameObject("Banner");
-			banner.SetActive(false);
-			AEAnimationTk2dNew anim = banner.AddComponent<AEAnimationTk2dNew>();
-			banner.AddComponent<LocalizedAnimation>();
-			banner.SetActive(true);
-			Assert.Equal("FR_SpriteCollection", anim.spriteCollection.name);
-		} finally {
-			File.Delete(file);
-		}
+		Resource("Collections/FR_SpriteCollection.json", "{\"spriteNames\": [\"banner\"]}");
+		Language.SwitchLanguage(LanguageCode.FR);
+		GameObject banner = new GameObject("Banner");
+		banner.SetActive(false);
+		AEAnimationTk2dNew anim = banner.AddComponent<AEAnimationTk2dNew>();
+		banner.AddComponent<LocalizedAnimation>();
+		banner.SetActive(true);
+		Assert.Equal("FR_SpriteCollection", anim.spriteCollection.name);
 	}
 }

@@ -1,51 +1,31 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 // The jobs that come in with the 2D Toolkit stand-in, run through the game's own code.
-public class Tk2dJobTests {
-	static void Reset() {
-		EngineHost.Reset(Path.Combine(Path.GetTempPath(), "tk2d-tests-" + Guid.NewGuid().ToString("N")));
-	}
-
-	// A file under the program's Resources folder for the length of one test.
-	static string WriteResource(string path, string content) {
-		string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-		Directory.CreateDirectory(Path.GetDirectoryName(file));
-		File.WriteAllText(file, content);
-		return file;
-	}
-
+public class Tk2dJobTests : EngineTest {
 	[Fact]
 	public void TermsPageThroughWrappedParagraphsWithTheButtons() {
-		Reset();
 		// One paragraph wraps to two lines at the camera's width less 40; then three short paragraphs.
 		string paragraph = string.Join(" ", Enumerable.Repeat("abcdefghi", 30));
-		string file = WriteResource("terms_of_use.txt", paragraph + "\n\nB\n\nC\n\nD");
-		try {
-			ToUPPText terms = Placeholder.Create<ToUPPText>("Terms");
-			terms.ShowTermsOfUse();
-			Assert.Equal("1/2", terms.pageCounter.text);
-			Assert.Equal(paragraph + "\n\nB\n\n", terms.pagedText.textMesh.text);
-			terms.nextPageButton.SimulateClick();
-			Assert.Equal("2/2", terms.pageCounter.text);
-			Assert.Equal("C\n\nD", terms.pagedText.textMesh.text);
-			terms.nextPageButton.SimulateClick();
-			Assert.Equal("2/2", terms.pageCounter.text);
-			terms.ShowTermsOfUse();
-			Assert.Equal("1/2", terms.pageCounter.text);
-			terms.prevPageButton.SimulateClick();
-			Assert.Equal("1/2", terms.pageCounter.text);
-		} finally {
-			File.Delete(file);
-		}
+		Resource("terms_of_use.txt", paragraph + "\n\nB\n\nC\n\nD");
+		ToUPPText terms = Placeholder.Create<ToUPPText>("Terms");
+		terms.ShowTermsOfUse();
+		Assert.Equal("1/2", terms.pageCounter.text);
+		Assert.Equal(paragraph + "\n\nB\n\n", terms.pagedText.textMesh.text);
+		terms.nextPageButton.SimulateClick();
+		Assert.Equal("2/2", terms.pageCounter.text);
+		Assert.Equal("C\n\nD", terms.pagedText.textMesh.text);
+		terms.nextPageButton.SimulateClick();
+		Assert.Equal("2/2", terms.pageCounter.text);
+		terms.ShowTermsOfUse();
+		Assert.Equal("1/2", terms.pageCounter.text);
+		terms.prevPageButton.SimulateClick();
+		Assert.Equal("1/2", terms.pageCounter.text);
 	}
 
 	[Fact]
 	public void FlickerSwapsAlphaEveryDelayAndRestartsOpaque() {
-		Reset();
 		GameObject go = new GameObject("Glow");
 		go.SetActive(false);
 		tk2dSprite sprite = go.AddComponent<tk2dSprite>();
@@ -82,26 +62,20 @@ public class Tk2dJobTests {
 
 	[Fact]
 	public void LocalizedSpriteTakesTheLanguagesCollection() {
-		Reset();
-		string file = WriteResource("Collections/JP_SpriteCollection.json", "{\"spriteNames\": [\"logo\", \"logo_small\"]}");
-		try {
-			tk2dSprite english = LocalizedLogo("logo", null);
-			Assert.Null(english.Collection);
-			Language.SwitchLanguage(LanguageCode.JA);
-			tk2dSprite kept = LocalizedLogo("logo", null);
-			Assert.Equal("JP_SpriteCollection", kept.Collection.name);
-			Assert.Equal(0, kept.spriteId);
-			tk2dSprite named = LocalizedLogo("logo", "logo_small");
-			Assert.Equal("logo_small", named.spriteName);
-			Assert.Equal(1, named.spriteId);
-		} finally {
-			File.Delete(file);
-		}
+		Resource("Collections/JP_SpriteCollection.json", "{\"spriteNames\": [\"logo\", \"logo_small\"]}");
+		tk2dSprite english = LocalizedLogo("logo", null);
+		Assert.Null(english.Collection);
+		Language.SwitchLanguage(LanguageCode.JA);
+		tk2dSprite kept = LocalizedLogo("logo", null);
+		Assert.Equal("JP_SpriteCollection", kept.Collection.name);
+		Assert.Equal(0, kept.spriteId);
+		tk2dSprite named = LocalizedLogo("logo", "logo_small");
+		Assert.Equal("logo_small", named.spriteName);
+		Assert.Equal(1, named.spriteId);
 	}
 
 	[Fact]
 	public void XPBarFillFollowsProgressAndShrinksBelowItsMinimumWidth() {
-		Reset();
 		XPBar bar = Placeholder.Create<XPBar>("XPBar");
 		bar.width = 200f;
 		bar.fill.minWidth = 20f;
@@ -119,18 +93,30 @@ public class Tk2dJobTests {
 	}
 
 	[Fact]
-	public void SettingsTogglesShowAndSetTheMutedGroups() {
-		Reset();
-		GFAudioManager.instance.Init();
-		GFAudioManager.instance.MuteGroup(GFAudioManager.MUSIC_GROUP, true);
+	public void SettingsTogglesShowAndSetTheMutedGroupsAndTheNextRunKeepsThem() {
+		GFAudioManager audio = GFAudioManager.instance;
+		audio.Init();
+		AudioClip clip = AudioClip.Create("music", 441000, 1, 44100, false);
+		AudioSource music = audio.PlayClip(clip, 1f, true, 0f, 128, GFAudioManager.MUSIC_GROUP);
+		AudioSource sound = audio.PlayClip(clip);
+		audio.MuteGroup(GFAudioManager.MUSIC_GROUP, true);
 		SettingsMenu settings = Placeholder.Create<SettingsMenu>("Settings");
 		settings.languages.Add(LanguageCode.EN);
 		EngineHost.Frame();
 		Assert.False(settings.musicToggle.IsOn);
 		Assert.True(settings.sfxToggle.IsOn);
+		Assert.False(sound.mute);
 		settings.sfxToggle.uiItem.SimulateClick();
+		Assert.True(sound.mute);
 		settings.musicToggle.uiItem.SimulateClick();
+		Assert.False(music.mute);
+		Assert.True(audio.IsGroupMuted(GFAudioManager.SFX_GROUP));
+		Assert.False(audio.IsGroupMuted(GFAudioManager.MUSIC_GROUP));
+
+		// The program quits and starts again on the same save.
+		EngineHost.Reset(dataPath);
+		GFAudioManager.instance.Init();
 		Assert.True(GFAudioManager.instance.IsGroupMuted(GFAudioManager.SFX_GROUP));
-		Assert.False(GFAudioManager.instance.IsGroupMuted(GFAudioManager.MUSIC_GROUP));
+		Assert.True(GFAudioManager.instance.PlayClip(clip).mute);
 	}
 }

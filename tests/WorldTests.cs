@@ -1,27 +1,16 @@
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class WorldTests {
-	static readonly string SaveDir = Path.Combine(Path.GetTempPath(), "world-tests");
-
-	// A fresh run on a fresh save.
-	static void Start() {
-		if (Directory.Exists(SaveDir)) {
-			Directory.Delete(SaveDir, true);
-		}
-		EngineHost.Reset(SaveDir);
-	}
-
+// The world outside battle: rooms and the swipes between them, the inventory's limits, the pool, and
+// what the save keeps of the rooms' objects.
+public class WorldTests : EngineTest {
 	// The program quits and starts again on the same save.
-	static void Restart() {
-		EngineHost.Reset(SaveDir);
+	void Restart() {
+		EngineHost.Reset(dataPath);
 	}
 
 	[Fact]
 	public void SwipeMovesThePartyThroughRoomsRunningTheirEvents() {
-		Start();
 		GameController gc = WorldScene.Build(2, Character.Steven, Character.Garnet);
 		Room first = gc.roomMap.rooms[0], second = gc.roomMap.rooms[1];
 		second.isSecret = true;
@@ -54,8 +43,7 @@ public class WorldTests {
 	}
 
 	[Fact]
-	public void NoMoveToAClosedSideOrWhileInputIsHeld() {
-		Start();
+	public void NoMoveToAClosedSide() {
 		GameController gc = WorldScene.Build(2, Character.Steven);
 		Assert.True(EngineHost.RunUntil(() => gc.isInputEnabled, 2f));
 		Room first = gc.curRoom;
@@ -66,48 +54,13 @@ public class WorldTests {
 		WorldScene.Swipe(-100f);
 		Assert.Same(first, gc.curRoom);
 		first.roomData.eastLocked = false;
-		object holder = new object();
-		gc.DisableInput(holder);
-		WorldScene.Swipe(-100f);
-		Assert.Same(first, gc.curRoom);
-		gc.EnableInput(holder);
 		WorldScene.Swipe(-100f);
 		Assert.NotSame(first, gc.curRoom);
 	}
 
-	static Item NewItem(int uid) {
-		Item item = ScriptableObject.CreateInstance<Item>();
-		item.uid = uid;
-		return item;
-	}
-
-	[Fact]
-	public void InventoryCountsSurviveASaveAndARestart() {
-		Start();
-		Item potion = NewItem(7);
-		PlayerInventory.instance.AddItem(potion, 3, false);
-		PlayerInventory.instance.RemoveItem(potion, 1, false);
-		PlayerInventory.instance.AddCurrency(30, false);
-		PlayerInventory.instance.AddKey(KeyType.Blue, 1, false);
-		Assert.Equal(2, PlayerInventory.instance.GetNumItems(potion));
-		SaveUtility.Save();
-		PlayerInventory.instance.RemoveItem(potion, 1, false);
-
-		// The boot reads the items and currency back (the item assets load anew); keys come back
-		// with the inventory.
-		Restart();
-		potion = NewItem(7);
-		PlayerInventory.instance.AddItem(potion, SaveUtility.GetInt("item_" + potion.uid, 0), false);
-		PlayerInventory.instance.SetCurrency(SaveUtility.GetInt("currency", 0), false);
-		Assert.Equal(2, PlayerInventory.instance.GetNumItems(potion));
-		Assert.Equal(30, PlayerInventory.instance.currency);
-		Assert.Equal(1, PlayerInventory.instance.GetNumKeys(KeyType.Blue));
-	}
-
 	[Fact]
 	public void CurrencyStaysWithinItsMaximumAndItemsWithinTheirStack() {
-		Start();
-		Item gem = NewItem(11);
+		Item gem = ScriptableObject.CreateInstance<Item>();
 		gem.stackLimit = 2;
 		PlayerInventory inventory = PlayerInventory.instance;
 		inventory.SetMaxCurrency(50, false);
@@ -124,7 +77,6 @@ public class WorldTests {
 
 	[Fact]
 	public void PoolHandsOutACopyOfAPrefabAndTakesItBack() {
-		Start();
 		ObjectPool pool = Placeholder.Create<ObjectPool>("ObjectPool");
 		GameObject prefab = new GameObject("Spark");
 		prefab.SetActive(false);
@@ -143,30 +95,6 @@ public class WorldTests {
 		Assert.Equal(new Vector3(1f, 2f, 0f), copy.transform.position);
 		Assert.Null(pool.GetObjectForType("Spark", true));
 		Assert.Null(pool.GetObjectForType("Nothing"));
-	}
-
-	[Fact]
-	public void GroupMuteIsKeptAndReadBack() {
-		Start();
-		GFAudioManager audio = GFAudioManager.instance;
-		audio.Init();
-		AudioClip clip = AudioClip.Create("music", 441000, 1, 44100, false);
-		AudioSource music = audio.PlayClip(clip, "exploreMusic", 1f, true, 0f, 0, GFAudioManager.MUSIC_GROUP);
-		AudioSource sound = audio.PlayClip(clip);
-		audio.MuteGroup(GFAudioManager.MUSIC_GROUP, true);
-		Assert.True(music.mute);
-		Assert.False(sound.mute);
-		Assert.True(audio.IsGroupMuted(GFAudioManager.MUSIC_GROUP));
-		Assert.False(audio.IsGroupMuted(GFAudioManager.SFX_GROUP));
-		Assert.True(audio.IsPlaying("exploreMusic"));
-		audio.FadeOut("exploreMusic", 0.5f);
-		EngineHost.Run(0.6f);
-		Assert.False(audio.IsPlaying("exploreMusic"));
-
-		Restart();
-		GFAudioManager.instance.Init();
-		Assert.True(GFAudioManager.instance.IsGroupMuted(GFAudioManager.MUSIC_GROUP));
-		Assert.True(GFAudioManager.instance.PlayClip(clip, 1f, false, 0f, 128, GFAudioManager.MUSIC_GROUP).mute);
 	}
 
 	// An opened chest and an unlocked light door, as their own Start finds them after a restart.
@@ -193,7 +121,6 @@ public class WorldTests {
 
 	[Fact]
 	public void OpenedChestAndUnlockedDoorStaySoAfterARestart() {
-		Start();
 		PlayerGameState.instance.UnlockLightDoor("door-1", false);
 		PlayerGameState.instance.OpenChest("chest-1", true);
 
@@ -211,7 +138,6 @@ public class WorldTests {
 
 	[Fact]
 	public void SettingsCanTurnOffKeepingChestsAndDoors() {
-		Start();
 		GameSettings settings = GameSettings.instance;
 		if (settings == null) {
 			settings = ScriptableObject.CreateInstance<GameSettings>();

@@ -26,10 +26,9 @@ namespace Holoville.HOTween.Core {
 		public void Play() { paused = false; }
 		public void Pause() { paused = true; }
 		public void Restart() { paused = false; complete = false; Goto(0f); }
+		// An endless tween has no end to go to.
 		public void Complete() {
-			if (killed || complete) return;
-			if (settings.loops < 0) settings.loops = 1;
-			Goto(FullDuration);
+			if (!killed && !complete && settings.loops >= 0) Goto(FullDuration);
 		}
 		public virtual void Kill() { killed = true; HOTween.Remove(this); }
 

@@ -2,7 +2,7 @@
 // read from Resources/Languages/<CODE>/<SHEET>.json (a flat JSON object of key: text); the language is kept in PlayerPrefs.
 using System;
 using System.Collections.Generic;
-using System.Text.Json;
+using Newtonsoft.Json;
 using UnityEngine;
 
 public static class Language {
@@ -33,7 +33,7 @@ public static class Language {
 		Dictionary<string, string> map;
 		if (_sheets.TryGetValue(path, out map)) return map;
 		TextAsset asset = Resources.Load<TextAsset>(path);
-		map = asset != null ? JsonSerializer.Deserialize<Dictionary<string, string>>(asset.text) : new Dictionary<string, string>();
+		map = asset != null ? JsonConvert.DeserializeObject<Dictionary<string, string>>(asset.text) : new Dictionary<string, string>();
 		_sheets[path] = map;
 		return map;
 	}

@@ -1,9 +1,8 @@
-// Stands in for the video asset's MediaPlayerCtrl (a device): plays nothing; asked to play, its video ends at once.
+// Stands in for the video asset's MediaPlayerCtrl: the end-of-video event the game unsubscribes from.
 using System;
 using UnityEngine;
 
 public class MediaPlayerCtrl : MonoBehaviour {
-	public event Action OnEnd;
-
-	public void Play() { if (OnEnd != null) OnEnd(); }
+	// No video plays here, so none ends: there is nothing to keep a handler for.
+	public event Action OnEnd { add { } remove { } }
 }

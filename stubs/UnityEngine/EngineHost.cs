@@ -1,8 +1,6 @@
 // Stand-in for the Unity engine, the HOST SIDE: what the engine itself does (frame loop, scene loads, input, reset).
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 
 namespace UnityEngine {
 	public static class EngineHost {
@@ -13,7 +11,8 @@ namespace UnityEngine {
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<ScriptableObject> assets = new List<ScriptableObject>();
 		internal static readonly List<Object> pendingDestroy = new List<Object>();
-		internal static readonly Dictionary<object, Action> scenes = new Dictionary<object, Action>();
+		// A scene by its index and by its name.
+		internal static readonly Dictionary<object, (int index, Action build)> scenes = new Dictionary<object, (int, Action)>();
 		internal static readonly List<object> pendingLoads = new List<object>();
 		internal static readonly List<AsyncOperation> asyncLoads = new List<AsyncOperation>();
 		internal static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
@@ -45,15 +44,14 @@ namespace UnityEngine {
 			foreach (var l in pendingLoads.ToArray()) { pendingLoads.Remove(l); Load(l, false); }
 			foreach (var op in asyncLoads.ToArray()) {
 				if (op.progress < 0.9f) op.progress = 0.9f;
-				else if (op.allowSceneActivation) { asyncLoads.Remove(op); Load(op.scene, true); op.progress = 1f; op.isDone = true; }
+				else if (op.allowSceneActivation) { asyncLoads.Remove(op); Load(op.scene, true); op.progress = 1f; }
 			}
 			foreach (var mb in behaviours.ToArray())
 				if (mb.live && !mb.started && mb.Running) { mb.started = true; Messages.Send(mb, "Start"); }
 			Call("Update");
-			foreach (var c in coroutines.ToArray()) c.Resume(false);
+			foreach (var c in coroutines.ToArray()) c.Resume();
 			foreach (var t in tickers.ToArray()) if (t.Running) ((ITick)t).Tick();
 			Call("LateUpdate");
-			foreach (var c in coroutines.ToArray()) c.Resume(true);
 			while (pendingDestroy.Count > 0) {
 				var list = pendingDestroy.ToArray();
 				pendingDestroy.Clear();
@@ -74,13 +72,15 @@ namespace UnityEngine {
 			return condition();
 		}
 
-		public static void RegisterScene(int index, string name, Action build) { scenes[index] = build; if (name != null) scenes[name] = build; }
-		internal static int IndexOf(object scene) => scene is int i ? i : scenes.Where(p => p.Key is int && p.Value == scenes[scene]).Select(p => (int)p.Key).DefaultIfEmpty(-1).First();
+		public static void RegisterScene(int index, string name, Action build) { scenes[index] = (index, build); if (name != null) scenes[name] = (index, build); }
 		static void Load(object scene, bool additive) {
-			if (!scenes.TryGetValue(scene, out var build)) { Debug.LogError("Level '" + scene + "' couldn't be loaded because it has not been added to the build settings."); return; }
-			if (!additive) foreach (var g in objects.ToArray()) if (g.transform.parentT == null && !g.dontDestroy) DestroyNow(g);
-			Application.loadedLevel = IndexOf(scene);
-			Build(build);
+			if (!scenes.TryGetValue(scene, out var s)) { Debug.LogError("Level '" + scene + "' couldn't be loaded because it has not been added to the build settings."); return; }
+			// An additive load keeps the scene there is, and its number.
+			if (!additive) {
+				foreach (var g in objects.ToArray()) if (g.transform.parentT == null && !g.dontDestroy) DestroyNow(g);
+				Application.loadedLevel = s.index;
+			}
+			Build(s.build);
 		}
 		// Objects made while a scene builds wake together afterwards, as a loaded scene does.
 		static void Build(Action build) {
@@ -98,9 +98,7 @@ namespace UnityEngine {
 
 		// Input set by the host, read through Input.
 		public static void SetMouse(Vector3 screenPosition, bool buttonDown) { Input.mouse = screenPosition; Input.buttons[0] = buttonDown; }
-		public static void SetKey(KeyCode k, bool down) { if (down) Input.keys.Add(k); else Input.keys.Remove(k); }
 		public static void SetButton(string name, bool down) { if (down) Input.named.Add(name); else Input.named.Remove(name); }
-		public static void SetTouches(params Touch[] touches) { Input.touchList = touches ?? new Touch[0]; }
 
 		// Activation: Awake (once) and OnEnable for the behaviours of an object and its active children.
 		internal static void Wake(GameObject g) {
@@ -115,12 +113,13 @@ namespace UnityEngine {
 			if (mb.enabled && !mb.live && !mb.destroyed && mb.go.activeInHierarchy) { mb.live = true; Messages.Send(mb, "OnEnable"); }
 		}
 		internal static void Sleep(GameObject g) {
-			foreach (var c in g.components.ToArray())
-				if (c is MonoBehaviour mb) {
-					mb.StopAllCoroutines();
-					if (mb.live) { mb.live = false; Messages.Send(mb, "OnDisable"); }
-				}
+			foreach (var c in g.components.ToArray()) if (c is MonoBehaviour mb) Disable(mb);
 			foreach (var ch in g.transform.children.ToArray()) if (ch.go.activeSelf) Sleep(ch.go);
+		}
+		// An object going inactive (or away) also stops its coroutines; a behaviour merely disabled keeps them.
+		static void Disable(MonoBehaviour mb) {
+			mb.StopAllCoroutines();
+			if (mb.live) { mb.live = false; Messages.Send(mb, "OnDisable"); }
 		}
 
 		internal static void DestroyNow(Object o) {
@@ -136,8 +135,7 @@ namespace UnityEngine {
 				Debug.LogError("Destroying the transform component is not permitted.");
 			} else if (o is Component c) {
 				if (c is MonoBehaviour mb) {
-					mb.StopAllCoroutines();
-					if (mb.live) { mb.live = false; Messages.Send(mb, "OnDisable"); }
+					Disable(mb);
 					if (mb.awoken) Messages.Send(mb, "OnDestroy");
 					behaviours.Remove(mb);
 				}

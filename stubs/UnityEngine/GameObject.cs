@@ -12,7 +12,6 @@ namespace UnityEngine {
 		public Transform transform { get; }
 		public GameObject gameObject => this;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
 		internal GameObject(string name, bool active) {
 			this.name = name;

@@ -75,11 +75,10 @@ namespace UnityEngine {
 		public bool loop { get => _loop; set => _loop = value; }
 		public bool mute { get => _mute; set => _mute = value; }
 		public int priority { get => _priority; set => _priority = value; }
-		public void Play() => _start = Time.unscaledTime;
 		public void PlayDelayed(float delay) => _start = Time.unscaledTime + delay;
 		public void Stop() => _start = -1;
-		public bool isPlaying => _start >= 0 && _clip != null && Running && Time.unscaledTime >= _start
-			&& (_loop || Time.unscaledTime - _start < _clip.length);
+		// A delayed source counts as playing from the call on, as the engine's does.
+		public bool isPlaying => _start >= 0 && _clip != null && Running && (_loop || Time.unscaledTime - _start < _clip.length);
 	}
 
 	public sealed class ParticleSystem : Component, ITick {

@@ -30,17 +30,15 @@ namespace UnityEngine {
 			return c;
 		}
 		public void StopCoroutine(IEnumerator routine) { foreach (var c in EngineHost.coroutines.ToArray()) if (c.owner == (object)this && c.routine == routine) c.Stop(); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == (object)this) routine.Stop(); }
 		public void StopCoroutine(string methodName) { foreach (var c in EngineHost.coroutines.ToArray()) if (c.owner == (object)this && c.method == methodName) c.Stop(); }
 		public void StopAllCoroutines() { foreach (var c in EngineHost.coroutines.ToArray()) if (c.owner == (object)this) c.Stop(); }
 	}
 
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction {
-		internal enum Wait { Frame, Seconds, EndOfFrame, Child, Until }
+		internal enum Wait { Frame, Seconds, Child }
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
 		internal string method;
@@ -48,41 +46,34 @@ namespace UnityEngine {
 		internal Wait wait;
 		internal float resumeAt;
 		internal int frame;
-		internal Func<bool> until;
 		internal readonly List<Coroutine> parents = new List<Coroutine>();
 
 		internal void Stop() { done = true; EngineHost.coroutines.Remove(this); }
 		internal void Step() {
-			while (true) {
-				bool more;
-				try { more = routine.MoveNext(); } catch (Exception e) { Debug.LogException(e); more = false; }
-				if (done) return;
-				if (!more) { Finish(); return; }
-				frame = EngineHost.frameCount;
-				switch (routine.Current) {
-					case WaitForSeconds w: wait = Wait.Seconds; resumeAt = Time.time + w.seconds; return;
-					case WaitForEndOfFrame _: wait = Wait.EndOfFrame; return;
-					case Coroutine child: if (child.done) { wait = Wait.Frame; return; } wait = Wait.Child; child.parents.Add(this); return;
-					case IEnumerator e:
-						var nested = owner.StartCoroutine(e);
-						if (nested == null || nested.done) { wait = Wait.Frame; return; }
-						wait = Wait.Child; nested.parents.Add(this); return;
-					case AsyncOperation op: wait = Wait.Until; until = () => op.isDone; return;
-					default: wait = Wait.Frame; return;
-				}
+			bool more;
+			try { more = routine.MoveNext(); } catch (Exception e) { Debug.LogException(e); more = false; }
+			if (done) return;
+			if (!more) { Finish(); return; }
+			frame = EngineHost.frameCount;
+			switch (routine.Current) {
+				case WaitForSeconds w: wait = Wait.Seconds; resumeAt = Time.time + w.seconds; return;
+				case Coroutine child: Await(child); return;
+				case IEnumerator e: Await(owner.StartCoroutine(e)); return;
+				default: wait = Wait.Frame; return;
 			}
+		}
+		void Await(Coroutine child) {
+			if (child == null || child.done) { wait = Wait.Frame; return; }
+			wait = Wait.Child; child.parents.Add(this);
 		}
 		void Finish() {
 			done = true;
 			EngineHost.coroutines.Remove(this);
 			foreach (var p in parents) if (!p.done) p.Step();
 		}
-		// Called by the frame loop; endOfFrame picks the WaitForEndOfFrame ones.
-		internal void Resume(bool endOfFrame) {
-			if (done) return;
-			bool go = endOfFrame ? wait == Wait.EndOfFrame : frame < EngineHost.frameCount && (wait == Wait.Frame
-				|| wait == Wait.Seconds && Time.time >= resumeAt - 1e-4f || wait == Wait.Until && until());
-			if (go) Step();
+		// Called by the frame loop after Update: a coroutine resumes no earlier than the frame after it yielded.
+		internal void Resume() {
+			if (!done && frame < EngineHost.frameCount && (wait == Wait.Frame || wait == Wait.Seconds && Time.time >= resumeAt - 1e-4f)) Step();
 		}
 	}
 
@@ -97,7 +88,6 @@ namespace UnityEngine {
 			}
 			return cache[(type, name)] = m;
 		}
-		internal static bool Has(Object o, string name) => Find(o.GetType(), name, o is MonoBehaviour ? typeof(MonoBehaviour) : typeof(ScriptableObject)) != null;
 		internal static void Send(Object o, string name) {
 			var m = Find(o.GetType(), name, o is MonoBehaviour ? typeof(MonoBehaviour) : typeof(ScriptableObject));
 			if (m == null) return;

@@ -25,27 +25,20 @@ namespace UnityEngine {
 			if (obj is Component c) obj = c.gameObject;
 			if (obj is GameObject g) g.dontDestroy = true;
 		}
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static Object FindObjectOfType(Type type) {
-			foreach (var g in EngineHost.objects.ToArray()) {
-				if (!g || !g.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(g)) return g;
-				foreach (var c in g.components) if (type.IsInstanceOfType(c) && c) return c;
-			}
+		// A component of an active object (the game asks for components only).
+		public static T FindObjectOfType<T>() where T : Object {
+			foreach (var g in EngineHost.objects.ToArray())
+				if (g && g.activeInHierarchy) foreach (var c in g.components) if (c is T t && c) return t;
 			return null;
 		}
 
-		public static Object Instantiate(Object original) => Clone(original, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, (position, rotation));
-		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
-		static Object Clone(Object original, (Vector3, Quaternion)? place) {
+		public static Object Instantiate(Object original) => Clone(original);
+		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original);
+		static Object Clone(Object original) {
 			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is GameObject g) return Serializer.CloneHierarchy(g, place, null);
-			if (original is Component c) {
-				var map = new Dictionary<Object, Object>();
-				Serializer.CloneHierarchy(c.gameObject, place, map);
-				return map[c];
-			}
+			var map = new Dictionary<Object, Object>();
+			if (original is GameObject g) return Serializer.CloneHierarchy(g, map);
+			if (original is Component c) { Serializer.CloneHierarchy(c.gameObject, map); return map[c]; }
 			var copy = original.CloneAsset();
 			copy.name = original.name + "(Clone)";
 			return copy;
@@ -60,21 +53,17 @@ namespace UnityEngine {
 
 	public class ScriptableObject : Object {
 		public ScriptableObject() { EngineHost.assets.Add(this); }
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-		public static ScriptableObject CreateInstance(Type type) {
-			var so = (ScriptableObject)Serializer.New(type);
+		public static T CreateInstance<T>() where T : ScriptableObject {
+			var so = (T)Serializer.New(typeof(T));
 			Serializer.ApplyEmpty(so);
+			return Woken(so);
+		}
+		internal override Object CloneAsset() => Woken(base.CloneAsset());
+		static T Woken<T>(T so) where T : Object {
 			Messages.Send(so, "Awake");
 			Messages.Send(so, "OnEnable");
 			return so;
 		}
-		internal override Object CloneAsset() {
-			var so = base.CloneAsset();
-			Messages.Send(so, "Awake");
-			Messages.Send(so, "OnEnable");
-			return so;
-		}
-		public override string ToString() => base.ToString();
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
@@ -91,7 +80,7 @@ namespace UnityEngine {
 namespace UnityEngine.Serialization {
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public sealed class FormerlySerializedAs : System.Attribute {
-		public FormerlySerializedAs(string oldName) { this.oldName = oldName; }
-		public string oldName { get; }
+		// The JSON assets here use the current names only.
+		public FormerlySerializedAs(string oldName) { }
 	}
 }

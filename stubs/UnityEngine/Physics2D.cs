@@ -51,9 +51,9 @@ namespace UnityEngine {
 		}
 	}
 	public sealed class PolygonCollider2D : Collider2D {
-		[SerializeField] Vector2[] _points = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
-		public Vector2[] points { get => _points; set => _points = value; }
-		internal override Vector2[] WorldPolygon() => _points.Select(W).ToArray();
+		// Its points are the engine's default square (nothing sets them here).
+		static readonly Vector2[] Points = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
+		internal override Vector2[] WorldPolygon() => Points.Select(W).ToArray();
 	}
 
 	public struct RaycastHit2D {
@@ -62,21 +62,19 @@ namespace UnityEngine {
 	}
 
 	public static class Physics2D {
-		internal const int DefaultRaycastLayers = ~4;
 		static IEnumerable<Collider2D> Colliders(int mask) => EngineHost.objects.Where(g => g.activeInHierarchy && (mask & (1 << g.layer)) != 0)
 			.SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled && !c.destroyed).ToArray();
 
-		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) {
+		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask) {
 			var d = direction.normalized;
-			float len = float.IsInfinity(distance) ? 1e6f : distance;
 			var hits = new List<RaycastHit2D>();
 			foreach (var c in Colliders(layerMask)) {
-				float t = Enter(c, origin, d, len);
+				float t = Enter(c, origin, d, distance);
 				if (t >= 0) hits.Add(new RaycastHit2D { collider = c, distance = t });
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
-		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
+		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask) =>
 			Colliders(layerMask).Where(c => {
 				if (c.Circle(out var cc, out var r)) return (cc - point).magnitude <= r + radius;
 				var p = c.WorldPolygon();

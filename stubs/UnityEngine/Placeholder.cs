@@ -21,7 +21,7 @@ namespace UnityEngine {
 				if (t == typeof(GameObject)) { f.SetValue(c, Child(c, f.Name).gameObject); continue; }
 				if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || !Concrete(t)) continue;
 				var child = Child(c, f.Name);
-				var v = t == typeof(Transform) ? child : child.gameObject.GetComponent(t) ?? child.gameObject.AddComponent(t);
+				var v = t == typeof(Transform) ? child : child.gameObject.AddComponent(t);
 				f.SetValue(c, v);
 				Fill(v, depth - 1);
 			}

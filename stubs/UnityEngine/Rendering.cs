@@ -4,17 +4,15 @@ using System.Linq;
 
 namespace UnityEngine {
 	public sealed class Camera : Behaviour {
-		[SerializeField] bool _orthographic = true;
-		[SerializeField] float _orthographicSize = 5f;
 		[SerializeField] int _cullingMask = -1;
-		public bool orthographic { get => _orthographic; set => _orthographic = value; }
-		public float orthographicSize { get => _orthographicSize; set => _orthographicSize = value; }
 		public int cullingMask { get => _cullingMask; set => _cullingMask = value; }
 		public int pixelWidth => Screen.width;
 		public int pixelHeight => Screen.height;
 		public static Camera[] allCameras => EngineHost.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Camera>()).Where(c => c.enabled && !c.destroyed).ToArray();
-		public static Camera main { get { var all = allCameras; return all.FirstOrDefault(c => c.tag == "MainCamera") ?? all.FirstOrDefault(); } }
-		float Unit => 2f * _orthographicSize / pixelHeight;
+		public static Camera main { get { var all = allCameras; return all.FirstOrDefault(c => c.tag == "MainCamera"); } }
+		// World units a pixel spans: the 2D Toolkit camera beside it sets the projection to one unit a pixel
+		// at zoom 1 (as its ScreenExtents tell the game); a bare camera has the engine's orthographic size of 5.
+		float Unit { get { var tk = GetComponent<tk2dCamera>(); return tk != null ? 1f / tk.ZoomFactor : 10f / pixelHeight; } }
 		public Vector3 ScreenToWorldPoint(Vector3 p) =>
 			transform.position + transform.rotation * new Vector3((p.x - pixelWidth / 2f) * Unit, (p.y - pixelHeight / 2f) * Unit, p.z);
 		public Vector3 WorldToScreenPoint(Vector3 p) {

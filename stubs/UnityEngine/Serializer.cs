@@ -20,7 +20,7 @@ namespace UnityEngine {
 		static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 		static bool IsPlainSerializable(Type t) => t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly
 			&& !t.IsAbstract && !t.IsGenericType && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t);
-		internal static bool IsSerializableType(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+		static bool IsSerializableType(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
 			|| t.IsArray && t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType())
 			|| IsList(t) && IsSerializableType(t.GetGenericArguments()[0]) || IsPlainSerializable(t);
 		internal static FieldInfo[] Fields(Type type) {
@@ -71,8 +71,7 @@ namespace UnityEngine {
 		}
 
 		// Instantiate: copies a GameObject with its children and components; references inside point at the copy.
-		internal static GameObject CloneHierarchy(GameObject original, (Vector3 p, Quaternion r)? place, Dictionary<Object, Object> map) {
-			map ??= new Dictionary<Object, Object>();
+		internal static GameObject CloneHierarchy(GameObject original, Dictionary<Object, Object> map) {
 			var pairs = new List<(Component, Component)>();
 			GameObject Make(GameObject g, Transform parent) {
 				var n = new GameObject(g.name, parent != null && g.activeSelf) { layer = g.layer, tag = g.tag, hideFlags = g.hideFlags };
@@ -85,8 +84,8 @@ namespace UnityEngine {
 			}
 			var root = Make(original, null);
 			root.name = original.name + "(Clone)";
-			root.transform.lp = place?.p ?? original.transform.position;
-			root.transform.lr = place?.r ?? original.transform.rotation;
+			root.transform.lp = original.transform.position;
+			root.transform.lr = original.transform.rotation;
 			foreach (var (c, nc) in pairs) CopyFields(c, nc, map);
 			root.SetActive(original.activeSelf);
 			return root;

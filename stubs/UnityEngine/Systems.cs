@@ -58,7 +58,6 @@ namespace UnityEngine {
 	public sealed class AsyncOperation : YieldInstruction {
 		internal object scene;
 		public float progress { get; internal set; }
-		public bool isDone { get; internal set; }
 		public bool allowSceneActivation { get; set; } = true;
 	}
 
@@ -70,7 +69,7 @@ namespace UnityEngine {
 			values = new Dictionary<string, object>();
 			if (!System.IO.File.Exists(File)) return;
 			foreach (var p in JsonConvert.DeserializeObject<Dictionary<string, object>>(System.IO.File.ReadAllText(File)))
-				values[p.Key] = p.Value is long l ? (object)(int)l : p.Value is double d ? (object)(float)d : p.Value;
+				values[p.Key] = p.Value is long l ? (object)(int)l : p.Value;
 		}
 		public static void Save() {
 			Directory.CreateDirectory(Application.persistentDataPath);
@@ -86,13 +85,11 @@ namespace UnityEngine {
 
 	public class TextAsset : Object {
 		public string text { get; internal set; }
-		public override string ToString() => text;
 	}
 
 	public static class Resources {
 		internal static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static Object Load(string path, Type type) {
 			if (cache.TryGetValue((path, type), out var hit) && hit) return hit;
 			string root = Path.Combine(AppContext.BaseDirectory, "Resources", path), json = root + ".json", txt = root + ".txt";
@@ -108,35 +105,34 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum KeyCode { None = 0, LeftControl = 306 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum KeyCode { LeftControl = 306 }
+	public enum TouchPhase { Began }
 	public struct Touch {
-		public Vector2 position { get; set; }
-		public TouchPhase phase { get; set; }
+		public TouchPhase phase { get; }
 	}
 
 	public static class Input {
 		internal static Vector3 mouse;
 		internal static bool[] buttons = new bool[3], prevButtons = new bool[3];
-		internal static HashSet<KeyCode> keys = new HashSet<KeyCode>();
 		internal static HashSet<string> named = new HashSet<string>(), prevNamed = new HashSet<string>();
-		internal static Touch[] touchList = new Touch[0];
-		internal static void Reset() { mouse = Vector3.zero; buttons = new bool[3]; prevButtons = new bool[3]; keys.Clear(); named.Clear(); prevNamed.Clear(); touchList = new Touch[0]; }
+		internal static void Reset() { mouse = Vector3.zero; buttons = new bool[3]; prevButtons = new bool[3]; named.Clear(); prevNamed.Clear(); }
 		internal static void EndFrame() { prevButtons = (bool[])buttons.Clone(); prevNamed = new HashSet<string>(named); }
 		public static Vector3 mousePosition => mouse;
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool GetMouseButton(int button) => buttons[button];
 		public static bool GetMouseButtonDown(int button) => buttons[button] && !prevButtons[button];
 		public static bool GetMouseButtonUp(int button) => !buttons[button] && prevButtons[button];
-		public static bool GetKey(KeyCode key) => keys.Contains(key);
+		// The program runs as a device build: no keyboard (the game reads one in the editor only).
+		public static bool GetKey(KeyCode key) => false;
 		public static bool GetButtonDown(string name) => named.Contains(name) && !prevNamed.Contains(name);
 		public static bool GetButtonUp(string name) => !named.Contains(name) && prevNamed.Contains(name);
-		public static Touch[] touches => (Touch[])touchList.Clone();
+		// No touchscreen on this platform (the game reads touches on phones only); the mouse stands for the finger.
+		public static Touch[] touches => new Touch[0];
 		public static string[] GetJoystickNames() => new string[0];
 	}
 
-	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
-	public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+	public enum FullScreenMovieControlMode { Hidden = 3 }
+	public enum FullScreenMovieScalingMode { AspectFill = 2, Fill = 3 }
 	public static class Handheld {
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode) {
 			Debug.Log("Full-screen movie: " + path);
@@ -148,7 +144,7 @@ namespace UnityEngine {
 
 	public struct LayerMask {
 		static readonly string[] names = new string[32];
-		static LayerMask() { names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI"; names[8] = "HitTargets"; names[9] = "GUI"; names[10] = "Tutorial"; }
+		static LayerMask() { names[0] = "Default"; names[5] = "UI"; names[8] = "HitTargets"; names[9] = "GUI"; names[10] = "Tutorial"; }
 		public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
 		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
 	}

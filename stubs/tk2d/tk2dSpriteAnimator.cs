@@ -1,11 +1,7 @@
-// Stands in for 2D Toolkit's tk2dSpriteAnimator: plays named clips (by name, from a frame) on the sprite beside it.
-using System.Collections.Generic;
+// Stands in for 2D Toolkit's tk2dSpriteAnimator: plays named clips on the sprite beside it (no frames are drawn).
 using UnityEngine;
 
 public class tk2dSpriteAnimator : MonoBehaviour {
-	// The clips it can play; a name not among them gets a blank clip of a few frames, as the host's placeholders do.
-	public List<tk2dSpriteAnimationClip> clips;
-	public int CurrentFrame { get; private set; }
 	public tk2dSpriteAnimationClip CurrentClip { get; private set; }
 
 	public tk2dBaseSprite Sprite {
@@ -16,21 +12,16 @@ public class tk2dSpriteAnimator : MonoBehaviour {
 	}
 
 	public void PlayFromFrame(int frame) {
-		PlayFromFrame(CurrentClip != null ? CurrentClip.name : clips.Count > 0 ? clips[0].name : "default", frame);
+		PlayFromFrame(CurrentClip != null ? CurrentClip.name : "default", frame);
 	}
 
+	// Clips are blank placeholders: each name asked for is a clip of a few frames.
 	public void PlayFromFrame(string name, int frame) {
-		CurrentClip = clips.Find(c => c.name == name);
-		if (CurrentClip == null) {
-			CurrentClip = new tk2dSpriteAnimationClip { name = name };
-			clips.Add(CurrentClip);
-		}
-		CurrentFrame = Mathf.Clamp(frame, 0, CurrentClip.frames.Length - 1);
+		CurrentClip = new tk2dSpriteAnimationClip { name = name };
 	}
 }
 
 // Stands in for 2D Toolkit's tk2dSpriteAnimationClip: a name, a rate and the sprite id of each frame.
-[System.Serializable]
 public class tk2dSpriteAnimationClip {
 	public string name;
 	public float fps = 30f;

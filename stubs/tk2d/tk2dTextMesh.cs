@@ -3,19 +3,14 @@
 using System.Text;
 using UnityEngine;
 
+[RequireComponent(typeof(MeshRenderer))]
 public class tk2dTextMesh : MonoBehaviour {
-	public const float GlyphWidth = 10f, LineHeight = 20f;
+	const float GlyphWidth = 10f, LineHeight = 20f;
 
 	[SerializeField] string _text = "";
 	[SerializeField] Color _color = Color.white;
 	[SerializeField] Vector3 _scale = Vector3.one;
 	public int wordWrapWidth;
-
-	protected virtual void Awake() {
-		if (GetComponent<Renderer>() == null) {
-			gameObject.AddComponent<MeshRenderer>();
-		}
-	}
 
 	public string text { get { return _text; } set { _text = value; } }
 	public Color color { get { return _color; } set { _color = value; } }

@@ -11,24 +11,24 @@ public class tk2dUIItem : MonoBehaviour {
 	public event Action<tk2dUIItem> OnDownUIItem;
 	public event Action<tk2dUIItem> OnClickUIItem;
 
-	public bool IsPressed { get; private set; }
+	bool _pressed;
 
 	// A press reaches only an enabled item in an active object, as a touch would.
 	public void SimulateDown() {
 		if (!enabled || !gameObject.activeInHierarchy) {
 			return;
 		}
-		IsPressed = true;
+		_pressed = true;
 		if (OnDown != null) OnDown();
 		if (OnDownUIItem != null) OnDownUIItem(this);
 	}
 
 	// Ends a press: up, then click when released over the item, then release.
 	public void SimulateUp(bool click) {
-		if (!IsPressed) {
+		if (!_pressed) {
 			return;
 		}
-		IsPressed = false;
+		_pressed = false;
 		if (OnUp != null) OnUp();
 		if (click) {
 			if (OnClick != null) OnClick();
