@@ -19,11 +19,6 @@ public class BattleScene {
 		}
 		ActionEffect.noTapAttemptsDefense = ActionEffect.noTapAttemptsOffense = 0;
 		BattleHelper.useCriticalDamage = true;
-		// An earlier world's ring went without its OnDestroy (EngineHost.Reset sends none): its
-		// listeners (a battle state left waiting) go now, as they would have with its scene.
-		if ((object)PlayerActionSelector.instance != null && PlayerActionSelector.instance == null) {
-			typeof(PlayerActionSelector).GetMethod("OnDestroy", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PlayerActionSelector.instance, null);
-		}
 		game = WorldScene.Level(roomCount, party);
 		battle = game.battleController;
 		pool = game.transform.parent.GetComponentInChildren<ObjectPool>(true);

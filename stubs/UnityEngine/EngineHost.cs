@@ -22,6 +22,9 @@ namespace UnityEngine {
 		internal static event Action Resetting;
 
 		public static void Reset(string dataPath = null, int seed = 0) {
+			// The program quits: every behaviour hears OnApplicationQuit, then the objects go with OnDisable and OnDestroy.
+			foreach (var mb in behaviours.ToArray()) if (!mb.destroyed) Messages.Send(mb, "OnApplicationQuit");
+			foreach (var g in objects.ToArray()) if (!g.destroyed && g.transform.parentT == null) DestroyNow(g);
 			foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
 			foreach (var a in assets) a.destroyed = true;
 			objects.Clear(); assets.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); pendingDestroy.Clear();
