@@ -70,11 +70,17 @@ public static class WorldScene {
 		BattleCharacter bc = who == Character.Steven ? (BattleCharacter)Fighter<StevenBC>(name, parent, position, MemberClips) : Fighter<GemBC>(name, parent, position, MemberClips);
 		if (bc is GemBC) {
 			(bc as GemBC).character = who;
+			// The voice a gem answers an item with (there is no audio: a blank clip's name).
+			(bc as GemBC).givenItemSounds.Add("vo_" + name.ToLower() + "_thanks");
 		}
 		bc.gameObject.AddComponent<Follow>();
 		PlayerCharacter pc = bc.gameObject.AddComponent<PlayerCharacter>();
 		pc.character = who;
 		pc.canUseItems = who == Character.Steven;
+		if (bc is GemBC) {
+			// The health panel a tap on the gem slides in.
+			bc.gameObject.AddComponent<GemHealthTap>();
+		}
 		return pc;
 	}
 

@@ -113,18 +113,44 @@ public class GameController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Uses an item outside battle: the leader uses it up on the chosen character, or on all the
-	/// gems when it targets all (item effects feed gems: their voices, their health panels).
+	/// Uses an item outside battle: the leader uses it up on all the gems when it targets all, on
+	/// the gem whose health panel the player taps when it targets one ally (the gems' panels show
+	/// until then), else on the chosen character. Item effects feed gems: their voices, their panels.
 	/// </summary>
 	public void HandleOutsideActionSelected(PlayerCharacter character, IAction action, bool closeSelector = true) {
 		if (closeSelector) {
 			PlayerActionSelector.ForceClose();
 		}
 		Consumable item = action as Consumable;
+		if (item.targetCount == TargetCount.Single && item.targetType == TargetType.Ally) {
+			StartCoroutine(UseOnTappedGem(item));
+			return;
+		}
+		UseItem(item, item.targetCount == TargetCount.All ? partyBC.FindAll(bc => bc is GemBC) : new List<BattleCharacter>() { character.battleChar });
+	}
+
+	private IEnumerator UseOnTappedGem(Consumable item) {
+		GemHealthTap chosen = null;
+		Action<GemHealthTap> choose = tap => chosen = tap;
+		List<GemHealthTap> panels = party.FindAll(pc => pc.gemHealthTap != null).ConvertAll(pc => pc.gemHealthTap);
+		foreach (GemHealthTap panel in panels) {
+			panel.Down += choose;
+			panel.Show();
+		}
+		while (chosen == null) {
+			yield return null;
+		}
+		foreach (GemHealthTap panel in panels) {
+			panel.Down -= choose;
+			panel.Hide();
+		}
+		UseItem(item, new List<BattleCharacter>() { chosen.gem.battleChar });
+	}
+
+	private void UseItem(Consumable item, List<BattleCharacter> targets) {
 		PlayerGameState.instance.activeInventory.RemoveItem(item, 1, true);
 		numItemsUsed++;
-		List<BattleCharacter> targets = item.targetCount == TargetCount.All ? partyBC.FindAll(bc => bc is GemBC) : new List<BattleCharacter>() { character.battleChar };
-		ActionEffect effect = ObjectPool.instance.GetObjectForType(item.effect.name, false, character.transform.position).GetComponent<ActionEffect>();
+		ActionEffect effect = ObjectPool.instance.GetObjectForType(item.effect.name, false, leader.transform.position).GetComponent<ActionEffect>();
 		effect.Init(leader.battleChar, targets, null, item);
 		StartCoroutine(WaitForActionEffect(effect));
 	}

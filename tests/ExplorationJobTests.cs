@@ -233,7 +233,6 @@ public class ExplorationJobTests : EngineTest {
 	public void HealingPoolHealsTheFollowersOnceWhenTapped() {
 		Level();
 		PlayerCharacter garnet = scene.Member(Character.Garnet);
-		garnet.gameObject.AddComponent<GemHealthTap>();
 		HealingPool pool = Tappable<HealingPool>("HealingPool", new Vector3(0f, 60f, 0f));
 		pool.uiItem = pool.GetComponent<tk2dUIItem>();
 		pool.animator = pool.gameObject.AddComponent<Animator>();

@@ -17,7 +17,6 @@ public class ItemsJobTests : EngineTest {
 		steven = scene.Member(Character.Steven);
 		garnet = scene.Member(Character.Garnet);
 		Fighter(garnet).animator.AddClip("healed", 6);
-		(Fighter(garnet) as GemBC).givenItemSounds.Add("vo_garnet_thanks");
 		room = scene.game.roomMap.rooms[0];
 		enemy = scene.Enemy(room, "Scorpion", "attack");
 	}
@@ -63,16 +62,21 @@ public class ItemsJobTests : EngineTest {
 
 	// The level awake outside battle, Garnet's health panel ready to show.
 	GemHealthTap AtTheField() {
-		GemHealthTap tap = garnet.gameObject.AddComponent<GemHealthTap>();
+		GemHealthTap tap = garnet.GetComponent<GemHealthTap>();
 		WorldScene.Wake(scene.game);
 		return tap;
 	}
 
-	// An item used outside battle, as the explore backpack does; true once it has played.
-	bool UseOutside(Consumable item, PlayerCharacter on, float maxSeconds = 10f) {
+	// An item used from Steven's backpack outside battle, as the explore ring does; one for a single
+	// ally goes to the gem whose health panel is tapped. True once it has played.
+	bool UseOutside(Consumable item, PlayerCharacter on = null, float maxSeconds = 10f) {
 		bool done = false;
 		scene.game.ActionEffectCompleted += () => done = true;
-		scene.game.HandleOutsideActionSelected(on, item);
+		scene.game.HandleOutsideActionSelected(steven, item);
+		if (on != null) {
+			Assert.True(EngineHost.RunUntil(() => on.gemHealthTap.gui != null, 2f));
+			on.gemHealthTap.gui.uiItem.SimulateClick();
+		}
 		return EngineHost.RunUntil(() => done, maxSeconds);
 	}
 
@@ -260,7 +264,7 @@ public class ItemsJobTests : EngineTest {
 		garnet.battleChar.stats.hitPoints = 12;
 		bool shown = false;
 		garnet.battleChar.Healed += amount => shown = tap.gui != null;
-		Assert.True(UseOutside(breakfast, steven));
+		Assert.True(UseOutside(breakfast));
 		Assert.Equal(30, HitPoints(garnet));
 		Assert.True(shown);
 	}
@@ -374,7 +378,9 @@ public class ItemsJobTests : EngineTest {
 
 		bool done = false;
 		scene.game.ActionEffectCompleted += () => done = true;
-		scene.game.HandleOutsideActionSelected(garnet, xp);
+		scene.game.HandleOutsideActionSelected(steven, xp);
+		Assert.True(EngineHost.RunUntil(() => garnet.gemHealthTap.gui != null, 2f));
+		garnet.gemHealthTap.gui.uiItem.SimulateClick();
 		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<LevelUpPopup>() != null, 10f));
 		// -1 gives just what the next level needs: 70 of 100.
 		Assert.Equal(2, level.level);

@@ -325,7 +325,7 @@ public class MenusJobTests : EngineTest {
 	[Fact]
 	public void TappingAGemOutsideBattleShowsItsPanelForTwoSecondsFromTheLastTap() {
 		scene = new BattleScene(1, Steven, Garnet);
-		GemHealthTap tap = scene.Member(Garnet).gameObject.AddComponent<GemHealthTap>();
+		GemHealthTap tap = scene.Member(Garnet).GetComponent<GemHealthTap>();
 		WorldScene.Wake(scene.game);
 		tap.gem.uiItem.SimulateClick();
 		EngineHost.Run(0.3f);
