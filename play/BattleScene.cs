@@ -68,7 +68,8 @@ public class BattleScene {
 	}
 
 	// The standard prefabs, made once for the engine's world: banners, hit numbers, labels, cursors,
-	// the tap star, the projectile target and the tutorial hand, messages, the gem death and health
+	// the tap star, the projectile target and the tutorial hand, messages, Steven's question mark,
+	// loot drops and their names, the gem death and health
 	// panel, the ring's buttons, the item and status sprites, the effects of the party's and the
 	// scorpion's abilities (Resources/Abilities) and of the items (ItemDatabase), the dialogue box
 	// and the level-up menu.
@@ -91,7 +92,15 @@ public class BattleScene {
 		star.particlePrefab = Make<ParticleSystem>("Star_Particles").gameObject;
 		made.Add(star);
 		made.Add(star.particlePrefab.transform);
-		made.Add(Make<BattleMessage>("BattleMessage"));
+		// A message goes back to the pool when its own SelfDestruct's time is up.
+		SelfDestruct life = Make<SelfDestruct>("BattleMessage", 0);
+		life.destructType = SelfDestructType.Pool;
+		BattleMessage message = life.gameObject.AddComponent<BattleMessage>();
+		Placeholder.Fill(message, 2);
+		made.Add(message);
+		made.Add(Make<Transform>("Steven_QuestionMark"));
+		made.Add(Make<LootDrop>("ItemDrop"));
+		made.Add(Make<ItemDropDescription>("ItemDrop_Description"));
 		made.Add(Make<GemDeath>("Gem_Death"));
 		made.Add(Make<GemGUI>("GemGUI", 3));
 		made.Add(Make<ActionButton>("ActionButton"));

@@ -31,15 +31,19 @@ public static class Program {
 			}
 			Show();
 		}
+		EngineHost.Quit();
 		return 0;
 	}
 
-	// What the engine does on launch: the prefabs, the scenes of the build (0 the boot, 2 the level),
-	// and the first scene loaded.
+	// What the engine does on launch: the prefabs, the scenes of the build (0 the boot, 1 the title
+	// screen, 2 the level under its LevelDatabase scene name, 3 the loading screen), and the first
+	// scene loaded.
 	public static void Start() {
 		BattleScene.Stock();
 		EngineHost.RegisterScene(0, "Boot", Boot);
-		EngineHost.RegisterScene(2, "Level", Level);
+		EngineHost.RegisterScene(1, "TitleScreen", Title);
+		EngineHost.RegisterScene(2, Resources.Load<LevelDatabase>("LevelDatabase").levels[0].sceneName, Level);
+		EngineHost.RegisterScene(3, "LoadingScreen", () => new GameObject("LoadingScreen").AddComponent<LoadingScreenController>());
 		Application.LoadLevel(0);
 	}
 
@@ -53,8 +57,19 @@ public static class Program {
 		preparation.videoManager = WorldScene.Add<MediaPlayerCtrl>("VideoManager", new GameObject("Videos").transform, Vector3.zero);
 	}
 
+	// The title screen: its controller and the settings menu, whose language arrows are wired to it
+	// as the scene wires them.
+	static void Title() {
+		new GameObject("TitleScreen").AddComponent<TitleScreenController>();
+		SettingsMenu settings = Placeholder.Create<SettingsMenu>("SettingsMenu");
+		settings.languages.AddRange(new[] { LanguageCode.EN, LanguageCode.FR });
+		settings.nextLanguageButton.OnClick += settings.LanguageButtonRight;
+		settings.prevLanguageButton.OnClick += settings.LanguageButtonLeft;
+	}
+
 	// The level: the party of four with their abilities in the start room; a chest in the room to
-	// the east; two scorpions in the room after it.
+	// the east; two scorpions (from the pool's prefab, spawned by the encounter), each dropping a
+	// Heal Potion, in the room after it, with a blue light door beyond whose key the level doesn't hold.
 	static void Level() {
 		BattleScene scene = new BattleScene(3, Character.Steven, Character.Garnet, Character.Amethyst, Character.Pearl);
 		PlayerGameState.instance.SetActiveLevel(LevelDatabase.instance.levels[0]);
@@ -64,21 +79,39 @@ public static class Program {
 		}
 		Room battleRoom = scene.game.roomMap.rooms[2];
 		WorldScene.Chest("chest-1", scene.game.roomMap.rooms[1], new Vector3(60f, 0f, 0f)).items.Add(ItemDatabase.instance.GetItemByName("Heal Potion"));
-		Ability sting = Resources.Load<Ability>("Abilities/Scorpion_Sting");
-		BattleCharacter[] enemies = { scene.Enemy(battleRoom, "Scorpion_1", "attack"), scene.Enemy(battleRoom, "Scorpion_2", "attack") };
-		foreach (BattleCharacter enemy in enemies) {
-			enemy.stats.baseHitPoints = 20;
+		BattleCharacter scorpion = scene.EnemyPrefab<BattleCharacter>("Scorpion", 10, "attack");
+		scorpion.stats.baseHitPoints = 20;
+		scorpion.abilities.Add(Resources.Load<Ability>("Abilities/Scorpion_Sting"));
+		LootDropper loot = scorpion.gameObject.AddComponent<LootDropper>();
+		loot.items.Add(ItemDatabase.instance.GetItemByName("Heal Potion"));
+		loot.chances.Add(100);
+		loot.dropBitsChance = 0f;
+		EncounterEvent encounter = scene.Encounter(battleRoom);
+		for (int i = 0; i < 2; i++) {
+			EnemyDefinition enemy = WorldScene.Add<EnemyDefinition>("Scorpion_" + (i + 1), battleRoom.transform, battleRoom.transform.position + new Vector3(150f + 60f * i, 0f, 0f));
+			enemy.enemyPrefab = scorpion.gameObject;
+			enemy.direction = Direction.West;
 			enemy.xpReward = 10;
-			enemy.abilities.Add(sting);
+			encounter.encounter.enemies.Add(enemy);
 		}
-		scene.Encounter(battleRoom, enemies);
+		LightDoor door = WorldScene.Add<LightDoor>("LightDoor", battleRoom.transform, battleRoom.transform.position + new Vector3(270f, 0f, 0f));
+		door.room = battleRoom;
+		Placeholder.Fill(door);
+		door.guid = "door-1";
+		door.direction = Direction.East;
+		door.keyPad.lightDoor = door;
 		scene.game.transform.parent.gameObject.SetActive(true);
 	}
 
 	// What the screen shows (there is no rendering): the room, hit points, the battle's state and
-	// stars, the open ring's actions and the backpack.
+	// stars, the open ring's actions, the pause or game-over screen and the backpack; out of the
+	// level, the title or loading screen.
 	static void Show() {
 		GameController game = GameController.instance;
+		if (game == null) {
+			Console.WriteLine(UnityEngine.Object.FindObjectOfType<TitleScreenController>() != null ? "[TitleScreen] language " + Language.CurrentLanguage() : "[LoadingScreen]");
+			return;
+		}
 		BattleController battle = game.battleController;
 		Converter<BattleCharacter, string> hitPoints = c => c.name + " " + c.stats.hitPoints + "/" + c.stats.calculatedHitPoints;
 		string screen = "[" + game.curRoom.name + "] " + string.Join(", ", game.partyBC.ConvertAll(hitPoints));
@@ -88,6 +121,12 @@ public static class Program {
 		ActionSelector ring = PlayerActionSelector.instance.actionSelector;
 		if (ring.gameObject.activeSelf) {
 			screen += " | ring: " + string.Join(", ", ring.GetAllActionButtons().FindAll(b => b.gameObject.activeSelf && b.action != null).ConvertAll(b => b.action.actionName)) + ", itemsButton";
+		}
+		if (GUICamera.instance.pauseScreen.gameObject.activeSelf) {
+			screen += " | pause screen: resumeButton, retryButton, exitButton";
+		}
+		if (GUICamera.instance.gameOverScreen.gameObject.activeSelf) {
+			screen += " | game over: retryButton, exitButton";
 		}
 		PlayerInventory backpack = PlayerInventory.instance;
 		screen += " | backpack: " + (backpack.ItemList.Count == 0 ? "empty" : string.Join(", ", backpack.ItemList.ConvertAll(i => i.itemName + " x" + backpack.GetNumItems(i))));

@@ -7,7 +7,7 @@ using UnityEngine;
 public static class WorldScene {
 	// The blank clips every fighter has (the idles loop), and those of the party's attacks, backpack and chests.
 	static readonly string[] Clips = { "idle", "idle_battle", "idle_hurt", "hit", "activate", "death", "run_side" };
-	static readonly string[] MemberClips = { "attack1", "attack2", "ukulele", "revive", "shrug", "cbbp_intro", "cbbp_idle", "cbbp_outro",
+	static readonly string[] MemberClips = { "attack1", "attack2", "ukulele", "shrug", "cbbp_intro", "cbbp_idle", "cbbp_outro",
 		"cbbp_itemSelect", "searchChest", "itemCollect_intro", "itemCollect_hold", "itemCollect_outro" };
 
 	public static GameController Build(int roomCount, params Character[] members) {
@@ -34,8 +34,6 @@ public static class WorldScene {
 		gui.battleGUI = Add<BattleGUI>("battleGUI", gui.transform, Vector3.zero);
 		Placeholder.Fill(gui.battleGUI, 2);
 		gui.battleGUI.stevenGUI.starCountText.text = "0";
-		gui.gameOverScreen = Add<PauseScreen>("gameOverScreen", gui.transform, Vector3.zero);
-		gui.gameOverScreen.gameObject.SetActive(false);
 		gui.cinemaBars = Placeholder.Create<CinemaBars>("cinemaBars", gui.transform);
 		Add<ObjectPool>("ObjectPool", level, Vector3.zero);
 		RoomMap map = gc.roomMap = Add<RoomMap>("RoomMap", level, Vector3.zero);
@@ -54,6 +52,13 @@ public static class WorldScene {
 		for (int i = 0; i < members.Length; i++) {
 			gc.party.Add(Member(members[i], level, new Vector3(-40f * i, -40f, 0f)));
 		}
+		// The HUD's pause button and wallet, the pause screen, and the same screen laid out for a
+		// lost battle (retry or exit).
+		gui.pauseButton = Placeholder.Create<PauseButton>("PauseButton", gui.transform);
+		gui.currencyCounter = Placeholder.Create<CurrencyCounter>("CurrencyCounter", gui.transform);
+		gui.pauseScreen = PauseScreen("PauseScreen", gui.transform, gc);
+		gui.gameOverScreen = PauseScreen("gameOverScreen", gui.transform, gc);
+		gui.gameOverScreen.resumeButton.gameObject.SetActive(false);
 		return gc;
 	}
 
@@ -74,6 +79,9 @@ public static class WorldScene {
 			(bc as GemBC).givenItemSounds.Add("vo_" + name.ToLower() + "_thanks");
 		}
 		bc.gameObject.AddComponent<Follow>();
+		bc.gameObject.AddComponent<CharacterBadges>();
+		// Longer than GemBC's wait into it before its fade.
+		bc.animator.AddClip("revive", 45);
 		PlayerCharacter pc = bc.gameObject.AddComponent<PlayerCharacter>();
 		pc.character = who;
 		pc.canUseItems = who == Character.Steven;
@@ -114,6 +122,27 @@ public static class WorldScene {
 		bc.animator.AddClip("jump", 15);
 		go.SetActive(true);
 		return bc;
+	}
+
+	// A pause screen (asleep): its toggles and buttons, a stats panel for each party member and the
+	// badge grid, its tile a BadgeContentItem that is its own button.
+	static PauseScreen PauseScreen(string name, Transform parent, GameController gc) {
+		PauseScreen screen = Add<PauseScreen>(name, parent, Vector3.zero);
+		screen.gameObject.SetActive(false);
+		CharacterStatsPanels panels = screen.characterStatsPanels = Add<CharacterStatsPanels>("Panels", screen.transform, Vector3.zero);
+		foreach (PlayerCharacter member in gc.party) {
+			CharacterStatsPanels.Panel panel = Add<CharacterStatsPanels.Panel>(member.character + "Panel", panels.transform, Vector3.zero);
+			Placeholder.Fill(panel, 3);
+			panels.panels.Add(panel);
+		}
+		BadgeCollectionGUI grid = panels.badgeCollection = screen.badgeCollectionGUI = Add<BadgeCollectionGUI>("Badges", screen.transform, Vector3.zero);
+		grid.prefabItem = Add<tk2dUILayout>("Tile", grid.transform, Vector3.zero);
+		BadgeContentItem tile = Add<BadgeContentItem>("Item", grid.prefabItem.transform, Vector3.zero);
+		tile.uiItem = tile.gameObject.AddComponent<tk2dUIItem>();
+		Placeholder.Fill(tile, 2);
+		Placeholder.Fill(grid, 2);
+		Placeholder.Fill(screen, 2);
+		return screen;
 	}
 
 	// A treasure chest in the room that a tap opens (its lid's idle and open clips blank); its

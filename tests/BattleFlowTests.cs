@@ -84,4 +84,29 @@ public class BattleFlowTests : EngineTest {
 		Assert.True(garnet.battleChar.properties.isFallen);
 		Assert.Equal(1, battle.numFalls[Character.Garnet]);
 	}
+
+	// In the start's level: the party, down to 1 hit point each, falls to the scorpions in the last
+	// room; the game-over screen's Retry loads the level again, the party whole in the first room.
+	[Fact]
+	public void StartsLostBattleRetriesTheLevelFromItsFirstRoom() {
+		Program.Start();
+		Assert.True(EngineHost.RunUntil(() => GameController.instance != null && GameController.instance.isInputEnabled, 10f));
+		GameController.instance.partyBC.ForEach(c => c.stats.hitPoints = 1);
+		WorldScene.Swipe(-100f);
+		Assert.True(EngineHost.RunUntil(() => GameController.instance.isInputEnabled, 5f));
+		WorldScene.Swipe(-100f);
+		Assert.True(EngineHost.RunUntil(() => GameController.instance.battleController.battleRunning, 10f));
+		// The player ends each turn.
+		Assert.True(EngineHost.RunUntil(() => {
+			if (GameController.instance.battleController.stateType == BattleState.SelectingAction) {
+				GUICamera.instance.battleGUI.endTurnButton.uiItem.SimulateClick();
+			}
+			return GUICamera.instance.gameOverScreen.gameObject.activeSelf;
+		}, 60f));
+
+		GUICamera.instance.gameOverScreen.retryButton.SimulateClick();
+		Assert.True(EngineHost.RunUntil(() => GameController.instance != null && GameController.instance.isInputEnabled, 10f));
+		Assert.Equal("Room0", GameController.instance.curRoom.name);
+		Assert.All(GameController.instance.partyBC, c => Assert.Equal(30, c.stats.hitPoints));
+	}
 }

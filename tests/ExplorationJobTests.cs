@@ -528,9 +528,6 @@ public class ExplorationJobTests : EngineTest {
 
 	// A shop in the second room with three potions for sale in its left slot (price 20, 10% off).
 	Shop NewShop() {
-		Transform gui = game.transform.parent.GetComponentInChildren<GUICamera>(true).transform;
-		gui.GetComponent<GUICamera>().currencyCounter = WorldScene.Add<CurrencyCounter>("CurrencyCounter", gui, Vector3.zero);
-		Placeholder.Fill(gui.GetComponent<GUICamera>().currencyCounter);
 		Shop shop = WorldScene.Add<Shop>("Shop", room.transform, room.transform.position + new Vector3(0f, 100f, 0f));
 		shop.room = room;
 		shop.gameObject.AddComponent<Sortable>();
@@ -657,9 +654,6 @@ public class ExplorationJobTests : EngineTest {
 			PlayerGameState.instance.OpenChest(chest, false);
 		}
 		PlayerGameState.instance.SolvePuzzleDoor("door-1", false);
-		GUICamera gui = game.transform.parent.GetComponentInChildren<GUICamera>(true);
-		gui.pauseButton = WorldScene.Add<PauseButton>("PauseButton", gui.transform, Vector3.zero);
-		Placeholder.Fill(gui.pauseButton);
 		WarpPad entrance = Pad(WarpPadType.Entrance, game.roomMap.rooms[0]);
 		WarpPad exit = Pad(WarpPadType.Exit, room);
 		exit.nextLevel = next;

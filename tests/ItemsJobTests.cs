@@ -54,12 +54,6 @@ public class ItemsJobTests : EngineTest {
 		return p.battleChar.stats.hitPoints;
 	}
 
-	// The drops a fallen enemy leaves (tapped, or gathered when the battle is won).
-	void LootDrops() {
-		scene.Prefab<LootDrop>("ItemDrop");
-		scene.Prefab<ItemDropDescription>("ItemDrop_Description");
-	}
-
 	// The level awake outside battle, Garnet's health panel ready to show.
 	GemHealthTap AtTheField() {
 		GemHealthTap tap = garnet.GetComponent<GemHealthTap>();
@@ -301,14 +295,11 @@ public class ItemsJobTests : EngineTest {
 		loot.dropBitsChance = 1f;
 		loot.minBits = 23;
 		loot.maxBits = 24;
-		LootDrops();
 		LightBitParticles bits = scene.Prefab<LightBitParticles>("LightBit_ParticleSystem");
 		ParticleSystem particles = bits.gameObject.AddComponent<ParticleSystem>();
 		particles.maxParticles = 10;
 		particles.enableEmission = false;
 		GUICamera gui = scene.game.transform.parent.GetComponentInChildren<GUICamera>(true);
-		gui.currencyCounter = WorldScene.Add<CurrencyCounter>("CurrencyCounter", gui.transform, Vector3.zero);
-		Placeholder.Fill(gui.currencyCounter, 2);
 		List<int> totals = new List<int> { 0 };
 		PlayerInventory.instance.CurrencyUpdated += totals.Add;
 		Assert.True(Fight());
@@ -347,7 +338,6 @@ public class ItemsJobTests : EngineTest {
 		thief.stats.baseHitPoints = 5;
 		scene.Prefab<ChameleonTongue>("OrangeChameleonTongue");
 		thief.abilities.Add(BattleScene.NewAbility("Steal", scene.Prefab<OrangeChameleonSteal>("Steal"), TargetType.Enemy));
-		LootDrops();
 		Ability punch = BattleScene.NewAbility("Seeing Punch", Punch().effect, TargetType.Enemy);
 		BattleScene.Set(punch, "_targetPositionNew", TargetPositionNew.Surface | TargetPositionNew.Stealthed);
 		Fighter(garnet).abilities.Add(punch);

@@ -67,35 +67,10 @@ public class MenusJobTests : EngineTest {
 		get { return GUICamera.instance.battleGUI; }
 	}
 
-	static T Add<T>(string name, Component parent) where T : Component {
-		return WorldScene.Add<T>(name, parent.transform, Vector3.zero);
-	}
-
-	// A level with the catalogue's badges, its pause button and pause screen: a panel per member
-	// (each wearing badges) and the badge grid, its tile a BadgeContentItem that is its own button.
+	// A level with its pause button and pause screen (a panel per member and the badge grid).
 	PauseScreen Paused(params Character[] party) {
 		scene = new BattleScene(1, party);
-		GUICamera gui = scene.game.transform.parent.GetComponentInChildren<GUICamera>(true);
-		gui.pauseButton = Placeholder.Create<PauseButton>("PauseButton", gui.transform);
-		gui.currencyCounter = Placeholder.Create<CurrencyCounter>("CurrencyCounter", gui.transform);
-		PauseScreen screen = Add<PauseScreen>("PauseScreen", gui);
-		screen.gameObject.SetActive(false);
-		CharacterStatsPanels panels = screen.characterStatsPanels = Add<CharacterStatsPanels>("Panels", screen);
-		foreach (Character who in party) {
-			scene.Member(who).gameObject.AddComponent<CharacterBadges>();
-			CharacterStatsPanels.Panel panel = Add<CharacterStatsPanels.Panel>(who + "Panel", panels);
-			Placeholder.Fill(panel, 3);
-			panels.panels.Add(panel);
-		}
-		BadgeCollectionGUI grid = panels.badgeCollection = screen.badgeCollectionGUI = Add<BadgeCollectionGUI>("Badges", screen);
-		grid.prefabItem = Add<tk2dUILayout>("Tile", grid);
-		BadgeContentItem tile = Add<BadgeContentItem>("Item", grid.prefabItem);
-		tile.uiItem = tile.gameObject.AddComponent<tk2dUIItem>();
-		Placeholder.Fill(tile, 2);
-		Placeholder.Fill(grid, 2);
-		Placeholder.Fill(screen, 2);
-		gui.pauseScreen = screen;
-		return screen;
+		return scene.game.transform.parent.GetComponentInChildren<GUICamera>(true).pauseScreen;
 	}
 
 	static BadgeContentItem Tile(PauseScreen screen, int slot) {
@@ -347,8 +322,6 @@ public class MenusJobTests : EngineTest {
 		Scene(true, Steven, Garnet);
 		BattleCharacter steven = Fighter(Steven), garnet = Fighter(Garnet);
 		garnet.stats.baseHitPoints = 5;
-		// The revive clip outlasts the white flash that starts 1.25 s in.
-		garnet.animator.AddClip("revive", 60);
 		garnet.animator.AddClip("healed", 4);
 		Consumable gem = (Consumable)ItemDatabase.instance.GetItemByName("Revive Gem");
 		PlayerInventory.instance.AddItem(gem, 1, false);
@@ -662,7 +635,6 @@ public class MenusJobTests : EngineTest {
 	[Fact]
 	public void RewardButtonsLayOutEachKindArabicLastAndTakeOnlyACompletedTap() {
 		scene = new BattleScene(1, Steven, Garnet);
-		scene.Member(Garnet).gameObject.AddComponent<CharacterBadges>();
 		Ability punch = NewAbility("Punch", 1);
 		punch.nameKey = "PUNCH_NAME";
 		punch.descriptionKey = "PUNCH_DESC";
@@ -809,7 +781,8 @@ public class MenusJobTests : EngineTest {
 		Tap("Cookie Cat");
 		Tap("Cookie Cat");
 		Until(() => scene.game.isInputEnabled, 5f);
-		Assert.Equal(0, PlayerInventory.instance.GetNumItems(cookie));
+		// One cookie in the backpack and the one the scorpion dropped, less the one eaten.
+		Assert.Equal(1, PlayerInventory.instance.GetNumItems(cookie));
 		Assert.Equal(1, SaveUtility.GetInt("TutorialUseItemCompleted", 0));
 	}
 
@@ -907,7 +880,6 @@ public class MenusJobTests : EngineTest {
 		shaker.Shake(1f, new Vector3(4f, 4f, 0f), false, 0.9f);
 		EngineHost.Run(10f / 60f);
 		Assert.Equal(4f * (float)Math.Pow(0.9, 10), shaker.positionIntensity.x, 3);
-		GUICamera.instance.pauseScreen = Placeholder.Create<PauseScreen>("Pause", null, 1);
 		PauseManager.instance.Pause();
 		EngineHost.Run(0.5f);
 		Assert.Equal(4f * (float)Math.Pow(0.9, 10), shaker.positionIntensity.x, 3);

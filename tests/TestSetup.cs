@@ -14,6 +14,8 @@ public abstract class EngineTest : IDisposable {
 	readonly List<string> _resources = new List<string>();
 	protected EngineTest() { EngineHost.Reset(dataPath); }
 	public virtual void Dispose() {
+		// The program quits (writing PlayerPrefs) while its data folder is still there.
+		EngineHost.Quit();
 		_resources.ForEach(File.Delete);
 		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
 	}

@@ -21,10 +21,17 @@ namespace UnityEngine {
 		// Other stand-ins clear their static state here.
 		internal static event Action Resetting;
 
-		public static void Reset(string dataPath = null, int seed = 0) {
-			// The program quits: every behaviour hears OnApplicationQuit, then the objects go with OnDisable and OnDestroy.
+		// The program quits: every behaviour hears OnApplicationQuit, the objects go with OnDisable and OnDestroy,
+		// and PlayerPrefs changed since they were last written are written.
+		public static void Quit() {
 			foreach (var mb in behaviours.ToArray()) if (!mb.destroyed) Messages.Send(mb, "OnApplicationQuit");
 			foreach (var g in objects.ToArray()) if (!g.destroyed && g.transform.parentT == null) DestroyNow(g);
+			if (PlayerPrefs.changed) PlayerPrefs.Save();
+		}
+
+		// Quits and starts the program again, on the PlayerPrefs under dataPath.
+		public static void Reset(string dataPath = null, int seed = 0) {
+			Quit();
 			foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
 			foreach (var a in assets) a.destroyed = true;
 			objects.Clear(); assets.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); pendingDestroy.Clear();
@@ -44,6 +51,8 @@ namespace UnityEngine {
 			if (dt < 0) dt = deltaTime;
 			frameCount++;
 			Time.BeginFrame(dt);
+			// What the host destroyed between frames is gone before this frame's Start and Update.
+			DestroyPending();
 			foreach (var l in pendingLoads.ToArray()) { pendingLoads.Remove(l); Load(l, false); }
 			foreach (var op in asyncLoads.ToArray()) {
 				if (op.progress < 0.9f) op.progress = 0.9f;
@@ -55,13 +64,16 @@ namespace UnityEngine {
 			foreach (var c in coroutines.ToArray()) c.Resume();
 			foreach (var t in tickers.ToArray()) if (t.Running) ((ITick)t).Tick();
 			Call("LateUpdate");
+			DestroyPending();
+			Input.EndFrame();
+			Time.EndFrame();
+		}
+		static void DestroyPending() {
 			while (pendingDestroy.Count > 0) {
 				var list = pendingDestroy.ToArray();
 				pendingDestroy.Clear();
 				foreach (var o in list) DestroyNow(o);
 			}
-			Input.EndFrame();
-			Time.EndFrame();
 		}
 		static void Call(string message) {
 			foreach (var mb in behaviours.ToArray()) if (mb.started && mb.live && mb.Running) Messages.Send(mb, message);
@@ -78,11 +90,11 @@ namespace UnityEngine {
 		public static void RegisterScene(int index, string name, Action build) { scenes[index] = (index, build); if (name != null) scenes[name] = (index, build); }
 		static void Load(object scene, bool additive) {
 			if (!scenes.TryGetValue(scene, out var s)) { Debug.LogError("Level '" + scene + "' couldn't be loaded because it has not been added to the build settings."); return; }
-			// An additive load keeps the scene there is, and its number.
+			// An additive load keeps the scene there is; either way the scene loaded last gives its number.
 			if (!additive) {
 				foreach (var g in objects.ToArray()) if (g.transform.parentT == null && !g.dontDestroy) DestroyNow(g);
-				Application.loadedLevel = s.index;
 			}
+			Application.loadedLevel = s.index;
 			Build(s.build);
 		}
 		// Objects made while a scene builds wake together afterwards, as a loaded scene does.

@@ -19,7 +19,8 @@ namespace UnityEngine {
 				var t = f.FieldType;
 				if (f.IsDefined(typeof(HideInInspector), false) || f.GetValue(c) as Object) continue;
 				if (t == typeof(GameObject)) { f.SetValue(c, Child(c, f.Name).gameObject); continue; }
-				if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || !Concrete(t)) continue;
+				// A reference to another of its own kind links two objects of the scene (a button's neighbours): left empty.
+				if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || !Concrete(t) || t == c.GetType()) continue;
 				var child = Child(c, f.Name);
 				var v = t == typeof(Transform) ? child : child.gameObject.AddComponent(t);
 				f.SetValue(c, v);

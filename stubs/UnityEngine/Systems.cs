@@ -63,10 +63,12 @@ namespace UnityEngine {
 
 	public static class PlayerPrefs {
 		static Dictionary<string, object> values;
+		internal static bool changed;
 		static PlayerPrefs() { Load(); }
 		static string File => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 		internal static void Load() {
 			values = new Dictionary<string, object>();
+			changed = false;
 			if (!System.IO.File.Exists(File)) return;
 			foreach (var p in JsonConvert.DeserializeObject<Dictionary<string, object>>(System.IO.File.ReadAllText(File)))
 				values[p.Key] = p.Value is long l ? (object)(int)l : p.Value;
@@ -74,13 +76,14 @@ namespace UnityEngine {
 		public static void Save() {
 			Directory.CreateDirectory(Application.persistentDataPath);
 			System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(values));
+			changed = false;
 		}
 		public static bool HasKey(string key) => values.ContainsKey(key);
-		public static void DeleteAll() => values.Clear();
+		public static void DeleteAll() { values.Clear(); changed = true; }
 		public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-		public static void SetInt(string key, int value) => values[key] = value;
-		public static void SetString(string key, string value) => values[key] = value;
+		public static void SetInt(string key, int value) { values[key] = value; changed = true; }
+		public static void SetString(string key, string value) { values[key] = value; changed = true; }
 	}
 
 	public class TextAsset : Object {
