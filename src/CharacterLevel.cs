@@ -68,6 +68,17 @@ public class CharacterLevel : MonoBehaviour {
 		OnUpdated();
 	}
 
+	// A saved level: its stat rewards go on the base stats again, as those are not saved.
+	public void SetData(CharacterLevelData savedData) {
+		data = savedData;
+		foreach (LevelUpReward reward in data.rewards.ConvertAll(levelTable.GetReward)) {
+			if (reward.type == LevelUpRewardType.Stat || reward.type == LevelUpRewardType.StatBonus) {
+				AddToBaseStat(battleCharacter.stats, reward.statType, reward.statValueInt);
+			}
+		}
+		OnUpdated();
+	}
+
 	public void AddXP(int amount) {
 		data.xp += Mathf.RoundToInt(amount * (1f + xpBonus));
 		while (!isMaxLevel && data.xp >= xpToNextLevel) {

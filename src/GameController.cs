@@ -47,6 +47,7 @@ public class GameController : MonoBehaviour {
 		for (int i = 1; i < party.Count; i++) {
 			party[i].follow.leader = leader.transform;
 		}
+		party.ForEach(LoadCharacter);
 		_charactersLoaded = true;
 		GameCamera.instance.position = _curRoom.transform.position;
 		GameCamera.instance.roomSwipeController.OnRoomChange += HandleOnRoomChange;
@@ -56,6 +57,30 @@ public class GameController : MonoBehaviour {
 
 	void OnDestroy() {
 		PlayerActionSelector.ActionSelected -= HandleActionSelected;
+	}
+
+	/// <summary>
+	/// Gives the member its saved level and badges, and keeps them in the game state, saved as they
+	/// change. A member without badges (none in the stand-in's scenes) has only its level.
+	/// </summary>
+	private void LoadCharacter(PlayerCharacter member) {
+		Dictionary<Character, CharacterLevelData> levels = PlayerGameState.instance.data.characterLevels;
+		if (levels.ContainsKey(member.character)) {
+			member.level.SetData(levels[member.character]);
+		}
+		levels[member.character] = member.level.data;
+		member.level.Updated += SaveUtility.Save;
+		CharacterBadges badges = member.battleChar.badges;
+		if (badges == null) {
+			return;
+		}
+		Dictionary<Character, CharacterBadgesData> worn = PlayerGameState.instance.data.characterBadges;
+		if (worn.ContainsKey(member.character)) {
+			badges.SetData(worn[member.character]);
+		}
+		worn[member.character] = badges.data;
+		badges.BadgeEquipped += (slot, badge) => SaveUtility.Save();
+		badges.BadgeUnequipped += (slot, badge) => SaveUtility.Save();
 	}
 
 	/// <summary>

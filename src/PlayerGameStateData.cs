@@ -16,4 +16,9 @@ public class PlayerGameStateData {
 	public List<CharacterColor> lights = new List<CharacterColor>();
 	public List<string> roomEventsCompleted = new List<string>();
 	public List<string> lightDoorsUnlocked = new List<string>();
+	/// <summary>
+	/// Each party member's level and badges, kept by GameController and saved as they change.
+	/// </summary>
+	public Dictionary<Character, CharacterLevelData> characterLevels = new Dictionary<Character, CharacterLevelData>();
+	public Dictionary<Character, CharacterBadgesData> characterBadges = new Dictionary<Character, CharacterBadgesData>();
 }

@@ -495,6 +495,34 @@ public class MenusJobTests : EngineTest {
 		Assert.Equal(new[] { "on Power Badge", "off" }, log);
 	}
 
+	// Garnet's level with its harmony reward, and the badge she wears, are back after a restart.
+	[Fact]
+	public void LevelRewardAndWornBadgeAreBackAfterARestartOnTheSameSave() {
+		LevelUpReward harmony = new LevelUpReward(1) { type = LevelUpRewardType.Stat, statType = CharacterStatsType.HitPoints, statValueInt = 5 };
+		PauseScreen screen = Paused(Steven, Garnet);
+		Offer(Garnet, harmony);
+		Badge("Power Badge");
+		SaveUtility.SetInt("seenBadges", 1);
+		WorldScene.Wake(scene.game);
+		Fighter(Garnet).level.AddXP(100);
+		LevelUpPopup popup = scene.pool.GetObjectByComponent<LevelUpPopup>("LevelUp_Menu");
+		scene.game.StartCoroutine(popup.Show(scene.Member(Garnet)));
+		popup.rewardButtons[0].uiItem.SimulateClick();
+		GUICamera.instance.pauseButton.uiItem.SimulateClick();
+		EngineHost.Frame();
+		Tile(screen, 0).uiItem.SimulateClick();
+		Slot(screen, 1).uiItem.SimulateClick();
+
+		EngineHost.Reset(dataPath);
+		Paused(Steven, Garnet);
+		Offer(Garnet, harmony);
+		WorldScene.Wake(scene.game);
+		Assert.Equal(2, Fighter(Garnet).level.level);
+		Assert.Equal(35, Fighter(Garnet).stats.baseHitPoints);
+		Assert.Equal(17, Fighter(Garnet).badges.data.badges[0]);
+		Assert.Equal(1.25f, Fighter(Garnet).stats.attackModifier, 3);
+	}
+
 	[Fact]
 	public void BadgeTutorialWalksFromThePauseButtonToWearingTheBadgeAndBack() {
 		PauseScreen screen = Paused(Steven, Garnet);
