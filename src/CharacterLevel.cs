@@ -119,8 +119,7 @@ public class CharacterLevel : MonoBehaviour {
 		OnUpdated();
 	}
 
-	// Ability upgrades are kept in data.rewards, where BattleCharacter reads them. A wallet upgrade is
-	// only recorded there: nothing gives the size of the bigger wallet.
+	// Ability upgrades are kept in data.rewards, where BattleCharacter reads them.
 	private void ApplyReward(LevelUpReward reward) {
 		data.rewards.Add(reward.id);
 		switch (reward.type) {
@@ -141,6 +140,9 @@ public class CharacterLevel : MonoBehaviour {
 				break;
 			case LevelUpRewardType.BadgeSlot:
 				battleCharacter.badges.AddBadgeSlot();
+				break;
+			case LevelUpRewardType.WalletUpgrade:
+				PlayerGameState.instance.activeInventory.SetMaxCurrency(GameSettings.instance.walletSizes[reward.walletUpgradeLevel], true);
 				break;
 		}
 	}

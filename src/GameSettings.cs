@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;
 
@@ -32,6 +33,11 @@ public class GameSettings : ScriptableObject {
 	public float bubbleShieldDamageModifier = 1.5f;
 	public float threatMeterChance = 0.75f;
 	public string starAppearSound = "sfx_battle_blockappear2";
+	/// <summary>
+	/// The most light bits the wallet holds at each wallet level, the first wallet's first; a wallet
+	/// upgrade reward gives the size at its walletUpgradeLevel.
+	/// </summary>
+	public List<int> walletSizes = new List<int>();
 	
 	/// <summary>
 	/// FormerlySerializedAs keeps values saved under the old public field names.

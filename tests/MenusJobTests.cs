@@ -688,6 +688,19 @@ public class MenusJobTests : EngineTest {
 	}
 
 	[Fact]
+	public void TheWalletUpgradeRewardMakesTheWalletHoldMore() {
+		scene = new BattleScene(1, Steven);
+		Offer(Steven, new LevelUpReward(1) { type = LevelUpRewardType.WalletUpgrade, walletUpgradeLevel = 1 });
+		WorldScene.Wake(scene.game);
+		LevelUpPopup popup = scene.pool.GetObjectByComponent<LevelUpPopup>("LevelUp_Menu");
+		scene.game.StartCoroutine(popup.Show(scene.Member(Steven)));
+		popup.rewardButtons[0].uiItem.SimulateClick();
+		PlayerInventory.instance.AddCurrency(250, false);
+		Assert.Equal(200, PlayerInventory.instance.currency);
+		Assert.Equal(200, SaveUtility.GetInt("maxCurrency", 100));
+	}
+
+	[Fact]
 	public void RewardButtonsLayOutEachKindArabicLastAndTakeOnlyACompletedTap() {
 		scene = new BattleScene(1, Steven, Garnet);
 		scene.Member(Garnet).gameObject.AddComponent<CharacterBadges>();
