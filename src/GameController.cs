@@ -35,12 +35,15 @@ public class GameController : MonoBehaviour {
 	private bool _charactersLoaded;
 
 	/// <summary>
-	/// The start room is current from the start, so objects can check it in their Start.
+	/// The start room is current from the start, so objects can check it in their Start. A gauntlet
+	/// plays on an inventory of its own, not saved; other levels on the main one.
 	/// </summary>
 	void Awake() {
 		instance = this;
 		_curRoom = roomMap.startRoom;
 		_curRoomWaypoint = roomMap.startWaypoint;
+		Level level = PlayerGameState.instance.activeLevel;
+		PlayerGameState.instance.SetActiveInventory(level != null && level.isGauntlet ? gameObject.AddComponent<PlayerInventory>() : PlayerInventory.instance);
 	}
 
 	void Start() {

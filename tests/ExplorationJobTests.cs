@@ -684,6 +684,26 @@ public class ExplorationJobTests : EngineTest {
 		Assert.Same(next, PlayerGameState.instance.activeLevel);
 	}
 
+	// A gauntlet's pickups go to a backpack of its own, which the exit hands over to the main one.
+	[Fact]
+	public void AGauntletPlaysOnItsOwnBackpackThatTheExitHandsOver() {
+		Level();
+		Item potion = ItemDatabase.instance.GetItemByName("Heal Potion");
+		PlayerInventory.instance.AddItem(potion, 2, false);
+		TreasureChest chest = WorldScene.Chest("chest-1", game.roomMap.rooms[0], new Vector3(60f, 0f, 0f));
+		chest.items.Add(potion);
+		WarpPad exit = Pad(WarpPadType.Exit, room);
+		Level rift = ScriptableObject.CreateInstance<Level>();
+		rift.isGauntlet = true;
+		PlayerGameState.instance.SetActiveLevel(rift);
+		Wake();
+		chest.uiItem.SimulateClick();
+		Assert.True(EngineHost.RunUntil(() => chest.isOpen && game.isInputEnabled, 20f));
+		EnterRoom();
+		Assert.True(exit.endLevel.gameObject.activeSelf);
+		Assert.Equal(3, PlayerInventory.instance.GetNumItems(potion));
+	}
+
 	[Fact]
 	public void FirstYellowPrismCreatureRunsOffAndGivesNoLight() {
 		Level();
