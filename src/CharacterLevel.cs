@@ -68,6 +68,17 @@ public class CharacterLevel : MonoBehaviour {
 		OnUpdated();
 	}
 
+	// A saved level: its stat rewards go on the base stats again, as those are not saved.
+	public void SetData(CharacterLevelData savedData) {
+		data = savedData;
+		foreach (LevelUpReward reward in data.rewards.ConvertAll(levelTable.GetReward)) {
+			if (reward.type == LevelUpRewardType.Stat || reward.type == LevelUpRewardType.StatBonus) {
+				AddToBaseStat(battleCharacter.stats, reward.statType, reward.statValueInt);
+			}
+		}
+		OnUpdated();
+	}
+
 	public void AddXP(int amount) {
 		data.xp += Mathf.RoundToInt(amount * (1f + xpBonus));
 		while (!isMaxLevel && data.xp >= xpToNextLevel) {
@@ -108,8 +119,7 @@ public class CharacterLevel : MonoBehaviour {
 		OnUpdated();
 	}
 
-	// Ability upgrades are kept in data.rewards, where BattleCharacter reads them. A wallet upgrade is
-	// only recorded there: nothing gives the size of the bigger wallet.
+	// Ability upgrades are kept in data.rewards, where BattleCharacter reads them.
 	private void ApplyReward(LevelUpReward reward) {
 		data.rewards.Add(reward.id);
 		switch (reward.type) {
@@ -130,6 +140,9 @@ public class CharacterLevel : MonoBehaviour {
 				break;
 			case LevelUpRewardType.BadgeSlot:
 				battleCharacter.badges.AddBadgeSlot();
+				break;
+			case LevelUpRewardType.WalletUpgrade:
+				PlayerGameState.instance.activeInventory.SetMaxCurrency(GameSettings.instance.walletSizes[reward.walletUpgradeLevel], true);
 				break;
 		}
 	}

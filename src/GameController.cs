@@ -35,18 +35,22 @@ public class GameController : MonoBehaviour {
 	private bool _charactersLoaded;
 
 	/// <summary>
-	/// The start room is current from the start, so objects can check it in their Start.
+	/// The start room is current from the start, so objects can check it in their Start. A gauntlet
+	/// plays on an inventory of its own, not saved; other levels on the main one.
 	/// </summary>
 	void Awake() {
 		instance = this;
 		_curRoom = roomMap.startRoom;
 		_curRoomWaypoint = roomMap.startWaypoint;
+		Level level = PlayerGameState.instance.activeLevel;
+		PlayerGameState.instance.SetActiveInventory(level != null && level.isGauntlet ? gameObject.AddComponent<PlayerInventory>() : PlayerInventory.instance);
 	}
 
 	void Start() {
 		for (int i = 1; i < party.Count; i++) {
 			party[i].follow.leader = leader.transform;
 		}
+		party.ForEach(LoadCharacter);
 		_charactersLoaded = true;
 		GameCamera.instance.position = _curRoom.transform.position;
 		GameCamera.instance.roomSwipeController.OnRoomChange += HandleOnRoomChange;
@@ -56,6 +60,30 @@ public class GameController : MonoBehaviour {
 
 	void OnDestroy() {
 		PlayerActionSelector.ActionSelected -= HandleActionSelected;
+	}
+
+	/// <summary>
+	/// Gives the member its saved level and badges, and keeps them in the game state, saved as they
+	/// change. A member without badges (none in the stand-in's scenes) has only its level.
+	/// </summary>
+	private void LoadCharacter(PlayerCharacter member) {
+		Dictionary<Character, CharacterLevelData> levels = PlayerGameState.instance.data.characterLevels;
+		if (levels.ContainsKey(member.character)) {
+			member.level.SetData(levels[member.character]);
+		}
+		levels[member.character] = member.level.data;
+		member.level.Updated += SaveUtility.Save;
+		CharacterBadges badges = member.battleChar.badges;
+		if (badges == null) {
+			return;
+		}
+		Dictionary<Character, CharacterBadgesData> worn = PlayerGameState.instance.data.characterBadges;
+		if (worn.ContainsKey(member.character)) {
+			badges.SetData(worn[member.character]);
+		}
+		worn[member.character] = badges.data;
+		badges.BadgeEquipped += (slot, badge) => SaveUtility.Save();
+		badges.BadgeUnequipped += (slot, badge) => SaveUtility.Save();
 	}
 
 	/// <summary>
