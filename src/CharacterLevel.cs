@@ -68,12 +68,15 @@ public class CharacterLevel : MonoBehaviour {
 		OnUpdated();
 	}
 
-	// A saved level: its stat rewards go on the base stats again, as those are not saved.
+	// A saved level: its stat rewards go on the base stats again, and its abilities learned on the
+	// fighter, as those are not saved.
 	public void SetData(CharacterLevelData savedData) {
 		data = savedData;
 		foreach (LevelUpReward reward in data.rewards.ConvertAll(levelTable.GetReward)) {
 			if (reward.type == LevelUpRewardType.Stat || reward.type == LevelUpRewardType.StatBonus) {
 				AddToBaseStat(battleCharacter.stats, reward.statType, reward.statValueInt);
+			} else if (reward.type == LevelUpRewardType.Ability && !battleCharacter.abilities.Contains(reward.ability)) {
+				battleCharacter.abilities.Add(reward.ability);
 			}
 		}
 		OnUpdated();

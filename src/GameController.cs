@@ -63,8 +63,8 @@ public class GameController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Gives the member its saved level and badges, and keeps them in the game state, saved as they
-	/// change. A member without badges (none in the stand-in's scenes) has only its level.
+	/// Gives the member its saved level and badges (worn again, so the collection shows them taken),
+	/// and keeps them in the game state, saved as they change.
 	/// </summary>
 	private void LoadCharacter(PlayerCharacter member) {
 		Dictionary<Character, CharacterLevelData> levels = PlayerGameState.instance.data.characterLevels;
@@ -74,12 +74,10 @@ public class GameController : MonoBehaviour {
 		levels[member.character] = member.level.data;
 		member.level.Updated += SaveUtility.Save;
 		CharacterBadges badges = member.battleChar.badges;
-		if (badges == null) {
-			return;
-		}
 		Dictionary<Character, CharacterBadgesData> worn = PlayerGameState.instance.data.characterBadges;
 		if (worn.ContainsKey(member.character)) {
 			badges.SetData(worn[member.character]);
+			worn[member.character].badges.FindAll(uid => uid >= 0).ForEach(uid => ((Badge)ItemDatabase.instance.GetItemById(uid)).isEquipped = true);
 		}
 		worn[member.character] = badges.data;
 		badges.BadgeEquipped += (slot, badge) => SaveUtility.Save();

@@ -493,6 +493,7 @@ public class MenusJobTests : EngineTest {
 		Assert.Equal(2, Fighter(Garnet).level.level);
 		Assert.Equal(35, Fighter(Garnet).stats.baseHitPoints);
 		Assert.Equal(17, Fighter(Garnet).badges.data.badges[0]);
+		Assert.True(((Badge)ItemDatabase.instance.GetItemById(17)).isEquipped);
 		Assert.Equal(1.25f, Fighter(Garnet).stats.attackModifier, 3);
 	}
 
