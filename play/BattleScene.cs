@@ -69,7 +69,7 @@ public class BattleScene {
 
 	// The standard prefabs, made once for the engine's world: banners, hit numbers, labels, cursors,
 	// the tap star, the projectile target and the tutorial hand, messages, Steven's question mark,
-	// loot drops and their names, the gem death and health
+	// loot drops and their names, the terms popup and its pages, the gem death and health
 	// panel, the ring's buttons, the item and status sprites, the effects of the party's and the
 	// scorpion's abilities (Resources/Abilities) and of the items (ItemDatabase), the dialogue box
 	// and the level-up menu.
@@ -101,6 +101,8 @@ public class BattleScene {
 		made.Add(Make<Transform>("Steven_QuestionMark"));
 		made.Add(Make<LootDrop>("ItemDrop"));
 		made.Add(Make<ItemDropDescription>("ItemDrop_Description"));
+		made.Add(Make<ToUPPPopup>("ToU_PP_Popup"));
+		made.Add(Make<ToUPPText>("ToU_PP_Text"));
 		made.Add(Make<GemDeath>("Gem_Death"));
 		made.Add(Make<GemGUI>("GemGUI", 3));
 		made.Add(Make<ActionButton>("ActionButton"));

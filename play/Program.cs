@@ -57,10 +57,11 @@ public static class Program {
 		preparation.videoManager = WorldScene.Add<MediaPlayerCtrl>("VideoManager", new GameObject("Videos").transform, Vector3.zero);
 	}
 
-	// The title screen: its controller and the settings menu, whose language arrows are wired to it
-	// as the scene wires them.
+	// The title screen: its controller, the pool and the settings menu, whose language arrows are
+	// wired to it as the scene wires them.
 	static void Title() {
 		new GameObject("TitleScreen").AddComponent<TitleScreenController>();
+		new GameObject("ObjectPool").AddComponent<ObjectPool>().objectPrefabs.AddRange(BattleScene.Stock());
 		SettingsMenu settings = Placeholder.Create<SettingsMenu>("SettingsMenu");
 		settings.languages.AddRange(new[] { LanguageCode.EN, LanguageCode.FR });
 		settings.nextLanguageButton.OnClick += settings.LanguageButtonRight;
@@ -109,7 +110,18 @@ public static class Program {
 	static void Show() {
 		GameController game = GameController.instance;
 		if (game == null) {
-			Console.WriteLine(UnityEngine.Object.FindObjectOfType<TitleScreenController>() != null ? "[TitleScreen] language " + Language.CurrentLanguage() : "[LoadingScreen]");
+			if (UnityEngine.Object.FindObjectOfType<TitleScreenController>() == null) {
+				Console.WriteLine("[LoadingScreen]");
+				return;
+			}
+			string title = "[TitleScreen] language " + Language.CurrentLanguage();
+			if (EngineHost.Find("ToU_PP_Popup") != null) {
+				title += " | terms popup: termsOfUseButton, privacyPolicyButton, acceptButton";
+			}
+			if (EngineHost.Find("ToU_PP_Text") != null) {
+				title += " | terms page " + EngineHost.Find("ToU_PP_Text").GetComponent<ToUPPText>().pageCounter.text;
+			}
+			Console.WriteLine(title);
 			return;
 		}
 		BattleController battle = game.battleController;

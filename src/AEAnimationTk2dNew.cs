@@ -110,6 +110,8 @@ public class AEAnimationTk2dNew : AEAnimationTk2d
       sp2.layer.SetFrames (compressedFrames [sp2]);
       sp2.layer.CompressFrames ();
     }
+    // Flattened, each layer takes its depth again, now under the holder.
+    RefreshZIndices ();
     foreach (AESprite sp3 in sprites) {
       DestroyImmediate (sp3.childAnchor);
       sp3.transform.localScale = Vector3.one;

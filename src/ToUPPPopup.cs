@@ -59,6 +59,8 @@ public class ToUPPPopup : MonoBehaviour {
 	}
 
 	private void HandleOnAccept() {
+		PlayerPrefs.SetInt("AcceptedTerms", 1);
+		PlayerPrefs.Save();
 		Close();
 	}
 

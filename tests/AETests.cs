@@ -109,4 +109,24 @@ public class AETests : EngineTest {
 		EngineHost.Run(0.5f);
 		Assert.Equal(0, c.currentAnim.currentFrame);
 	}
+
+	// A clip's layers built from its composition: the hand, attached to the arm, is flattened under
+	// the clip's holder with the others, and each layer's depth follows the layers' order.
+	[Fact]
+	public void AttachedLayerTakesTheDepthOfItsPlaceInTheLayers() {
+		AEAnimationTk2dNew clip = Placeholder.Create<AEAnimationTk2dNew>("Clip");
+		AfterEffectAnimation.AnimationData data = new AfterEffectAnimation.AnimationData();
+		data.composition.totalFrames = 1;
+		data.composition.frameDuration = 1f / 30f;
+		string[] names = { "arm", "hand", "body" };
+		for (int i = 0; i < names.Length; i++) {
+			AELayerTemplate layer = new AELayerTemplate { index = i + 1, parent = names[i] == "hand" ? 1 : 0, name = names[i], type = AELayerType.FOOTAGE };
+			layer.frames.Add(new AEFrameTemplate());
+			data.composition.layers.Add(layer);
+		}
+		BattleScene.Set(clip, "_animationData", data);
+		typeof(AEAnimationTk2dNew).GetMethod("InitSprites", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(clip, null);
+		Assert.All(clip.sprites, s => Assert.Same(clip.spritesHolder.transform, s.transform.parent));
+		Assert.Equal(new[] { 1f, 2f, 3f }, clip.sprites.ConvertAll(s => s.transform.localPosition.z));
+	}
 }

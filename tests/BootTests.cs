@@ -39,4 +39,25 @@ public class BootTests : EngineTest {
 		EngineHost.Run(1f);
 		Assert.Equal(1, levelStarts);
 	}
+
+	// From the start's level, Exit on the pause screen reaches the title screen, which asks a save
+	// without the terms accepted to accept them; once accepted, they aren't asked again after a restart.
+	[Fact]
+	public void TitleScreenShowsTheTermsUntilTheyAreAccepted() {
+		for (int run = 0; run < 2; run++) {
+			EngineHost.Reset(dataPath);
+			Program.Start();
+			Assert.True(EngineHost.RunUntil(() => GameController.instance != null && GameController.instance.isInputEnabled, 10f));
+			GUICamera.instance.pauseButton.uiItem.SimulateClick();
+			GUICamera.instance.pauseScreen.exitButton.SimulateClick();
+			Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<TitleScreenController>() != null, 2f));
+			EngineHost.Frame();
+			GameObject popup = EngineHost.Find("ToU_PP_Popup");
+			Assert.Equal(run == 0, popup != null);
+			if (popup != null) {
+				popup.GetComponent<ToUPPPopup>().acceptButton.SimulateClick();
+				Assert.Equal(1, PlayerPrefs.GetInt("AcceptedTerms", 0));
+			}
+		}
+	}
 }

@@ -570,6 +570,7 @@ public class ExplorationJobTests : EngineTest {
 		left.uiItem.SimulateClick();
 		Assert.True(EngineHost.RunUntil(() => bubble.gameObject.activeSelf && bubble.buyButton.enabled, 5f));
 		Assert.Equal(left.transform.position + new Vector3(0f, -85f, 0f), game.leader.transform.position);
+		Assert.Equal("HEAL_POTION_NAME HEAL_POTION_SHOP_DESC", bubble.itemNameTextMesh.text + " " + bubble.itemDescTextMesh.text);
 		bubble.buyButton.SimulateClick();
 		Assert.Equal(50, inventory.currency);
 		Assert.Equal(0, inventory.GetNumItems(potion));

@@ -427,7 +427,7 @@ public class MenusJobTests : EngineTest {
 
 		Tile(screen, 0).uiItem.SimulateClick();
 		Assert.True(screen.badgeCollectionGUI.speechBubble.gameObject.activeSelf);
-		Assert.Equal("POWER BADGE", screen.badgeCollectionGUI.speechBubble.titleText.text);
+		Assert.Equal("POWER_BADGE_NAME", screen.badgeCollectionGUI.speechBubble.titleText.text);
 		Assert.False(Tile(screen, 0).newText.gameObject.activeSelf);
 		Assert.True(PlayerInventory.instance.HasViewedItem(power));
 		Tile(screen, 0).uiItem.SimulateClick();
@@ -785,20 +785,19 @@ public class MenusJobTests : EngineTest {
 
 	[Fact]
 	public void UseItemTutorialGuidesAStarFruitInBattleAndACookieAfterIt() {
-		Scene(false, Steven);
+		Scene(false, Steven, Garnet);
 		scorpion.stats.baseHitPoints = 8;
 		scorpion.abilities.Clear();
 		scorpion.gameObject.AddComponent<LootDropper>();
 		BattleCharacter steven = Fighter(Steven);
+		Fighter(Garnet).stats.hitPoints = 10;
 		Ability punch = BattleScene.NewAbility("Punch", Punch, TargetType.Enemy);
 		steven.abilities.Add(punch);
-		Consumable fruit = NewItem("Star Fruit"), cookie = NewItem("Cookie Cat", false);
+		Consumable fruit = NewItem("Star Fruit"), cookie = (Consumable)ItemDatabase.instance.GetItemByName("Cookie Cat");
+		PlayerInventory.instance.AddItem(cookie, 1, false);
 		BattleScene.Set(fruit, "_targetType", TargetType.Self);
-		BattleScene.Set(cookie, "_canUseInExplore", true);
-		foreach (Consumable item in new[] { fruit, cookie }) {
-			BattleScene.Set(item, "_effect", Blank);
-			ItemDatabase.instance.items.Add(item);
-		}
+		BattleScene.Set(fruit, "_effect", Blank);
+		ItemDatabase.instance.items.Add(fruit);
 		Tutorial<TutorialUseItemEvent>().conversation = BattleScene.NewConversation("HELLO");
 		WorldScene.Wake(scene.game);
 		ReadTheLine();
@@ -822,7 +821,11 @@ public class MenusJobTests : EngineTest {
 		Until(() => Shown("TUTORIAL_BACKPACK_3"), 2f);
 		Tap("Cookie Cat");
 		Tap("Cookie Cat");
+		// The cookie goes to the gem whose health panel is tapped, and heals her.
+		Until(() => scene.Member(Garnet).gemHealthTap.gui != null, 2f);
+		scene.Member(Garnet).gemHealthTap.gui.uiItem.SimulateClick();
 		Until(() => scene.game.isInputEnabled, 5f);
+		Assert.Equal(30, Fighter(Garnet).stats.hitPoints);
 		// One cookie in the backpack and the one the scorpion dropped, less the one eaten.
 		Assert.Equal(1, PlayerInventory.instance.GetNumItems(cookie));
 		Assert.Equal(1, SaveUtility.GetInt("TutorialUseItemCompleted", 0));
