@@ -1,11 +1,14 @@
 /// <summary>
-/// Lowers the holder's attack modifier by the game settings' attackDownModifier for its rounds,
-/// through the StatModifier.
+/// Lowers the holder's attack modifier by the game settings' attackDownModifier while it lasts.
 /// </summary>
 public class AttackDown : StatusEffect {
 	public override void Apply() {
-		AddStatModifier(CharacterStatsType.Attack, GameSettings.instance.attackDownModifier);
+		_character.stats.AddToStatModifier(CharacterStatsType.Attack, GameSettings.instance.attackDownModifier);
 	}
 
-	public override bool lasting { get { return false; } }
+	public override void Remove() {
+		_character.stats.AddToStatModifier(CharacterStatsType.Attack, -GameSettings.instance.attackDownModifier);
+	}
+
+	protected override string defaultIconSpriteName { get { return "gui_attackdown_icon"; } }
 }

@@ -1,11 +1,14 @@
 /// <summary>
-/// Lowers the holder's defense modifier by GameSettings.defenseDownModifier for its rounds, through
-/// the StatModifier.
+/// Lowers the holder's defense modifier by GameSettings.defenseDownModifier while it lasts.
 /// </summary>
 public class DefenseDown : StatusEffect {
 	public override void Apply() {
-		AddStatModifier(CharacterStatsType.Defense, GameSettings.instance.defenseDownModifier);
+		_character.stats.AddToStatModifier(CharacterStatsType.Defense, GameSettings.instance.defenseDownModifier);
 	}
 
-	public override bool lasting { get { return false; } }
+	public override void Remove() {
+		_character.stats.AddToStatModifier(CharacterStatsType.Defense, -GameSettings.instance.defenseDownModifier);
+	}
+
+	protected override string defaultIconSpriteName { get { return "gui_defensedown_icon"; } }
 }

@@ -47,22 +47,6 @@ public class StatusEffect {
 	}
 
 	/// <summary>
-	/// Adds a stat change through the character's StatModifier, which counts it down and shows its
-	/// icon; such effects are not kept on the character (see lasting).
-	/// </summary>
-	protected void AddStatModifier(CharacterStatsType type, float value) {
-		if(BattleController.instance == null) {
-			return;
-		}
-		StatModifier modifier = _character.GetComponent<StatModifier>();
-		if(modifier == null) {
-			modifier = _character.gameObject.AddComponent<StatModifier>();
-			modifier.Init(BattleController.instance);
-		}
-		modifier.AddModifier(type, value, _rounds);
-	}
-
-	/// <summary>
 	/// Damage at each round end while the effect lasts: amount hit points, or amount percent of the
 	/// holder's full hit points (as GameSettings gives them for poison and burn).
 	/// </summary>

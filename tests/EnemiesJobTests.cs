@@ -417,7 +417,7 @@ public class EnemiesJobTests : EngineTest {
 		EnemyTurn();
 		RoundEnds();
 		Assert.Equal(0.5f, garnet.stats.defenseModifier);
-		Assert.IsType<Burn>(Assert.Single(added));
+		Assert.Equal(new[] { typeof(DefenseDown), typeof(Burn) }, added.ConvertAll(e => e.GetType()));
 		// -1 heals to full.
 		Assert.Equal(30, debuffer.stats.hitPoints);
 		Assert.Equal(30, healer.stats.hitPoints);

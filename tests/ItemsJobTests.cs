@@ -113,6 +113,7 @@ public class ItemsJobTests : EngineTest {
 	[Fact]
 	public void AnAttackUpItemRaisesTheGemsAttackUnderItsIcon() {
 		Consumable item = Item("Attack Up");
+		WorldScene.Add<BattleCharacterStatusIcons>("StatusIcons", garnet.transform, garnet.transform.position);
 		Assert.True(Fight());
 		scene.Use(steven, item, garnet.battleChar);
 		Assert.True(Played());
@@ -130,6 +131,7 @@ public class ItemsJobTests : EngineTest {
 		EngineHost.Run(0.5f);
 		// The icons stand centred over the gem, 25 apart.
 		Assert.Equal(new[] { -12.5f, 12.5f }, garnet.GetComponentsInChildren<StatusIconSprite>().Select(i => i.transform.localPosition.x));
+		garnet.battleChar.AddStatusEffect(typeof(AttackDown), 3);
 
 		scene.Use(steven, cure, garnet.battleChar);
 		Assert.True(Played());
@@ -137,6 +139,7 @@ public class ItemsJobTests : EngineTest {
 		StatusIconSprite left = Assert.Single(garnet.GetComponentsInChildren<StatusIconSprite>());
 		Assert.IsType<LuckUp>(left.effect);
 		Assert.Equal(0f, left.transform.localPosition.x);
+		Assert.Equal(1f, garnet.battleChar.stats.attackModifier);
 		Assert.True(scene.NextRound());
 		Assert.Equal(30, HitPoints(garnet));
 	}
@@ -270,23 +273,22 @@ public class ItemsJobTests : EngineTest {
 	}
 
 	[Fact]
-	public void StackedDefenseDownsBottomOutAtZeroAndWearOffBackToWhole() {
+	public void ADefenseDownTakenAgainLastsTheLongerAndWearsOffBackToWhole() {
 		enemy.stats.baseDefense = 10;
+		WorldScene.Add<BattleCharacterStatusIcons>("StatusIcons", enemy.transform, enemy.transform.position);
 		Assert.True(Fight());
 		for (int rounds = 1; rounds <= 3; rounds++) {
 			enemy.AddStatusEffect(typeof(DefenseDown), rounds);
 		}
-		Assert.Equal(0f, enemy.stats.defenseModifier);
-		Assert.Contains("gui_defensedown_icon", enemy.GetComponentsInChildren<tk2dSprite>().Select(s => s.spriteName));
-		Assert.True(scene.NextRound());
 		Assert.Equal(0.5f, enemy.stats.defenseModifier);
 		Assert.Equal(5f, enemy.stats.calculatedDefense);
+		Assert.Contains("gui_defensedown_icon", enemy.GetComponentsInChildren<tk2dSprite>().Select(s => s.spriteName));
+		Assert.True(scene.NextRound());
+		Assert.True(scene.NextRound());
+		Assert.Equal(0.5f, enemy.stats.defenseModifier);
 		Assert.True(scene.NextRound());
 		Assert.Equal(1f, enemy.stats.defenseModifier);
-		// The third took nothing off at 0, so it gives nothing back.
-		Assert.True(scene.NextRound());
-		Assert.Equal(1f, enemy.stats.defenseModifier);
-		Assert.Null(enemy.GetComponent<StatModifier>());
+		EngineHost.Run(1f);
 		Assert.DoesNotContain("gui_defensedown_icon", enemy.GetComponentsInChildren<tk2dSprite>().Select(s => s.spriteName));
 	}
 
