@@ -177,8 +177,6 @@ public class ActionEffect : MonoBehaviour {
 	/// </summary>
 	protected void HitTarget(List<BattleCharacter> casters, BattleCharacter target, float damageModifier, bool markAsDead = false, bool canBeBlocked = true) {
 		lastHitBlocked = canBeBlocked && isBonusTap && target.properties.canBlock && _battleController.players.Contains(target);
-		// One tap blocks one hit.
-		isBonusTap = isBonusTap && !lastHitBlocked;
 		DoDamage(casters, target, lastHitBlocked ? damageModifier * BLOCKED_DAMAGE_MODIFIER : damageModifier, lastHitBlocked);
 		if(!lastHitBlocked) {
 			HitTargetEnemy(target);

@@ -424,6 +424,24 @@ public class HeroesJobTests : EngineTest {
 	}
 
 	[Fact]
+	public void OneTapInTheWindowBlocksEveryHitItCoversAndSkipsTheSecondPart() {
+		Build(1, Character.Steven, Character.Pearl);
+		GreenAmethystBasicAttack whip = scene.Prefab<GreenAmethystBasicAttack>("GreenAmethystBasicAttack");
+		foreach (string clip in new[] { "jump", "attack1_p1", "attack1_p2" }) {
+			enemies[0].animator.AddClip(clip, 30);
+		}
+		enemies[0].abilities.Add(BattleScene.NewAbility("Whip", whip, TargetType.Enemy, 0, TargetCount.All));
+		List<bool> blocks = new List<bool>();
+		Hero(Character.Steven).DamageDealtFrom += (damage, blocked, from, action) => blocks.Add(blocked);
+		Hero(Character.Pearl).DamageDealtFrom += (damage, blocked, from, action) => blocks.Add(blocked);
+		Enter();
+		scene.EndTurn();
+		Assert.True(BattleScene.TapTheStar());
+		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.SelectingAction, 20f));
+		Assert.Equal(new[] { true, true }, blocks);
+	}
+
+	[Fact]
 	public void ATapJustAfterTheBlockWindowIsTooLateAndTheStompLandsWhole() {
 		BattleCharacter garnet = Stomped();
 		scene.EndTurn();
