@@ -621,6 +621,8 @@ public class WaitingForEnemyTurnState : IBattleState {
 			if (result == null) {
 				continue;
 			}
+			// The enemy's running sequence (e.g. its hit reaction) ends before its effect starts.
+			yield return _controller.StartCoroutine(enemy.WaitForCurrentSequence());
 			ActionEffect effect = ObjectPool.instance.GetObjectForType(result.action.effect.name, false).GetComponent<ActionEffect>();
 			targets = result.targets;
 			effect.Init(enemy, targets, _controller, result.action);

@@ -420,6 +420,7 @@ public class IndigoBossTailGem : BattleCharacter {
         while(anim.isPlaying) {
             yield return null;
         }
+        StopCurrentSequence();
     }
 
     #endregion
