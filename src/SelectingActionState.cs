@@ -141,9 +141,9 @@ public class SelectingActionState : IBattleState
 	virtual protected void OnCharacterSelected (PlayerCharacter character)
 	{
 		selectedCharacter = character;
-		// Knocked-out or paralysed characters cannot act: the selector is closed and the choice
-		// dropped.
-		if (!selectedCharacter.battleChar.properties.isKnockedOut && !selectedCharacter.battleChar.properties.isParalyzed) {
+		// Knocked-out or paralysed characters, and those who have acted this round, cannot act:
+		// the selector is closed and the choice dropped.
+		if (!selectedCharacter.usedThisRound && !selectedCharacter.battleChar.properties.isKnockedOut && !selectedCharacter.battleChar.properties.isParalyzed) {
 			GFAudioManager.instance.PlayClip(_controller.defaultCharacterSelect, 1.0f, false, 0.0f, 128,  GFAudioManager.SFX_GROUP);
 			int len = cursors.Count;
 			for (int i = 0; i < len; i++) {

@@ -279,6 +279,18 @@ public class MenusJobTests : EngineTest {
 	}
 
 	[Fact]
+	public void AMemberWhoHasActedThisRoundGetsNoRing() {
+		Scene(true, Steven, Garnet);
+		Fighter(Garnet).abilities.Add(NewAbility("Punch", 1));
+		Assert.True(scene.Enter());
+		scene.Use(scene.Member(Garnet), Fighter(Garnet).abilities[0], scorpion);
+		Until(() => battle.stateType == SelectingAction);
+		Assert.True(scene.Member(Garnet).usedThisRound);
+		Fighter(Garnet).uiItem.SimulateClick();
+		Assert.False(scene.ring.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void TheRingClosesOnASecondTapUnlessDeselectingIsLocked() {
 		Scene(true, Garnet);
 		BattleCharacter garnet = Fighter(Garnet);
@@ -764,6 +776,8 @@ public class MenusJobTests : EngineTest {
 		Until(() => Shown("USE_SHIELDBREAKER"), 5f);
 		WorldScene.Press();
 		Assert.True(Fighter(Steven).uiItemEnabled);
+		// Garnet acts again in the next round.
+		Assert.True(scene.NextRound());
 		scene.Use(scene.Member(Garnet), breaker, scorpion);
 		Until(() => tutorial.isComplete);
 		Assert.Equal(1, SaveUtility.GetInt("TutorialShieldBreakerCompleted", 0));
