@@ -46,7 +46,11 @@ public class TogetherBreakfast : ItemActionEffect
 			
 			target.PlayHeal();
 			
-			// Every healed target must be a GemBC with at least one sound, or this throws.
+			// The voice is a gem's (each with at least one sound); Steven, also a target, has none.
+			if(!(target is GemBC))
+			{
+				continue;
+			}
 			List<string> sounds = (target as GemBC).givenItemSounds;
 			GFAudioManager.instance.PlayClipFromResources("Audio/SFX/" + (sounds[Random.Range(0, sounds.Count)]), GFAudioManager.SFX_GROUP, "");
 		}

@@ -261,6 +261,18 @@ public class ItemsJobTests : EngineTest {
 	}
 
 	[Fact]
+	public void TogetherBreakfastHealsAHurtStevenAndTheGemsAfterHim() {
+		Consumable breakfast = Item("Together Breakfast");
+		Assert.True(Fight());
+		steven.battleChar.stats.hitPoints = 10;
+		garnet.battleChar.stats.hitPoints = 12;
+		scene.Use(steven, breakfast);
+		Assert.True(Played());
+		Assert.Equal(30, HitPoints(steven));
+		Assert.Equal(30, HitPoints(garnet));
+	}
+
+	[Fact]
 	public void OnTheFieldTogetherBreakfastHealsEveryGemWithItsPanelUp() {
 		Consumable breakfast = Item("Together Breakfast");
 		GemHealthTap tap = AtTheField();
