@@ -76,7 +76,7 @@ public class BlueAnglerFishAttack : ActionEffect
 		// window ending exactly on impact.
 		float overflow = tween.position - blockStartTime;
 
-		StartBonusCheck(DEFENSE_TIME - overflow);
+		StartBonusCheck(DEFENSE_TIME - overflow, true);
 
 		if (checkForBonusTap)
 		{

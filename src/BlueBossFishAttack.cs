@@ -168,7 +168,7 @@ public class BlueBossFishAttack : ActionEffect
 			// blockTarget is shared by every projectile in flight, so an overlapping launch
 			// overwrites it. Early or late taps report against whichever was set last.
 			blockTarget = target;
-			StartBonusCheck(DEFENSE_TIME - overflow);
+			StartBonusCheck(DEFENSE_TIME - overflow, true);
 
 			if (checkForBonusTap)
 			{
@@ -252,7 +252,7 @@ public class BlueBossFishAttack : ActionEffect
 		if (!target.properties.isParalyzed)
 		{
 			blockTarget = target;
-			StartBonusCheck(DEFENSE_TIME - overflow);
+			StartBonusCheck(DEFENSE_TIME - overflow, true);
 
 			if (checkForBonusTap)
 			{

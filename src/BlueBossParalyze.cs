@@ -75,7 +75,7 @@ public class BlueBossParalyze : ActionEffect
 
 		float overflow = tween.position - blockStartTime;
 
-		StartBonusCheck(DEFENSE_TIME - overflow);
+		StartBonusCheck(DEFENSE_TIME - overflow, true);
 
 		if (checkForBonusTap)
 		{

@@ -101,7 +101,7 @@ public class IndigoRockMonsterBasicAttack : ActionEffect
 			// Frames are discrete, so the window opens slightly late; the overflow is subtracted
 			// so the tap window still closes exactly at impact.
 			overflow = tween.position - blockStartTime;
-			StartBonusCheck(ActionEffect.DEFENSE_TIME - overflow);
+			StartBonusCheck(ActionEffect.DEFENSE_TIME - overflow, true);
 			if (checkForBonusTap)
 			{
 				tapStar.Show(_target, ActionEffect.DEFENSE_TIME - overflow, this, TapStarType.Defensive);

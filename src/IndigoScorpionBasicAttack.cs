@@ -63,7 +63,7 @@ public class IndigoScorpionBasicAttack : ActionEffect
 		}
 		// Late-start correction keeps the tap window ending on the hit frame.
 		float overflow = anim.currentTime - blockStartTime;
-		StartBonusCheck(ActionEffect.DEFENSE_TIME - overflow);
+		StartBonusCheck(ActionEffect.DEFENSE_TIME - overflow, true);
 		if (checkForBonusTap)
 		{
 			tapStar.Show(_target, ActionEffect.DEFENSE_TIME - overflow, this, TapStarType.Defensive);

@@ -77,7 +77,7 @@ public class OrangeBossMeteorAttack : ActionEffect
 
 	private void HandleBonusCheck(BattleCharacter character, float overflow)
 	{
-		StartBonusCheck(ActionEffect.DEFENSE_TIME - overflow);
+		StartBonusCheck(ActionEffect.DEFENSE_TIME - overflow, true);
 		if (checkForBonusTap)
 		{
 			tapStar.Show(character, ActionEffect.DEFENSE_TIME - overflow, this, TapStarType.Defensive);

@@ -102,7 +102,7 @@ public class OrangeChameleonAttack : ActionEffect
 		}
 		// Time overshoot after the last frame; subtracted so the window still ends at impact.
 		float overflow = 0f - time;
-		StartBonusCheck(ActionEffect.DEFENSE_TIME - overflow);
+		StartBonusCheck(ActionEffect.DEFENSE_TIME - overflow, true);
 		if (checkForBonusTap)
 		{
 			tapStar.Show(target, ActionEffect.DEFENSE_TIME - overflow, this, TapStarType.Defensive);

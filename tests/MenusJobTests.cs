@@ -744,9 +744,7 @@ public class MenusJobTests : EngineTest {
 		scene.Use(scene.Member(Steven), encourage, Fighter(Garnet), Fighter(Pearl));
 		ReadTheLine();
 		scene.Use(scene.Member(Garnet), punch, scorpion);
-		// Three stars missed: the game stops for a reminder until a touch.
-		Until(() => Time.timeScale == 0f, 5f);
-		WorldScene.Press();
+		// Two attack stars missed (the missed block counts apart): no reminder stops the game.
 		ReadTheLine();
 		Until(() => tutorial.isComplete, 5f);
 		Assert.Equal(6, tutorial.conversationIndex);
