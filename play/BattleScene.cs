@@ -268,9 +268,11 @@ public class BattleScene {
 		}, maxSeconds);
 	}
 
-	// Taps once the effect's tap star shows; false if it doesn't.
+	// Taps once the effect's tap star shows its window (its animator has left the default state for
+	// the star's clip); false if it doesn't.
 	public static bool TapTheStar() {
-		if (!EngineHost.RunUntil(() => Object.FindObjectOfType<TapStar>() != null && Object.FindObjectOfType<TapStar>().animator.enabled, 10f)) {
+		TapStar star = null;
+		if (!EngineHost.RunUntil(() => (star = Object.FindObjectOfType<TapStar>()) != null && star.animator.enabled && !star.animator.GetCurrentAnimatorStateInfo(0).IsName(""), 10f)) {
 			return false;
 		}
 		WorldScene.Press();

@@ -31,7 +31,7 @@ namespace UnityEngine {
 			bool parentActive = transform.parentT == null || transform.parentT.go.activeInHierarchy;
 			activeSelfFlag = value;
 			if (!parentActive) return;
-			if (value) EngineHost.Wake(this); else EngineHost.Sleep(this);
+			if (value) { Animator.Rewind(this); EngineHost.Wake(this); } else EngineHost.Sleep(this);
 		}
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

@@ -5,7 +5,9 @@ using System.Linq;
 
 namespace UnityEngine {
 	public struct AnimatorStateInfo {
+		internal string name;
 		public float normalizedTime { get; internal set; }
+		public bool IsName(string name) => this.name == name;
 	}
 
 	public sealed class Animator : Behaviour, ITick {
@@ -18,7 +20,9 @@ namespace UnityEngine {
 			else _time = normalizedTime;
 			_state = stateName;
 		}
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { normalizedTime = _time };
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { name = _state, normalizedTime = _time };
+		// As the engine's, the animators of an object that is activated start over from their default state.
+		internal static void Rewind(GameObject g) { foreach (var a in g.GetComponentsInChildren<Animator>()) { a._state = ""; a._time = 0; } }
 		void ITick.Tick() => _time += Time.deltaTime * _speed;
 	}
 

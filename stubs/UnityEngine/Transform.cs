@@ -48,7 +48,7 @@ namespace UnityEngine {
 				if (p != null) { var s = p.lossyScale; ls = new Vector3(Div(lossy.x, s.x), Div(lossy.y, s.y), Div(lossy.z, s.z)); } else ls = lossy;
 			}
 			bool nowActive = go.activeInHierarchy;
-			if (nowActive && !wasActive) EngineHost.Wake(go); else if (wasActive && !nowActive) EngineHost.Sleep(go);
+			if (nowActive && !wasActive) { Animator.Rewind(go); EngineHost.Wake(go); } else if (wasActive && !nowActive) EngineHost.Sleep(go);
 		}
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
