@@ -254,6 +254,18 @@ public class MenusJobTests : EngineTest {
 	}
 
 	[Fact]
+	public void AMemberWhoHasActedThisRoundGetsNoRing() {
+		Scene(true, Steven, Garnet);
+		Fighter(Garnet).abilities.Add(NewAbility("Punch", 1));
+		Assert.True(scene.Enter());
+		scene.Use(scene.Member(Garnet), Fighter(Garnet).abilities[0], scorpion);
+		Until(() => battle.stateType == SelectingAction);
+		Assert.True(scene.Member(Garnet).usedThisRound);
+		Fighter(Garnet).uiItem.SimulateClick();
+		Assert.False(scene.ring.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void TheRingClosesOnASecondTapUnlessDeselectingIsLocked() {
 		Scene(true, Garnet);
 		BattleCharacter garnet = Fighter(Garnet);
@@ -746,9 +758,7 @@ public class MenusJobTests : EngineTest {
 		scene.Use(scene.Member(Steven), encourage, Fighter(Garnet), Fighter(Pearl));
 		ReadTheLine();
 		scene.Use(scene.Member(Garnet), punch, scorpion);
-		// Three stars missed: the game stops for a reminder until a touch.
-		Until(() => Time.timeScale == 0f, 5f);
-		WorldScene.Press();
+		// Two attack stars missed (the missed block counts apart): no reminder stops the game.
 		ReadTheLine();
 		Until(() => tutorial.isComplete, 5f);
 		Assert.Equal(6, tutorial.conversationIndex);
@@ -778,6 +788,8 @@ public class MenusJobTests : EngineTest {
 		Until(() => Shown("USE_SHIELDBREAKER"), 5f);
 		WorldScene.Press();
 		Assert.True(Fighter(Steven).uiItemEnabled);
+		// Garnet acts again in the next round.
+		Assert.True(scene.NextRound());
 		scene.Use(scene.Member(Garnet), breaker, scorpion);
 		Until(() => tutorial.isComplete);
 		Assert.Equal(1, SaveUtility.GetInt("TutorialShieldBreakerCompleted", 0));
