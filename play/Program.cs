@@ -134,6 +134,10 @@ public static class Program {
 		if (ring.gameObject.activeSelf) {
 			screen += " | ring: " + string.Join(", ", ring.GetAllActionButtons().FindAll(b => b.gameObject.activeSelf && b.action != null).ConvertAll(b => b.action.actionName)) + ", itemsButton";
 		}
+		tk2dTextMesh[] labels = Array.FindAll(GUICamera.instance.GetComponentsInChildren<tk2dTextMesh>(), t => t.name == "GUILabel");
+		if (labels.Length > 0) {
+			screen += " | " + string.Join(", ", Array.ConvertAll(labels, t => t.text));
+		}
 		if (GUICamera.instance.pauseScreen.gameObject.activeSelf) {
 			screen += " | pause screen: resumeButton, retryButton, exitButton";
 		}

@@ -96,10 +96,12 @@ public class BattleFlowTests : EngineTest {
 		Assert.True(EngineHost.RunUntil(() => GameController.instance.isInputEnabled, 5f));
 		WorldScene.Swipe(-100f);
 		Assert.True(EngineHost.RunUntil(() => GameController.instance.battleController.battleRunning, 10f));
-		// The player ends each turn.
+		// The player ends each turn, and touches the screen when the missed blocks' reminder stops the game.
 		Assert.True(EngineHost.RunUntil(() => {
 			if (GameController.instance.battleController.stateType == BattleState.SelectingAction) {
 				GUICamera.instance.battleGUI.endTurnButton.uiItem.SimulateClick();
+			} else if (Time.timeScale == 0f) {
+				WorldScene.Press();
 			}
 			return GUICamera.instance.gameOverScreen.gameObject.activeSelf;
 		}, 60f));

@@ -805,6 +805,7 @@ public class MenusJobTests : EngineTest {
 		Fighter(Garnet).stats.hitPoints = 10;
 		Ability punch = BattleScene.NewAbility("Punch", Punch, TargetType.Enemy);
 		steven.abilities.Add(punch);
+		Fighter(Garnet).abilities.Add(punch);
 		Consumable fruit = NewItem("Star Fruit"), cookie = (Consumable)ItemDatabase.instance.GetItemByName("Cookie Cat");
 		PlayerInventory.instance.AddItem(cookie, 1, false);
 		BattleScene.Set(fruit, "_targetType", TargetType.Self);
@@ -822,7 +823,8 @@ public class MenusJobTests : EngineTest {
 		Assert.True(Shown("TAP_TO_USE"));
 		Tap("Star Fruit");
 		Until(() => battle.stateType == SelectingAction);
-		scene.Use(scene.Member(Steven), punch, scorpion);
+		// Steven has acted this round; Garnet finishes the scorpion.
+		scene.Use(scene.Member(Garnet), punch, scorpion);
 		Until(() => !battle.battleRunning);
 		Assert.Equal(new List<Item> { cookie }, scorpion.lootDropper.additionalItems);
 		Assert.Equal(100, scorpion.lootDropper.additionalChances[0]);
