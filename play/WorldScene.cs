@@ -56,8 +56,8 @@ public static class WorldScene {
 		// lost battle (retry or exit).
 		gui.pauseButton = Placeholder.Create<PauseButton>("PauseButton", gui.transform);
 		gui.currencyCounter = Placeholder.Create<CurrencyCounter>("CurrencyCounter", gui.transform);
-		gui.pauseScreen = PauseScreen("PauseScreen", gui.transform, gc);
-		gui.gameOverScreen = PauseScreen("gameOverScreen", gui.transform, gc);
+		gui.pauseScreen = NewPauseScreen("PauseScreen", gui.transform, gc);
+		gui.gameOverScreen = NewPauseScreen("gameOverScreen", gui.transform, gc);
 		gui.gameOverScreen.resumeButton.gameObject.SetActive(false);
 		return gc;
 	}
@@ -126,7 +126,7 @@ public static class WorldScene {
 
 	// A pause screen (asleep): its toggles and buttons, a stats panel for each party member and the
 	// badge grid, its tile a BadgeContentItem that is its own button.
-	static PauseScreen PauseScreen(string name, Transform parent, GameController gc) {
+	static PauseScreen NewPauseScreen(string name, Transform parent, GameController gc) {
 		PauseScreen screen = Add<PauseScreen>(name, parent, Vector3.zero);
 		screen.gameObject.SetActive(false);
 		CharacterStatsPanels panels = screen.characterStatsPanels = Add<CharacterStatsPanels>("Panels", screen.transform, Vector3.zero);
