@@ -118,8 +118,9 @@ public static class Program {
 			if (EngineHost.Find("ToU_PP_Popup") != null) {
 				title += " | terms popup: termsOfUseButton, privacyPolicyButton, acceptButton";
 			}
-			if (EngineHost.Find("ToU_PP_Text") != null) {
-				title += " | terms page " + EngineHost.Find("ToU_PP_Text").GetComponent<ToUPPText>().pageCounter.text;
+			GameObject pages = EngineHost.Find("ToU_PP_Text");
+			if (pages != null) {
+				title += " | terms page " + pages.GetComponent<ToUPPText>().pageCounter.text;
 			}
 			Console.WriteLine(title);
 			return;
