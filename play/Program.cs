@@ -152,7 +152,8 @@ public static class Program {
 
 	// A touch on the screen that lands on the named object: a click on its own uiItem, else its
 	// nearest one below or above (an object without one, as the tap star, takes the touch as it is).
-	// A name that no object has may be that of an action on the open ring.
+	// A name that no object has may be that of an action on the open ring; else the touch lands on
+	// no object, which a game waiting for any touch still takes.
 	static void Tap(string name) {
 		GameObject target = EngineHost.Find(name);
 		tk2dUIItem item = target == null ? null : target.GetComponent<tk2dUIItem>() ?? target.GetComponentInChildren<tk2dUIItem>() ?? target.GetComponentInParent<tk2dUIItem>();
@@ -161,8 +162,7 @@ public static class Program {
 			item = button == null ? null : button.uiItem;
 		}
 		if (target == null && item == null) {
-			Console.WriteLine("Nothing to tap named " + name);
-			return;
+			Console.WriteLine("Nothing to tap named " + name + ": the touch lands on the screen");
 		}
 		EngineHost.SetMouse(new Vector3(400f, 200f, 0f), true);
 		EngineHost.Frame();

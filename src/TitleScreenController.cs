@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The title screen. After the final battle it is told to add the red light to the lights won. A
 /// player who hasn't accepted the terms of use and privacy policy is shown them first; the popup's
-/// buttons open their pages.
+/// buttons open their pages, which close with it.
 /// </summary>
 public class TitleScreenController : MonoBehaviour {
 	public static bool addRedLight;
@@ -19,6 +19,7 @@ public class TitleScreenController : MonoBehaviour {
 			ToUPPPopup popup = ToUPPPopup.Show();
 			popup.TermsOfUse += () => pages.ShowTermsOfUse();
 			popup.PrivacyPolicy += () => pages.ShowPrivacyPolicy();
+			popup.Closed += () => { if (_pages != null) ObjectPool.PoolObject(_pages.gameObject); };
 		}
 	}
 
