@@ -55,8 +55,12 @@ public class BootTests : EngineTest {
 			GameObject popup = EngineHost.Find("ToU_PP_Popup");
 			Assert.Equal(run == 0, popup != null);
 			if (popup != null) {
+				popup.GetComponent<ToUPPPopup>().termsOfUseButton.SimulateClick();
+				Assert.NotNull(EngineHost.Find("ToU_PP_Text"));
 				popup.GetComponent<ToUPPPopup>().acceptButton.SimulateClick();
 				Assert.Equal(1, PlayerPrefs.GetInt("AcceptedTerms", 0));
+				EngineHost.Run(0.5f);
+				Assert.Null(EngineHost.Find("ToU_PP_Text"));
 			}
 		}
 	}
