@@ -11,21 +11,23 @@ using Xunit;
 // Base of the tests: a fresh engine world with its own data folder for each test.
 public abstract class EngineTest : IDisposable {
 	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-	readonly List<string> _resources = new List<string>();
+	readonly Dictionary<string, string> _resources = new Dictionary<string, string>();
 	protected EngineTest() { EngineHost.Reset(dataPath); }
 	public virtual void Dispose() {
 		// The program quits (writing PlayerPrefs) while its data folder is still there.
 		EngineHost.Quit();
-		_resources.ForEach(File.Delete);
+		foreach (var resource in _resources) {
+			if (resource.Value == null) File.Delete(resource.Key); else File.WriteAllText(resource.Key, resource.Value);
+		}
 		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
 	}
 
-	// A file under the program's Resources folder for the length of the test.
+	// A file under the program's Resources folder for the length of the test (a shipped one comes back after).
 	protected void Resource(string path, string content) {
 		string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
 		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		if (!_resources.ContainsKey(file)) _resources[file] = File.Exists(file) ? File.ReadAllText(file) : null;
 		File.WriteAllText(file, content);
-		_resources.Add(file);
 	}
 
 	// Runs a coroutine of the game and tells when it has ended.
