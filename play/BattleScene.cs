@@ -122,8 +122,8 @@ public class BattleScene {
 		punch.maxAttacks = 2;
 		AmethystBasicAttack whip = Make<AmethystBasicAttack>("Amethyst_Whip");
 		PearlBasicAttack spear = Make<PearlBasicAttack>("Pearl_Spear");
-		whip.initialAttack = spear.initialAttack = new TimedAttack { animationName = "attack1", bonusTime = 0.5f, damageModifier = 1f };
-		whip.finalAttack = spear.finalAttack = new TimedAttack { animationName = "attack2", bonusTime = 0.5f, damageModifier = 1f };
+		whip.initialAttack = spear.initialAttack = new GarnetBasicAttack.TimedAttack { animationName = "attack1", bonusTime = 0.5f, damageModifier = 1f };
+		whip.finalAttack = spear.finalAttack = new GarnetBasicAttack.TimedAttack { animationName = "attack2", bonusTime = 0.5f, damageModifier = 1f };
 		whip.maxAttacks = spear.maxAttacks = 2;
 		made.AddRange(new Component[] { punch, whip, spear, Make<StevenUkuleleStrong>("Steven_Ukulele") });
 		punch.gameObject.AddComponent<ActionEffectCamera>();

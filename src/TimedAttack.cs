@@ -1,18 +1,3 @@
-using UnityEngine;
-
-/// <summary>
-/// One hit of a combo attack: its clip, sounds, the frame that hits, the tap window that chains the
-/// next hit, its damage modifier and the camera shake.
-/// </summary>
-[System.Serializable]
-public class TimedAttack {
-	public string animationName;
-	public AudioClip animationSound;
-	public int animationSoundFrame = 0;
-	public int hitFrame = 2;
-	public AudioClip hitSound;
-	public float bonusTime = 1f;
-	public float damageModifier = 0f;
-	public float shakeTime = 0f;
-	public Vector3 shakeIntensity = Vector3.zero;
-}
+// Pearl's and Amethyst's combos name their hits TimedAttack, the type that GarnetBasicAttack declares
+// for its own combo's hits; this alias lets the whole game see it under that name.
+global using TimedAttack = GarnetBasicAttack.TimedAttack;

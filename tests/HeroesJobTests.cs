@@ -177,8 +177,8 @@ public class HeroesJobTests : EngineTest {
 	public void AmethystComboHitsEveryTargetWithAStarOnEach() {
 		Build(2);
 		AmethystBasicAttack whip = scene.Prefab<AmethystBasicAttack>("AmethystBasicAttack");
-		whip.initialAttack = new TimedAttack { animationName = "whip1", hitFrame = 2, bonusTime = 0.5f, damageModifier = 1f };
-		whip.finalAttack = new TimedAttack { animationName = "whip2", hitFrame = 2, bonusTime = 0.5f, damageModifier = 2f };
+		whip.initialAttack = new GarnetBasicAttack.TimedAttack { animationName = "whip1", hitFrame = 2, bonusTime = 0.5f, damageModifier = 1f };
+		whip.finalAttack = new GarnetBasicAttack.TimedAttack { animationName = "whip2", hitFrame = 2, bonusTime = 0.5f, damageModifier = 2f };
 		whip.maxAttacks = 2;
 		Ability ability = Give(Character.Amethyst, whip, TargetType.Enemy, "whip1", "whip2");
 		BattleScene.Set(ability, "_targetCount", TargetCount.All);
@@ -308,8 +308,8 @@ public class HeroesJobTests : EngineTest {
 		enemies[0].gameObject.AddComponent<ReflectDamage>();
 		PearlBasicAttack combo = scene.Prefab<PearlBasicAttack>("PearlBasicAttack");
 		combo.gameObject.AddComponent<ActionEffectCamera>();
-		combo.initialAttack = new TimedAttack { animationName = "stab1", hitFrame = 2, bonusTime = 0.5f, damageModifier = 1f };
-		combo.finalAttack = new TimedAttack { animationName = "stab2", hitFrame = 2, bonusTime = 0.5f, damageModifier = 1f };
+		combo.initialAttack = new GarnetBasicAttack.TimedAttack { animationName = "stab1", hitFrame = 2, bonusTime = 0.5f, damageModifier = 1f };
+		combo.finalAttack = new GarnetBasicAttack.TimedAttack { animationName = "stab2", hitFrame = 2, bonusTime = 0.5f, damageModifier = 1f };
 		combo.maxAttacks = 2;
 		Ability ability = Give(Character.Pearl, combo, TargetType.Enemy, "stab1", "stab2");
 		Enter();
