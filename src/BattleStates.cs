@@ -577,7 +577,10 @@ public class WaitingForActionState : IBattleState {
 		int uses;
 		_controller.actionUseCounts.TryGetValue(action, out uses);
 		_controller.actionUseCounts[action] = uses + 1;
-		character.SetAsUsed(true);
+		// An item leaves its user free to act; only one item is allowed per round (itemUsed).
+		if (!(action is Item)) {
+			character.SetAsUsed(true);
+		}
 		_controller.MarkFallenPlayers();
 
 		if (action.actionName == "Escape" && !_controller.battleFinished) {

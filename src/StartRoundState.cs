@@ -13,6 +13,9 @@ public class StartRoundState : IBattleState
 		// Stars and per-round flags are reset before the banner and the first turn state.
 		controller.AddStars(controller.starsPerRound);
 		controller.itemUsed = false;
+		for (int i = 0; i < controller.party.Count; i++) {
+			controller.party[i].SetAsUsed(false);
+		}
 		controller.playerTurnComplete = false;
 		controller.enemyTurnComplete = false;
 

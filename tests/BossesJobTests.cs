@@ -476,7 +476,9 @@ public class BossesJobTests : EngineTest {
 		Assert.True(boss.properties.isInvincible);
 
 		// It asks again as the player's next turn ends; the right answer hits it out of invincibility.
+		// The round starts with Garnet free to act again.
 		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.SelectingAction, 20f));
+		Assert.False(scene.Member(Character.Garnet).usedThisRound);
 		scene.EndTurn();
 		Assert.True(BattleScene.Talk(() => !boss.properties.isInvincible, 20f));
 		Assert.NotEqual(CharacterColor.Yellow, boss.color);

@@ -719,6 +719,27 @@ public class ExplorationJobTests : EngineTest {
 		Assert.Empty(PlayerGameState.instance.data.lights);
 	}
 
+	// The member whose action wins one battle opens the next one free to act.
+	[Fact]
+	public void TheWinnerOfOneBattleStartsTheNextUnmarked() {
+		Level();
+		Room first = game.roomMap.rooms[0];
+		BattleCharacter weak = scene.Enemy(first, "Scorpion");
+		weak.stats.baseHitPoints = 1;
+		scene.Encounter(first, weak);
+		scene.Encounter(room, scene.Enemy(room, "Scorpion"));
+		PlayerCharacter garnet = scene.Member(Character.Garnet);
+		Ability punch = Resources.Load<Ability>("Abilities/Garnet_Punch");
+		garnet.GetComponent<BattleCharacter>().abilities.Add(punch);
+		Assert.True(scene.Enter());
+		scene.Use(garnet, punch, weak);
+		Assert.True(EngineHost.RunUntil(() => !scene.battle.battleRunning && game.isInputEnabled, 20f));
+		Assert.True(garnet.usedThisRound);
+		WorldScene.Swipe(-100f);
+		Assert.True(EngineHost.RunUntil(() => scene.battle.battleRunning && scene.battle.stateType == BattleState.SelectingAction, 10f));
+		Assert.False(garnet.usedThisRound);
+	}
+
 	[Fact]
 	public void NoEscapeFromAnEncounterInAGauntlet() {
 		Level();

@@ -265,6 +265,27 @@ public class MenusJobTests : EngineTest {
 		Assert.False(scene.ring.gameObject.activeSelf);
 	}
 
+	// An item leaves Steven free to act: his ring opens again, its backpack refuses a second item
+	// this round, and his ability still plays.
+	[Fact]
+	public void AnItemLeavesItsUserFreeToActButNotToUseAnother() {
+		Scene(true, Steven, Garnet);
+		Fighter(Steven).abilities.Add(NewAbility("Song", 1));
+		Consumable potion = (Consumable)ItemDatabase.instance.GetItemByName("Heal Potion");
+		PlayerInventory.instance.AddItem(potion, 2, false);
+		Assert.True(scene.Enter());
+		scene.Use(scene.Member(Steven), potion, Fighter(Garnet));
+		Until(() => battle.stateType == SelectingAction);
+		Fighter(Steven).uiItem.SimulateClick();
+		Assert.True(scene.ring.gameObject.activeSelf);
+		Assert.False(PlayerActionSelector.GetItemsButton().isEnabled);
+		PlayerActionSelector.GetItemsButton().uiItem.SimulateClick();
+		Assert.True(Shown("ONLY_ONE_ITEM"));
+		Tap("Song");
+		scorpion.uiItem.SimulateDown();
+		Until(() => scene.Member(Steven).usedThisRound);
+	}
+
 	[Fact]
 	public void TheRingClosesOnASecondTapUnlessDeselectingIsLocked() {
 		Scene(true, Garnet);
