@@ -67,7 +67,7 @@ public class BattleScene {
 		return c;
 	}
 
-	// The standard prefabs, made once for the engine's world: banners, hit numbers, labels, cursors,
+	// The standard prefabs, made once for the engine's world: banners (English and localised), hit numbers, labels, cursors,
 	// the tap star, the projectile target and the tutorial hand, messages, Steven's question mark,
 	// loot drops and their names, the terms popup and its pages, the gem death and health
 	// panel, the ring's buttons, the item and status sprites, the effects of the party's and the
@@ -78,7 +78,7 @@ public class BattleScene {
 			return _stock;
 		}
 		List<Component> made = new List<Component>();
-		foreach (string banner in new[] { "AttackText", "DefendText", "BattleText" }) {
+		foreach (string banner in new[] { "AttackText", "DefendText", "BattleText", "AttackText_Localized", "DefendText_Localized", "BattleText_Localized" }) {
 			AEAnimationTk2dNew text = Make<AEAnimationTk2dNew>(banner);
 			text.Build(10, 30f);
 			made.Add(text);
@@ -129,7 +129,7 @@ public class BattleScene {
 		punch.gameObject.AddComponent<ActionEffectCamera>();
 		spear.gameObject.AddComponent<ActionEffectCamera>();
 		IndigoScorpionBasicAttack sting = Make<IndigoScorpionBasicAttack>("Scorpion_Sting");
-		sting.hitFrame = 4;
+		sting.hitFrame = 24;
 		made.Add(sting);
 
 		made.Add(Make<HealPotionEffect>("Item_HealPotion"));

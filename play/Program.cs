@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 // The start: does the engine's part. It loads the boot scene (GamePreparation with its assets from
@@ -80,7 +81,7 @@ public static class Program {
 		}
 		Room battleRoom = scene.game.roomMap.rooms[2];
 		WorldScene.Chest("chest-1", scene.game.roomMap.rooms[1], new Vector3(60f, 0f, 0f)).items.Add(ItemDatabase.instance.GetItemByName("Heal Potion"));
-		BattleCharacter scorpion = scene.EnemyPrefab<BattleCharacter>("Scorpion", 10, "attack");
+		BattleCharacter scorpion = scene.EnemyPrefab<BattleCharacter>("Scorpion", 36, "attack");
 		scorpion.stats.baseHitPoints = 20;
 		scorpion.abilities.Add(Resources.Load<Ability>("Abilities/Scorpion_Sting"));
 		LootDropper loot = scorpion.gameObject.AddComponent<LootDropper>();
@@ -105,8 +106,8 @@ public static class Program {
 	}
 
 	// What the screen shows (there is no rendering): the room, hit points, the battle's state and
-	// stars, the open ring's actions, the pause or game-over screen and the backpack; out of the
-	// level, the title or loading screen.
+	// stars, the open ring's actions, the gems' health panels shown, the pause or game-over screen
+	// and the backpack; out of the level, the title or loading screen.
 	static void Show() {
 		GameController game = GameController.instance;
 		if (game == null) {
@@ -133,7 +134,11 @@ public static class Program {
 		}
 		ActionSelector ring = PlayerActionSelector.instance.actionSelector;
 		if (ring.gameObject.activeSelf) {
-			screen += " | ring: " + string.Join(", ", ring.GetAllActionButtons().FindAll(b => b.gameObject.activeSelf && b.action != null).ConvertAll(b => b.action.actionName)) + ", itemsButton";
+			screen += " | ring: " + string.Join(", ", ring.GetAllActionButtons().FindAll(b => b.gameObject.activeSelf && b.action != null).ConvertAll(b => b.action.actionName)) + (PlayerActionSelector.GetItemsButton() != null ? ", itemsButton" : "");
+		}
+		List<PlayerCharacter> panels = game.party.FindAll(p => p.gemHealthTap != null && p.gemHealthTap.gui != null);
+		if (panels.Count > 0) {
+			screen += " | health panels: " + string.Join(", ", panels.ConvertAll(p => p.character.ToString()));
 		}
 		tk2dTextMesh[] labels = Array.FindAll(GUICamera.instance.GetComponentsInChildren<tk2dTextMesh>(), t => t.name == "GUILabel");
 		if (labels.Length > 0) {
@@ -152,13 +157,15 @@ public static class Program {
 
 	// A touch on the screen that lands on the named object: a click on its own uiItem, else its
 	// nearest one below or above (an object without one, as the tap star, takes the touch as it is).
-	// A name that no object has may be that of an action on the open ring; else the touch lands on
-	// no object, which a game waiting for any touch still takes.
-	static void Tap(string name) {
-		GameObject target = EngineHost.Find(name);
+	// "GemGUI <gem>" is that gem's health panel, while shown. A name that no object has may be that
+	// of an action on the open ring, or its itemsButton; else the touch lands on no object, which a
+	// game waiting for any touch still takes.
+	public static void Tap(string name) {
+		PlayerCharacter gem = name.StartsWith("GemGUI ") && GameController.instance != null ? GameController.instance.party.Find(p => p.character.ToString() == name.Substring(7) && p.gemHealthTap != null && p.gemHealthTap.gui != null) : null;
+		GameObject target = gem != null ? gem.gemHealthTap.gui.gameObject : EngineHost.Find(name);
 		tk2dUIItem item = target == null ? null : target.GetComponent<tk2dUIItem>() ?? target.GetComponentInChildren<tk2dUIItem>() ?? target.GetComponentInParent<tk2dUIItem>();
 		if (target == null && PlayerActionSelector.instance.actionSelector.gameObject.activeSelf) {
-			ActionButton button = PlayerActionSelector.GetActionButtonByName(name);
+			ActionButton button = name == "itemsButton" ? PlayerActionSelector.GetItemsButton() : PlayerActionSelector.GetActionButtonByName(name);
 			item = button == null ? null : button.uiItem;
 		}
 		if (target == null && item == null) {

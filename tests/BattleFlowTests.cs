@@ -24,7 +24,9 @@ public class BattleFlowTests : EngineTest {
 		fighter.stats.baseHitPoints = garnetHitPoints;
 		fighter.abilities.Add(attack);
 		Room room = scene.game.roomMap.rooms[0];
-		scorpion = scene.Enemy(room, "Scorpion", "attack");
+		scorpion = scene.Enemy(room, "Scorpion");
+		// The sting hits on frame 24.
+		scorpion.animator.AddClip("attack", 36);
 		scorpion.stats.baseHitPoints = scorpionHitPoints;
 		scorpion.xpReward = 30;
 		scorpion.abilities.Add(Resources.Load<Ability>("Abilities/Scorpion_Sting"));
@@ -59,6 +61,27 @@ public class BattleFlowTests : EngineTest {
 		Assert.InRange(30 - HitPoints(garnet.battleChar), 9, 11);
 		Assert.True(EngineHost.RunUntil(() => battle.stateType == BattleState.SelectingAction, 10f));
 		Assert.Equal(2 * battle.starsPerRound, battle.starCount);
+	}
+
+	// After three missed blocks the reminder stops the game on the next star, and the touch it
+	// waits for blocks the sting to half its damage.
+	[Fact]
+	public void AfterMissedBlocksTheRemindersTouchBlocksTheSting() {
+		Enter();
+		ActionEffect.noTapAttemptsDefense = GameSettings.instance.numMissedDefenseTaps;
+		scene.EndTurn();
+		Assert.True(EngineHost.RunUntil(() => Time.timeScale == 0f, 10f));
+		WorldScene.Press();
+		Assert.True(EngineHost.RunUntil(() => HitPoints(garnet.battleChar) < 30, 5f));
+		Assert.InRange(30 - HitPoints(garnet.battleChar), 4, 6);
+	}
+
+	// Outside English the battle opens with the localised banners.
+	[Fact]
+	public void InFrenchTheBattleOpensToThePlayersTurn() {
+		Language.SwitchLanguage(LanguageCode.FR);
+		Enter();
+		Assert.Equal(BattleState.SelectingAction, battle.stateType);
 	}
 
 	[Fact]

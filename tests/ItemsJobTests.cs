@@ -18,7 +18,9 @@ public class ItemsJobTests : EngineTest {
 		garnet = scene.Member(Character.Garnet);
 		Fighter(garnet).animator.AddClip("healed", 6);
 		room = scene.game.roomMap.rooms[0];
-		enemy = scene.Enemy(room, "Scorpion", "attack");
+		enemy = scene.Enemy(room, "Scorpion");
+		// The sting hits on frame 24.
+		enemy.animator.AddClip("attack", 36);
 	}
 
 	// Before the level wakes, PlayerCharacter.battleChar is not yet set.
@@ -102,6 +104,28 @@ public class ItemsJobTests : EngineTest {
 		Assert.Equal(82, HitPoints(garnet));
 		Assert.True(shown);
 		Assert.Equal(0, PlayerInventory.instance.GetNumItems(potion));
+	}
+
+	// The start's `tap itemsButton` opens the backpack on Steven's ring.
+	[Fact]
+	public void TheStartsItemsButtonTapOpensTheBackpack() {
+		Item("Heal Potion");
+		Assert.True(Fight());
+		steven.battleChar.uiItem.SimulateClick();
+		Program.Tap("itemsButton");
+		Assert.True(EngineHost.RunUntil(() => PlayerActionSelector.GetActionButtonByName("Heal Potion") != null, 2f));
+	}
+
+	// The start's `tap GemGUI Garnet` gives the item to the gem of that shown health panel.
+	[Fact]
+	public void TheStartsTapOnANamedGemsPanelGivesItTheItem() {
+		Consumable potion = Item("Heal Potion");
+		AtTheField();
+		garnet.battleChar.stats.hitPoints = 12;
+		scene.game.HandleOutsideActionSelected(steven, potion);
+		Assert.True(EngineHost.RunUntil(() => garnet.gemHealthTap.gui != null, 2f));
+		Program.Tap("GemGUI Garnet");
+		Assert.True(EngineHost.RunUntil(() => HitPoints(garnet) > 12, 5f));
 	}
 
 	[Fact]

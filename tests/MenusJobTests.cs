@@ -20,7 +20,9 @@ public class MenusJobTests : EngineTest {
 		scene = new BattleScene(1, party);
 		battle = scene.battle;
 		room = scene.game.roomMap.rooms[0];
-		scorpion = scene.Enemy(room, "Scorpion", "attack");
+		scorpion = scene.Enemy(room, "Scorpion");
+		// The sting hits on frame 24.
+		scorpion.animator.AddClip("attack", 36);
 		scorpion.abilities.Add(Resources.Load<Ability>("Abilities/Scorpion_Sting"));
 		if (encounter) {
 			scene.Encounter(room, scorpion);
@@ -122,9 +124,6 @@ public class MenusJobTests : EngineTest {
 		Scene(false, Steven, Garnet);
 		scene.Prefab<Animator>("AmbushText");
 		scene.Prefab<Transform>("Ambush_Particles");
-		foreach (string banner in new[] { "AttackText_Localized", "DefendText_Localized" }) {
-			scene.Prefab<AEAnimationTk2dNew>(banner).Build(10, 30f);
-		}
 		Language.SwitchLanguage(LanguageCode.FR);
 		WorldScene.Wake(scene.game);
 		battle.Init(scene.game.party, BattleScene.NewEncounter(scorpion), scene.game, new Dictionary<BattleState, IBattleState> { { PreparingForBattle, new PreparingForAmbushState() } });
