@@ -47,7 +47,7 @@ public class AEAnimationControllerTk2dColliderLink : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		if (isLinked)
+		if (isLinked && linkObject != null)
 		{
 			// The linked sprite's position is converted into the animator's local space and then
 			// offset.
@@ -65,7 +65,13 @@ public class AEAnimationControllerTk2dColliderLink : MonoBehaviour
 	private void HandleOnAnimationChange(AEAnimationController obj)
 	{
 		// Cached so that LateUpdate follows the sprite belonging to the current animation.
-		linkObject = _animator.currentAnim.GetSpriteByName(_linkObjectName).transform;
+		var sprite = _animator.currentAnim.GetSpriteByName(_linkObjectName);
+		if (sprite == null)
+		{
+			linkObject = null;
+			return;
+		}
+		linkObject = sprite.transform;
 
 		Vector3 origin = _animator.transform.InverseTransformPoint(linkObject.position);
 
