@@ -34,6 +34,11 @@ public class AEAnimationControllerTk2dNewCollider : MonoBehaviour {
 
 	void OnEnable()
 	{
+		if(controller == null){
+			controller = GetComponent<AEAnimationControllerTk2dNew>();
+		}
+		if(controller == null) return;
+
 		// Subscribes only for compact controllers, but OnDisable always unsubscribes, which C#
 		// allows without error.
 		if(controller.isCompact)
