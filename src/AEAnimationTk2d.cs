@@ -207,7 +207,7 @@ public class AEAnimationTk2d : AfterEffectAnimation
 						
 					default:
 						Debug.LogError("Unsupported layer type: " + l.type.ToString());
-						break;
+						continue;
 				}
 				
 				sprite.gameObject.layer = gameObject.layer;
@@ -236,7 +236,8 @@ public class AEAnimationTk2d : AfterEffectAnimation
 				{
 					AESprite parent = GetSpriteByLayerId(l.parent);
 					AESprite child = GetSpriteByLayerId(l.index);
-					parent.AddChild(child);
+					if(child == null) continue;
+					if(parent != null) parent.AddChild(child);
 					child.init(l, this);
 				}
 			}

@@ -41,9 +41,8 @@ public class AEAnimationTk2dNew : AEAnimationTk2d
         break;
       default:
         Debug.LogError ("Unsupported layer type: " + lt.type.ToString ());
-        break;
+        continue;
       }
-      // An unsupported layer type leaves sprite null, so this line throws for it.
       sprite.gameObject.layer = gameObject.layer;
       sprite.plane.gameObject.layer = gameObject.layer;
       sprite.childAnchor.layer = gameObject.layer;
@@ -64,7 +63,8 @@ public class AEAnimationTk2dNew : AEAnimationTk2d
         AESprite sprite2 = GetSpriteByLayerId (lt2.index);
         // GetSpriteByLayerId depends on every layerId set in the first pass, so the two loops
         // cannot merge.
-        parentSprite.AddChild (sprite2);
+        if (sprite2 == null) continue;
+        if (parentSprite != null) parentSprite.AddChild (sprite2);
         sprite2.init (lt2, this);
       }
     }
