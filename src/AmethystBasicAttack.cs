@@ -223,7 +223,7 @@ public class AmethystBasicAttack : ActionEffect
 			GFAudioManager.instance.PlayClip(animationSound);
 		}
 
-		// Every hit, the final one included, opens the next bonus window with the current attack's
+		// Every hit except the final one opens the next bonus window with the current attack's
 		// bonusTime.
 		if (frame == hitFrame)
 		{
@@ -237,7 +237,10 @@ public class AmethystBasicAttack : ActionEffect
 			{
 				HitTarget(_caster, _targets[i], curAttack.damageModifier + _caster.GetAbilityDamageBonus(_action));
 			}
-			StartBonusCheck(curAttack.bonusTime);
+			if (!isFinalAttack)
+			{
+				StartBonusCheck(curAttack.bonusTime);
+			}
 		}
 	}
 

@@ -188,6 +188,8 @@ public class HeroesJobTests : EngineTest {
 		Assert.True(EngineHost.RunUntil(() => Playing<AmethystBasicAttack>() is AmethystBasicAttack a && (stars = Private<List<TapStar>>(a, "tapStars")).TrueForAll(s => s.animator.enabled), 10f));
 		Assert.Equal(new[] { enemies[0].center, enemies[1].center }, stars.ConvertAll(s => s.transform.position));
 		WorldScene.Press();
+		// The final hit offers no star of its own.
+		Assert.False(BattleScene.TapTheStar());
 		Played(ability);
 		// Both enemies took the first hit (×1) and the chained final one (×2).
 		Assert.All(enemies, e => Assert.InRange(Lost(e), 27, 33));
