@@ -142,6 +142,7 @@ public class AmethystPurplePuma : ActionEffect
 		
 		if (isInterrupted == true)
 		{
+			_caster.animator.defaultClip = prevDefaultClip;
 			_caster.PlayHit();
 			yield return StartCoroutine(_caster.WaitForCurrentSequence());
 		} else
