@@ -109,6 +109,11 @@ public class AmethystSpinAttack : ActionEffect
 				// hit for extra damage
 				float damageMod = damageModifier + (spinAttackGUI.rating == AmethystSpinAttackRating.Great ? greatDamageModifier : spinAttackGUI.rating == AmethystSpinAttackRating.Good ? goodDamageModifier : normalDamageModifier);
 				HitTarget(_caster, target, damageMod);
+				
+				if (target.GetComponent<ReflectDamage>() != null)
+					isInterrupted = true;
+				if (target.stats.isDead == true)
+					target.MarkAsDead();
 			} else
 				target.AddStatusEffect(typeof(KnockoutKill), -1, string.Empty);
 		} else
