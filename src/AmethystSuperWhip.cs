@@ -291,7 +291,7 @@ public class AmethystSuperWhip : ActionEffect
 				isPressedDown = true;
 				swipeStartPosition = Input.mousePosition;
 				swipeStartWorldPosition = Camera.main.ScreenToWorldPoint(swipeStartPosition);
-		    } else if (isPressedDown == true)
+		    } else if (isPressedDown == true && Input.GetMouseButtonUp(0) == false)
 			{
 				Vector3 swipeEnd = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 				float swipeDis = Vector3.Distance(swipeStartWorldPosition, swipeEnd);
