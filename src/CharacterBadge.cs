@@ -24,6 +24,7 @@ public class CharacterBadge : MonoBehaviour
             {
                 return;
             }
+            OnDestroy();
             _badge = value;
             Init();
         }
@@ -48,7 +49,7 @@ public class CharacterBadge : MonoBehaviour
     }
     private void OnDestroy()
     {
-        if (_applicationQuit || battleCharacter == null)
+        if (_applicationQuit || battleCharacter == null || _badge == null)
         {
             return;
         }
