@@ -140,9 +140,11 @@ public class GarnetBasicAttack : ActionEffect {
 						if (curFillerAttackIndex >= fillerAttacks.Count) {
 							curFillerAttackIndex = 0;
 						}
-					} else {
+					} else if (!isFinalAttack) {
 						curAttack = finalAttack;
 						isFinalAttack = true;
+					} else {
+						curAttack = null;
 					}
 					
 					// Wait until attack hits
