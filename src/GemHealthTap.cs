@@ -48,6 +48,12 @@ public class GemHealthTap : MonoBehaviour {
 		else {
 			gem.uiItem.OnDown += HandleOnDown;
 		}
+
+		// A sequence cut off by deactivation leaves its state and panel behind; restart it.
+		if(_state != GemHealthTapState.None) {
+			_state = GemHealthTapState.None;
+			Show(_duration);
+		}
 	}
 
 	void OnDisable() {
