@@ -36,5 +36,6 @@ public class GreenFlowerHealerPoison : ActionEffect {
 		while (anim.isPlaying) {
 			yield return null;
 		}
+		ObjectPool.PoolObject2(effect.gameObject, false);
 	}
 }
