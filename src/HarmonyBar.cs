@@ -34,6 +34,14 @@ public class HarmonyBar : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        if (_battleCharacter != null)
+        {
+            _battleCharacter.stats.Updated -= HandleOnStatsChange;
+        }
+    }
+
     private void HandleOnStatsChange()
     {
         // Resize the fill
@@ -51,7 +59,10 @@ public class HarmonyBar : MonoBehaviour
             if (value == _width) return;
 
             _width = value;
-            HandleOnStatsChange();
+            if (_battleCharacter != null)
+            {
+                HandleOnStatsChange();
+            }
         }
     }
 
