@@ -55,6 +55,11 @@ public class HarmonyRing : MonoBehaviour
         }
     }
 
+    private void Update()
+    {
+        Refresh();
+    }
+
     private void Refresh()
     {
         if (_playerCharacter == null) return;
