@@ -538,6 +538,12 @@ public class IndigoBossTailGem : BattleCharacter {
             _chargeFX = null;
         }
 
+        if(_state == IndigoBossTailState.Charging) {
+            animator.defaultClip = animator.GetClipByName("idle_main");
+            tailAnimator.defaultClip = animator.GetClipByName("idle_main");
+            _state = IndigoBossTailState.Idle;
+        }
+
         _fallCounter = fallenTurns;
     }
 
