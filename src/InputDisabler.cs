@@ -28,9 +28,8 @@ public class InputDisabler : MonoBehaviour {
 		uiItem.OnDown -= HandleOnDown;
 		uiItem.OnRelease -= HandleOnRelease;
 
-		// Releases the block if disabled mid-press, but only when a swipe controller was found at
-		// Start.
-		if(isDown && _roomSwipeController != null) {
+		// Releases the block if disabled mid-press.
+		if(isDown) {
 			GameController.instance.EnableInput(this);
 		}
 
