@@ -52,7 +52,7 @@ public class LightDoor : MonoBehaviour {
 		}
 
 		tk2dSlicedSprite sprite = GetComponentInChildren<tk2dSlicedSprite>();
-		if(sprite != null) {
+		if(sprite != null && _baseWidth == 0) {
 			// Records the sprite's y dimension as the width that the scale is measured against.
 			_baseWidth = _width = sprite.dimensions.y;
 		}
