@@ -117,7 +117,7 @@ public class PearlBasicAttack : ActionEffect
 				while (checkForBonusTap && !isBonusTap)
 					yield return null;
 
-				if (isBonusTap)
+				if (isBonusTap && !isFinalAttack)
 				{
 					if (bonusStarSounds.Count > 0)
 					{
