@@ -81,7 +81,7 @@ public class PearlMesmerize : ActionEffect
 			yield return (object)null;
 			float newDistance = Vector3.Distance(((Component) this.target).transform.position, ((Component) this.hologram).transform.position);
 			// Note: This will mean it has reached it's target, which means it has attempted to hit, so continue onwards.
-			if((double)newDistance > (double)prevDistance)
+			if((double)newDistance > (double)prevDistance || tween.isComplete)
 			{
 				break;
 			}

@@ -361,10 +361,14 @@ public class HeroesJobTests : EngineTest {
 		Assert.Equal(0, Lost(enemies[1]));
 	}
 
-	[Fact]
-	public void MesmerizeStoppedInTheThreeTurnSliceEntrancesTheTargetForFourRounds() {
+	// The hologram either flies past the target or stops short of it; either way it lands.
+	[Theory]
+	[InlineData(750f)]
+	[InlineData(20f)]
+	public void MesmerizeStoppedInTheThreeTurnSliceEntrancesTheTargetForFourRounds(float hologramDistance) {
 		Build();
 		PearlMesmerize mesmerize = scene.Prefab<PearlMesmerize>("PearlMesmerize");
+		mesmerize.hologramDistance = hologramDistance;
 		PearlMesmerizeGUI spinner = scene.Prefab<PearlMesmerizeGUI>("Pearl_MesmerizeGUI");
 		spinner.pie2StartAngle0 = 120f;
 		spinner.pie2EndAngle0 = 60f;
