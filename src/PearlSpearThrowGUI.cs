@@ -89,7 +89,7 @@ public class PearlSpearThrowGUI : MonoBehaviour {
 			
 			// Aim offset from the angle at which the intro ended, with its sign mirrored when the
 			// control is flipped.
-			_angleDiff = (_startAngle - euler.z) * (_flipped ? -1 : 1);
+			_angleDiff = Mathf.DeltaAngle(euler.z, _startAngle) * (_flipped ? -1 : 1);
 			
 			float dist = Vector2.Distance(new Vector2(down.x, down.y), new Vector2(mainGUI.position.x, mainGUI.position.y));
 			Vector3 newScale = Vector3.one;
