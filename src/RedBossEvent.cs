@@ -120,7 +120,7 @@ public class RedBossEvent : RoomEvent
     {
         // Hit points are clamped to the phase floor and the boss turns invincible, so one hit can
         // never skip a phase or kill early.
-        if (_redBoss.stats.hitPoints <= _healthThresholds[battleStateIndex]) {
+        if (battleStateIndex < _healthThresholds.Count && _redBoss.stats.hitPoints <= _healthThresholds[battleStateIndex]) {
             _redBoss.stats.hitPoints = _healthThresholds[battleStateIndex];
             _redBoss.properties.isInvincible = true;
         }
