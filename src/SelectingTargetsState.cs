@@ -48,7 +48,9 @@ public class SelectingTargetsState : IBattleState
 				foreach(BattleCharacter enemy in _controller.enemies) {
 					// An enemy is left out if its position (flying, underground, stealthed) is not
 					// in the action's targetPositionNew flags.
-					if (enemy.properties.isFlying && (selectedAction.targetPositionNew & TargetPositionNew.Flying) == 0) {
+					if (!enemy.properties.isTargetable) {
+						continue;
+					} else if (enemy.properties.isFlying && (selectedAction.targetPositionNew & TargetPositionNew.Flying) == 0) {
 						continue;
 					} else if (enemy.properties.isUnderground && (selectedAction.targetPositionNew & TargetPositionNew.Underground) == 0) {
 						continue;
@@ -59,8 +61,11 @@ public class SelectingTargetsState : IBattleState
 				}
 			}
 			
-			// Called even when no targets qualified, so stars or the item are spent on an empty
-			// target list.
+			// When no targets qualified, return to action selection without spending stars or the item.
+			if (targets.Count == 0) {
+				_controller.ChangeState(BattleState.SelectingAction, true);
+				return;
+			}
 			TargetsSelected();
 		} else {
 			if (selectedAction.targetType == TargetType.Enemy) {

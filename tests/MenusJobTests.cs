@@ -607,6 +607,13 @@ public class MenusJobTests : EngineTest {
 		Assert.Equal(SelectingAction, battle.stateType);
 		Assert.Equal(battle.starsPerRound, battle.starCount);
 
+		// With its only enemy out of reach, the bomb goes back to the ring unspent.
+		scene.Use(scene.Member(Steven), bomb);
+		Assert.Equal(SelectingAction, battle.stateType);
+		Assert.Equal(1, PlayerInventory.instance.GetNumItems(bomb));
+		Assert.False(battle.itemUsed);
+
+		scorpion.properties.isFlying = false;
 		scene.Use(scene.Member(Steven), bomb);
 		Assert.Equal(WaitingForAction, battle.stateType);
 		Assert.Equal(0, PlayerInventory.instance.GetNumItems(bomb));
