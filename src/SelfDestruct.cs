@@ -6,6 +6,7 @@ public class SelfDestruct : MonoBehaviour {
 	public SelfDestructType destructType = SelfDestructType.Destroy;
 	public float time = 1f;
 	float time_;
+	bool timeSet_;
 	public bool poolAfterComplete;
 	public Transform parentHolder;
 	public int hitPoints = 20;
@@ -14,7 +15,9 @@ public class SelfDestruct : MonoBehaviour {
 	#region MonoBehaviour methods
 
 	void Start () {
-		time_ = time;
+		if (!timeSet_) {
+			time_ = time;
+		}
 	}
 	
 	/// <summary>
@@ -23,6 +26,7 @@ public class SelfDestruct : MonoBehaviour {
 	/// </summary>
 	void OnEnable() {
 		time_ = time;
+		timeSet_ = false;
 	}
 	
 	void Update () {
@@ -65,6 +69,7 @@ public class SelfDestruct : MonoBehaviour {
 	/// </summary>
 	public void SetTime(float newTime) {
 		time_ = newTime;
+		timeSet_ = true;
 	}
 	#endregion
 }
