@@ -136,7 +136,9 @@ public class Shaker : MonoBehaviour
 			_thisTransform.rotation = Quaternion.Euler(rot);
 			
 			//Do zoom
-			_cameraTk2d.ZoomFactor += Random.Range(-zoomIntensity, zoomIntensity);
+			if (_cameraTk2d != null) {
+				_cameraTk2d.ZoomFactor += Random.Range(-zoomIntensity, zoomIntensity);
+			}
 			
 			//Do timer
 			if (_isTimed) {
