@@ -122,6 +122,9 @@ public class Shop : MonoBehaviour
             shopDescriptionBubble.buyButton.OnClick += HandleOnBuy;
             GameCamera.instance.screenTouch.OnDown += HandleOutsideTouch;
         }
+
+        if (isInRoom)
+            PlayerActionSelector.CharacterSelected += HandleCharacterSelected;
     }
 
     private void OnDisable()
@@ -135,6 +138,8 @@ public class Shop : MonoBehaviour
             shopDescriptionBubble.buyButton.OnClick -= HandleOnBuy;
             GameCamera.instance.screenTouch.OnDown -= HandleOutsideTouch;
         }
+
+        PlayerActionSelector.CharacterSelected -= HandleCharacterSelected;
     }
 
     private void OnDestroy()
@@ -441,6 +446,11 @@ public class Shop : MonoBehaviour
                 _curItemDisplay.itemSprite.transform.parent = _curItemDisplay.transform;
 
                 collectItem = null;
+
+                GameController.instance.EnableInput(this);
+
+                foreach (var display in _itemDisplays)
+                    display.inputDisabler.enabled = true;
             }
 
             var numCharacters = _party.Count;
