@@ -31,6 +31,7 @@ public class ShopDescriptionBubble : MonoBehaviour
 
         // Each Show starts a new coroutine; if the bubble is already up, it plays the outro before
         // filling in new content.
+        StopAllCoroutines();
         StartCoroutine(ShowEnumerator());
     }
 
