@@ -114,7 +114,9 @@ public class StevenGUI:MonoBehaviour
 			_curStarCount = Mathf.Min(_curStarCount,_maxStarCount);
 			// Re-running the setter reclamps the shown number to the new cap and recolours it when
 			// it now equals the cap.
-			displayCount = displayCount;
+			int shown = _displayCount;
+			_displayCount = int.MinValue;
+			displayCount = shown;
 		}
 	}
 	
