@@ -25,7 +25,7 @@ public class TargetCursor:MonoBehaviour
 	
 	void OnEnable()
 	{
-		if(_isEnabled) tween = HOTween.To(sprite.transform,bounceTime,new TweenParms().Prop("localPosition",bounceOffset).Loops(-1,LoopType.Yoyo).Ease(EaseType.EaseOutSine));
+		if(_isEnabled && tween == null) tween = HOTween.To(sprite.transform,bounceTime,new TweenParms().Prop("localPosition",bounceOffset).Loops(-1,LoopType.Yoyo).Ease(EaseType.EaseOutSine));
 	}
 	
 	void OnDisable()
