@@ -144,9 +144,9 @@ public class TreasureChest : MonoBehaviour {
 		stevenBC.ignoreSequences = true;
 		
 		// The hero stops on the side of the chest he is already on, facing it: left of or level
-		// with the chest uses leftOffset and faces West.
+		// with the chest uses leftOffset and faces East.
 		Vector3 targetPosition = transform.position + (stevenBC.transform.position.x <= transform.position.x ? leftOffset : rightOffset);
-		Direction targetDirection = stevenBC.transform.position.x <= transform.position.x ? Direction.West : Direction.East;
+		Direction targetDirection = stevenBC.transform.position.x <= transform.position.x ? Direction.East : Direction.West;
 		yield return StartCoroutine(stevenBC.movement.RunTo(targetPosition, targetDirection));
 		
 		animator.Play("open");

@@ -520,7 +520,9 @@ public class ExplorationJobTests : EngineTest {
 		Assert.False(chest.isOpen);
 		Assert.True(EngineHost.RunUntil(() => game.isInputEnabled, 20f));
 		Assert.True(chest.isOpen);
+		// He came from the left, so he stands on its left facing it.
 		Assert.Equal(chest.transform.position + chest.leftOffset, game.leader.transform.position);
+		Assert.Equal(Direction.East, game.leader.battleChar.direction.direction);
 		Assert.False(chest.uiItem.enabled);
 		Assert.True(TreasureChest.canOpen);
 		Assert.False(InteractiveRoomObject.isInteracting);
