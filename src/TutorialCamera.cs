@@ -52,9 +52,10 @@ public class TutorialCamera : MonoBehaviour {
 		
 		// if we're fading the tint out, it no longer needs to...
 		if (tintFadeOutTween != null) {
-			// The fade-out field is not cleared here, so a later removal of all highlights will
-			// not start a new fade-out until its completion callback runs.
+			// The fade-out field is cleared here, so a later removal of all highlights will
+			// start a new fade-out.
 			tintFadeOutTween.Kill();
+			tintFadeOutTween = null;
 		}
 		
 		if (!tintSprite.gameObject.activeSelf) {
@@ -97,6 +98,7 @@ public class TutorialCamera : MonoBehaviour {
 			// we've removed all of the highlights...
 			if (tintFadeInTween != null) {
 				tintFadeInTween.Kill();
+				tintFadeInTween = null;
 			}
 			
 			if (tintFadeOutTween == null) {
