@@ -63,6 +63,7 @@ public class TutorialEncounterEvent : EncounterEvent
 		base.Prepare();
 		
 		conversationIndex = 0;
+		battleStateIndex = 0;
 
 		whiteArrow1.gameObject.SetActive(false);
 		whiteArrow2.gameObject.SetActive(false);

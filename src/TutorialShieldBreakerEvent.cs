@@ -40,6 +40,7 @@ public class TutorialShieldBreakerEvent : EncounterEvent
 		// runTutorial is set before base.Prepare so it is already decided when the base class
 		// prepares the encounter.
 		base.Prepare();
+		battleStateIndex = 0;
 	}
 	
 	public override IEnumerator Enter()

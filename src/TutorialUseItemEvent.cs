@@ -35,6 +35,7 @@ public class TutorialUseItemEvent : EncounterEvent
 		runTutorial = SaveUtility.GetInt("TutorialUseItemCompleted", 0) == 0 && PlayerGameState.instance.activeInventory.HasItem("Star Fruit");
 		
 		tutorialDone = false;
+		battleStateIndex = 0;
 
 		if (!runTutorial) {
 			// Extra loot is turned off when the tutorial does not run, so the Cookie Cat drop is
