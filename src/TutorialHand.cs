@@ -18,6 +18,7 @@ public class TutorialHand : MonoBehaviour {
 	private TutorialHandDirection _direction;
 	private string _sortingLayerName = "Default";
 	private IEnumerator fadeOutSequence;
+	private Sequence fadeTween;
 
 	private void OnEnable() {
 		Refresh();
@@ -30,6 +31,11 @@ public class TutorialHand : MonoBehaviour {
 		if (fadeOutSequence != null) {
 			StopCoroutine(fadeOutSequence);
 			fadeOutSequence = null;
+		}
+
+		if (fadeTween != null) {
+			fadeTween.Kill();
+			fadeTween = null;
 		}
 
 		palmSprite.color = Color.white;
@@ -116,6 +122,7 @@ public class TutorialHand : MonoBehaviour {
 		animator.enabled = false;
 
 		Sequence seq = new Sequence();
+		fadeTween = seq;
 		// All four tweens begin at time 0 and run together for the same length.
 		seq.Insert(0f, HOTween.To(palmSprite, time, new TweenParms().Prop("color", new Color(1f, 1f, 1f, 0f)).Ease(EaseType.Linear)));
 		seq.Insert(0f, HOTween.To(indexSprite, time, new TweenParms().Prop("color", new Color(1f, 1f, 1f, 0f)).Ease(EaseType.Linear)));
