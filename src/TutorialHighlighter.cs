@@ -77,7 +77,7 @@ public class TutorialHighlighter : MonoBehaviour {
 			pin = (Instantiate(mask.gameObject) as GameObject).GetComponent<tk2dUIMask>();
 			// A clone is placed beside the template under the same parent and at its z depth, so
 			// it layers the same way.
-			pin.transform.parent = transform.parent;
+			pin.transform.parent = mask.transform.parent;
 			Vector3 pos = pin.transform.position;
 			pos.z = mask.transform.position.z;
 			pin.transform.position = pos;
