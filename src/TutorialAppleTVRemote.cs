@@ -53,6 +53,7 @@ public class TutorialAppleTVRemote : MonoBehaviour
 		{
 			fadeTween = HOTween.To(animator, 0.25f, new TweenParms()
 			                       .Prop("color", new Color(1, 1, 1, 0))
+			                       .UpdateType(UpdateType.TimeScaleIndependentUpdate)
 			                       .OnComplete(() => {
 
 				fadeTween = null;

@@ -79,6 +79,7 @@ public class TutorialMFiController : MonoBehaviour
 		{
 			fadeTween = HOTween.To(animator, 0.25f, new TweenParms()
 			                       .Prop("color", new Color(1, 1, 1, 0))
+			                       .UpdateType(UpdateType.TimeScaleIndependentUpdate)
 			                       .OnComplete(() => {
 
 				fadeTween = null;
