@@ -36,9 +36,8 @@ public class IndigoBossChargeAttack : ActionEffect
 		
 		AEAnimationControllerTk2d gem = _tail.animator;
 		Quaternion oldQuat = gem.transform.localRotation;
-		// 57.29578 converts radians to degrees. The angle runs from target to gem, so it is
-		// subtracted from attackAngleOffset.
-		float angle = Mathf.Atan2(gem.transform.position.y - _target.transform.position.y, gem.transform.position.x - _target.transform.position.x) * 57.29578f;
+		// The angle runs from target to gem, so it is subtracted from attackAngleOffset.
+		float angle = Mathf.Atan2(gem.transform.position.y - _target.transform.position.y, gem.transform.position.x - _target.transform.position.x) * Mathf.Rad2Deg;
 		Quaternion newAngle = Quaternion.Euler(oldQuat.eulerAngles.x, oldQuat.eulerAngles.y, _tail.attackAngleOffset - angle);
 		
 		AEAnimationTk2d anim = _tail.animator.currentAnim;

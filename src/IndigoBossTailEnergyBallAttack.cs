@@ -47,7 +47,7 @@ public class IndigoBossTailEnergyBallAttack : ActionEffect
 		AEAnimationControllerTk2d gem = _tail.animator;
 		
 		Quaternion oldQuat = gem.transform.localRotation;
-		float angle = Mathf.Atan2(gem.transform.position.y - _target.transform.position.y, gem.transform.position.x - _target.transform.position.x) * 57.29578f;
+		float angle = Mathf.Atan2(gem.transform.position.y - _target.transform.position.y, gem.transform.position.x - _target.transform.position.x) * Mathf.Rad2Deg;
 		Quaternion newAngle = Quaternion.Euler(oldQuat.eulerAngles.x, oldQuat.eulerAngles.y, _tail.attackAngleOffset - angle);
 		
 		HOTween.To(gem.transform, anim.frameDuration * launchFrame, new TweenParms()

@@ -74,7 +74,7 @@ public class OrangeChameleonAttack : ActionEffect
 		tongue.transform.localScale = _caster.animator.transform.localScale;
 		tongue.tongue.SortingOrder = _caster.animator.sortingOrder;
 		tongue.tip.SortingOrder = _caster.animator.sortingOrder;
-		float angle = Mathf.Atan2(_targetCenter.y - tongue.transform.position.y, _targetCenter.x - tongue.transform.position.x) * 57.29578f;
+		float angle = Mathf.Atan2(_targetCenter.y - tongue.transform.position.y, _targetCenter.x - tongue.transform.position.x) * Mathf.Rad2Deg;
 		float distance = Vector2.Distance(new Vector2(tongue.transform.position.x, tongue.transform.position.y), new Vector2(_targetCenter.x, _targetCenter.y));
 		tongue.transform.localRotation = Quaternion.Euler(0f, 0f, angle);
 		tongue.gameObject.SetActive(true);

@@ -70,7 +70,7 @@ public class OrangeChameleonSteal : ActionEffect
 		tongue.transform.position = _caster.transform.position + new Vector3((float)_caster.direction.directionVector.x * 21f, 15f, -5f);
 		tongue.tongue.SortingOrder = _caster.animator.sortingOrder;
 		tongue.tip.SortingOrder = _caster.animator.sortingOrder;
-		float angle = Mathf.Atan2(_stevenCenter.y - tongue.transform.position.y, _stevenCenter.x - tongue.transform.position.x) * 57.29578f;
+		float angle = Mathf.Atan2(_stevenCenter.y - tongue.transform.position.y, _stevenCenter.x - tongue.transform.position.x) * Mathf.Rad2Deg;
 		float distance = Vector2.Distance(new Vector2(tongue.transform.position.x, tongue.transform.position.y), new Vector2(_stevenCenter.x, _stevenCenter.y));
 		tongue.transform.localRotation = Quaternion.Euler(0f, 0f, angle);
 		tongue.gameObject.SetActive(true);

@@ -78,9 +78,8 @@ public class PearlSpearThrow : ActionEffect
             ((Component) this.torsoAnim).transform.rotation = Quaternion.Euler(((Component) this.torsoAnim).transform.eulerAngles.x, ((Component) this.torsoAnim).transform.eulerAngles.y, -this.aimGUI.angleDiff);
             yield return (object)null;
         }
-        // Angle in degrees of the line from the diamond to the GUI centre; 57.29578 turns radians
-        // into degrees.
-        float throwAngle = Mathf.Atan2(this.aimGUI.cachedTransform.position.y - this.aimGUI.diamondGUI.position.y, this.aimGUI.cachedTransform.position.x - this.aimGUI.diamondGUI.position.x) * 57.29578f;
+        // Angle in degrees of the line from the diamond to the GUI centre.
+        float throwAngle = Mathf.Atan2(this.aimGUI.cachedTransform.position.y - this.aimGUI.diamondGUI.position.y, this.aimGUI.cachedTransform.position.x - this.aimGUI.diamondGUI.position.x) * Mathf.Rad2Deg;
         this._caster.animator.Play();
         this.torsoAnim.GoToAndPlay(0);
         GFAudioManager.instance.PlayClip(this.throwSound, 1f, false, 0.0f, 128, GFAudioManager.SFX_GROUP);
@@ -103,8 +102,8 @@ public class PearlSpearThrow : ActionEffect
         ((Component) spear).transform.localPosition = this.spearPositionOffset;
         ((Component) spear).transform.parent = null;
         Vector3 direction;
-        direction.x = Mathf.Cos(throwAngle * 0.01745329f);
-        direction.y = Mathf.Sin(throwAngle * 0.01745329f);
+        direction.x = Mathf.Cos(throwAngle * Mathf.Deg2Rad);
+        direction.y = Mathf.Sin(throwAngle * Mathf.Deg2Rad);
         // Fixed flight of 568 units at 1200 units per second, about 0.47 s, since the tween is
         // speed based.
         float distance2D = 568f;
