@@ -244,7 +244,7 @@ public class AEAnimationTk2d : AfterEffectAnimation
 
 			foreach(Transform t in spritesHolder.transform)
 			{
-				DoStuff(t.GetComponent<AESprite>());
+				ApplyScaleToChildren(t.GetComponent<AESprite>());
 			}
 			
 			DestroyImmediate(zIndexHolder);
@@ -281,7 +281,7 @@ public class AEAnimationTk2d : AfterEffectAnimation
 		#endregion
 		
 		#region protected region
-		protected void DoStuff(AESprite sprite)
+		protected void ApplyScaleToChildren(AESprite sprite)
 		{
 			if(sprite.childAnchor.transform.childCount == 0){return;}
 			
@@ -316,7 +316,7 @@ public class AEAnimationTk2d : AfterEffectAnimation
 					oldFrame = frame;
 				}
 				
-				DoStuff(s);
+				ApplyScaleToChildren(s);
 			}
 		}
 		#endregion

@@ -69,7 +69,7 @@ public class AEAnimationTk2dNew : AEAnimationTk2d
       }
     }
     foreach (Transform child in spritesHolder.transform) {
-      DoStuff (child.GetComponent<AESprite> ());
+      ApplyScaleToChildren (child.GetComponent<AESprite> ());
     }
     DestroyImmediate (zIndexHolder);
     Dictionary<AESprite, List<AEFrameTemplate>> compressedFrames = new Dictionary<AESprite, List<AEFrameTemplate>> ();

@@ -220,12 +220,12 @@ public class GarnetRocketPunch : ActionEffect
 				if (_targets.Contains(enemy) || !enemy.properties.isUnderground) {
 					HitTarget (_caster, enemy, splashDamageModifier, false, false);
 					
-					tk2dSpriteAnimator tempObj2 = ObjectPool.instance.GetObjectByComponent<tk2dSpriteAnimator> (
+					tk2dSpriteAnimator explosion = ObjectPool.instance.GetObjectByComponent<tk2dSpriteAnimator> (
 						"Garnet_RocketPunch_Explosion", false);
-					tempObj2.transform.localScale = Vector3.one;
-					tempObj2.transform.position = enemy.center;
-					tempObj2.gameObject.SetActive (true);
-					tempObj2.PlayFromFrame (0);
+					explosion.transform.localScale = Vector3.one;
+					explosion.transform.position = enemy.center;
+					explosion.gameObject.SetActive (true);
+					explosion.PlayFromFrame (0);
 					
 					if (enemy.stats.isDead) {
 						enemy.MarkAsDead();
