@@ -36,29 +36,29 @@ public class PearlMesmerize : ActionEffect
 	{
 		base.StartCoroutine(base.Play());
 		this._caster.animator.returnToDefault = false;
-		Vector3 newPos = ((Component) this.gui).transform.position;
+		Vector3 newPos = this.gui.transform.position;
 		newPos.x = GameCamera.instance.position.x;
 		// Note: Position fix for wide screens.
 		newPos.y = GameCamera.instance.position.y + ((GameCamera.instance.cameraTk2d.ScreenExtents.height * -0.5f) + 100.0f);
-		((Component) this.gui).transform.position = newPos;
+		this.gui.transform.position = newPos;
 		// The GUI reads the upgrade level before Show so the spin can use it.
 		this.gui.upgradeLevel = this._caster.GetAbilityUpgradeLevel(this._action);
 		this.gui.Show();
-		yield return (object)new WaitForSeconds(0.2f);
+		yield return new WaitForSeconds(0.2f);
 		// Note: GUI will now resolve at this point.
-		yield return (object)base.StartCoroutine(this.gui.Spin());
-		((Component) this.gui).gameObject.SetActive(false);
+		yield return base.StartCoroutine(this.gui.Spin());
+		this.gui.gameObject.SetActive(false);
 		// returnToDefault was turned off above so this clip is not replaced by the idle pose when
 		// it ends.
 		this._caster.animator.Play("mesmerize", false, true, false);
-		((Component) this.hologram).transform.position = ((Component) this._caster).transform.position - ((Component) this.hologram.animator).transform.localPosition;
-		((Component) this.hologram).gameObject.SetActive(true);
+		this.hologram.transform.position = this._caster.transform.position - this.hologram.animator.transform.localPosition;
+		this.hologram.gameObject.SetActive(true);
 		this.hologram.animator.GoToAndPlay(0);
 		this._battleController.sortManager.sortList.Add(this.hologram.sortable);
 		GFAudioManager.instance.PlayClip(this.attackSound, 1f, false, this.attackSoundDelay, 128, GFAudioManager.SFX_GROUP);
 		AEAnimationTk2d anim = this._caster.animator.currentAnim;
 		while(anim.isPlaying)
-			yield return (object)null;
+			yield return null;
 		AEClipTemplate clip = this._caster.animator.GetClipByName("mesmerize");
 		clip.anim.PlayBackwards = true;
 		// The same clip is replayed backwards from frame 15, so the backwards flag must be cleared
@@ -67,21 +67,21 @@ public class PearlMesmerize : ActionEffect
 		this._caster.animator.returnToDefault = true;
 		// Frame 73 of the hologram animation is where it starts to travel.
 		while(this.hologram.animator.currentFrame < 73)
-			yield return (object)null;
-		Vector3 direction = ((Component) this.target).transform.position - ((Component) this.hologram).transform.position;
+			yield return null;
+		Vector3 direction = this.target.transform.position - this.hologram.transform.position;
 		direction.Normalize();
 		direction *= this.hologramDistance;
 		// Note: Move the hologram towards the target, continue to do so until it has passed.
-		Holoville.HOTween.Tweener tween = Holoville.HOTween.HOTween.To((object)((Component) this.hologram).transform, this.hologram.animator.frameDuration * (float)(this.hologram.animator.lastFrame - this.hologram.animator.currentFrame), new Holoville.HOTween.TweenParms().Prop("position", (object)direction, true).Ease(Holoville.HOTween.EaseType.EaseInSine));
-		float prevDistance = Vector3.Distance(((Component) this.target).transform.position, ((Component) this.hologram).transform.position);
+		Holoville.HOTween.Tweener tween = Holoville.HOTween.HOTween.To(this.hologram.transform, this.hologram.animator.frameDuration * (this.hologram.animator.lastFrame - this.hologram.animator.currentFrame), new Holoville.HOTween.TweenParms().Prop("position", direction, true).Ease(Holoville.HOTween.EaseType.EaseInSine));
+		float prevDistance = Vector3.Distance(this.target.transform.position, this.hologram.transform.position);
 		// Distance shrinks until the hologram passes the target, then grows; the first growing
 		// frame counts as the hit.
 		do
 		{
-			yield return (object)null;
-			float newDistance = Vector3.Distance(((Component) this.target).transform.position, ((Component) this.hologram).transform.position);
+			yield return null;
+			float newDistance = Vector3.Distance(this.target.transform.position, this.hologram.transform.position);
 			// Note: This will mean it has reached it's target, which means it has attempted to hit, so continue onwards.
-			if((double)newDistance > (double)prevDistance || tween.isComplete)
+			if(newDistance > prevDistance || tween.isComplete)
 			{
 				break;
 			}
@@ -94,13 +94,13 @@ public class PearlMesmerize : ActionEffect
 		{
 			// One extra turn is added, likely because the current turn also counts down the
 			// effect.
-			this.target.AddStatusEffect(typeof(Mesmerize), (int) this.gui.numTurns + 1, string.Empty);
+			this.target.AddStatusEffect(typeof(Mesmerize), this.gui.numTurns + 1, string.Empty);
 		}
 		else
 		{
             ObjectPool.instance.GetObjectByComponent<BattleMessage>("BattleMessage", false).Show(BattleMessageType.Other, "IMMUNE", this.target.center);
 		}
-		yield return (object) base.StartCoroutine(((Holoville.HOTween.Core.ABSTweenComponent) tween).WaitForCompletion());
+		yield return base.StartCoroutine(tween.WaitForCompletion());
 		clip.anim.PlayBackwards = false;
 	}
 
@@ -109,10 +109,10 @@ public class PearlMesmerize : ActionEffect
 		base.Reset();
 		// Both pooled objects go back here, and the hologram must leave the sort list before it is
 		// pooled.
-		ObjectPool.PoolObject2(((Component) this.gui).gameObject, false);
-		this.gui = (PearlMesmerizeGUI) null;
+		ObjectPool.PoolObject2(this.gui.gameObject, false);
+		this.gui = null;
 		this._battleController.sortManager.sortList.Remove(this.hologram.sortable);
-		ObjectPool.PoolObject2(((Component) this.hologram).gameObject, false);
-		this.hologram = (PearlMesmerizeHologram) null;
+		ObjectPool.PoolObject2(this.hologram.gameObject, false);
+		this.hologram = null;
 	}
 }

@@ -36,7 +36,7 @@ public class PearlSpearThrow : ActionEffect
     {
         base.StartCoroutine(base.Play());
         // Note: No collide whilst handled.
-        ((Component)this._caster.animator).GetComponent<Collider2D>().enabled = false;
+        this._caster.animator.GetComponent<Collider2D>().enabled = false;
         // Note: Pin back.
         this._caster.animator.Play("attack2_ready_throw", false, true, false);
         AEAnimationTk2d anim = this._caster.animator.currentAnim;
@@ -47,8 +47,7 @@ public class PearlSpearThrow : ActionEffect
         // The legs clip is stopped on its first frame while the separate torso animation does the
         // aiming.
         this._caster.animator.Stop();
-        Vector3 vector3 = Vector3.zero;
-        this.torsoAnim = ObjectPool.instance.GetObjectForType("PearlTorsoAnimation", false, vector3, false).GetComponent<AEAnimationTk2dNew>();
+        this.torsoAnim = ObjectPool.instance.GetObjectForType("PearlTorsoAnimation", false, Vector3.zero, false).GetComponent<AEAnimationTk2dNew>();
         if(this._caster.animator.flipH)
         {
             this.torsoAnim.flipH = true;
@@ -61,22 +60,22 @@ public class PearlSpearThrow : ActionEffect
             this.torsoOffset.x = -1.5f;
         }
         // Note: Setting up the torso animation.
-        ((Component) this.torsoAnim).transform.position = ((Component) this._caster).transform.position + this.torsoOffset;
-        ((Component) this.torsoAnim).gameObject.SetActive(true);
+        this.torsoAnim.transform.position = this._caster.transform.position + this.torsoOffset;
+        this.torsoAnim.gameObject.SetActive(true);
         // The torso and aim arrow share the caster's sorting order to draw at its depth.
         this.torsoAnim.SortingOrder = this._caster.sortable.sortingOrder;
         // Note: Setting up the GUI.
         this.aimGUI = ObjectPool.instance.GetObjectByComponent<PearlSpearThrowGUI>("PearlSpearThrowGUI", false);
-        ((Component) this.aimGUI).transform.position = ((Component) this.torsoAnim).transform.position + new Vector3(0.0f, 20f, 0.0f);
+        this.aimGUI.transform.position = this.torsoAnim.transform.position + new Vector3(0.0f, 20f, 0.0f);
         this.aimGUI.flipped = this._caster.animator.flipH;
         this.aimGUI.arrowAnimator.sortingOrder = this._caster.sortable.sortingOrder;
         GFAudioManager.instance.PlayClip(this.guiAppearSound, 1f, false, 0.0f, 128, GFAudioManager.SFX_GROUP);
         // Note: Waiting for the aim GUI to appear.
-        yield return (object)base.StartCoroutine(this.aimGUI.Show(22.5f));
+        yield return base.StartCoroutine(this.aimGUI.Show(22.5f));
         while(this.aimGUI.isAiming)
         {
-            ((Component) this.torsoAnim).transform.rotation = Quaternion.Euler(((Component) this.torsoAnim).transform.eulerAngles.x, ((Component) this.torsoAnim).transform.eulerAngles.y, -this.aimGUI.angleDiff);
-            yield return (object)null;
+            this.torsoAnim.transform.rotation = Quaternion.Euler(this.torsoAnim.transform.eulerAngles.x, this.torsoAnim.transform.eulerAngles.y, -this.aimGUI.angleDiff);
+            yield return null;
         }
         // Angle in degrees of the line from the diamond to the GUI centre.
         float throwAngle = Mathf.Atan2(this.aimGUI.cachedTransform.position.y - this.aimGUI.diamondGUI.position.y, this.aimGUI.cachedTransform.position.x - this.aimGUI.diamondGUI.position.x) * Mathf.Rad2Deg;
@@ -86,21 +85,21 @@ public class PearlSpearThrow : ActionEffect
         GFAudioManager.instance.PlayClip(this.voSound, 1f, false, 0.0f, 128, GFAudioManager.SFX_GROUP);
         anim = this._caster.animator.currentAnim;
         // Note: Time to throw the spear.
-        while((int) anim.currentFrame < 6)
+        while(anim.currentFrame < 6)
             yield return null;
         // The aim GUI's scale, flip and rotation are reset before pooling so its next use starts
         // clean.
         this.aimGUI.mainGUI.localScale = Vector3.one;
         this.aimGUI.flipped = false;
         this.aimGUI.cachedTransform.localRotation = Quaternion.identity;
-        ObjectPool.PoolObject2(((Component) this.aimGUI).gameObject, false);
+        ObjectPool.PoolObject2(this.aimGUI.gameObject, false);
         PearlSpear spear = ObjectPool.instance.GetObjectByComponent<PearlSpear>("PearlSpear", false);
         spear.TargetHit += HandleTargetHit;
-        ((Component) spear).transform.localScale = ((Component) this.torsoAnim).transform.localScale;
-        ((Component) spear).transform.parent = ((Component) this.torsoAnim).transform;
-        ((Component) spear).transform.localRotation = Quaternion.Euler(this.spearRotationOffset);
-        ((Component) spear).transform.localPosition = this.spearPositionOffset;
-        ((Component) spear).transform.parent = null;
+        spear.transform.localScale = this.torsoAnim.transform.localScale;
+        spear.transform.parent = this.torsoAnim.transform;
+        spear.transform.localRotation = Quaternion.Euler(this.spearRotationOffset);
+        spear.transform.localPosition = this.spearPositionOffset;
+        spear.transform.parent = null;
         Vector3 direction;
         direction.x = Mathf.Cos(throwAngle * Mathf.Deg2Rad);
         direction.y = Mathf.Sin(throwAngle * Mathf.Deg2Rad);
@@ -108,24 +107,24 @@ public class PearlSpearThrow : ActionEffect
         // speed based.
         float distance2D = 568f;
         float throwSpeed = 1200f;
-        Vector3 destination = ((Component) spear).transform.position;
+        Vector3 destination = spear.transform.position;
         destination.x += (direction.x * distance2D);
         destination.y += (direction.y * distance2D);
-        ((Component) spear).gameObject.SetActive(true);
+        spear.gameObject.SetActive(true);
         spear.checkForHits = true;
-        Holoville.HOTween.Tweener tween = Holoville.HOTween.HOTween.To((object)((Component) spear).transform, throwSpeed, new Holoville.HOTween.TweenParms().Prop("position", (object)destination).SpeedBased());
-        yield return (object)this._battleController.StartCoroutine(tween.WaitForCompletion());
+        Holoville.HOTween.Tweener tween = Holoville.HOTween.HOTween.To(spear.transform, throwSpeed, new Holoville.HOTween.TweenParms().Prop("position", destination).SpeedBased());
+        yield return this._battleController.StartCoroutine(tween.WaitForCompletion());
         // The handler is removed before pooling, or a reused spear would call back into this
         // effect.
         spear.TargetHit -= HandleTargetHit;
-        ((Component) spear).transform.localScale = Vector3.one;
-        ((Component) spear).transform.rotation = Quaternion.identity;
-        ObjectPool.PoolObject2(((Component) spear).gameObject, false);
+        spear.transform.localScale = Vector3.one;
+        spear.transform.rotation = Quaternion.identity;
+        ObjectPool.PoolObject2(spear.gameObject, false);
         this.torsoAnim.GoToAndStop(0);
-        ((Component) this.torsoAnim).transform.rotation = Quaternion.identity;
+        this.torsoAnim.transform.rotation = Quaternion.identity;
         this.torsoAnim.flipH = false;
-        ObjectPool.PoolObject2(((Component) this.torsoAnim).gameObject, false);
-        ((Component) this._caster.animator).GetComponent<Collider2D>().enabled = true;
+        ObjectPool.PoolObject2(this.torsoAnim.gameObject, false);
+        this._caster.animator.GetComponent<Collider2D>().enabled = true;
         this._caster.animator.returnToDefault = true;
         this._caster.animator.PlayDefault(true);
     }
