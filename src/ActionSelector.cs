@@ -569,7 +569,7 @@ public class ActionSelector : MonoBehaviour
 		// Max with 1 keeps at least one page when the list is empty, so the page arithmetic and
 		// the "{0}/{1}" text never see zero pages. 12 items at 5 per page give ceil(2.4) = 3
 		// pages.
-		numPages = Mathf.Max(1, Mathf.CeilToInt((float)itemList.Count / (float)(maxButtons - 1)));
+		numPages = Mathf.Max(1, Mathf.CeilToInt((float)itemList.Count / (maxButtons - 1)));
 		// The page index can survive a close when resetPageOnClose is false, so it is clamped in
 		// case the item list shrank since the last view.
 		curPageIndex = Mathf.Clamp(curPageIndex, 0, numPages - 1);
@@ -899,7 +899,7 @@ public class ActionSelector : MonoBehaviour
 		// figure out where this is trying to open relative to the center mass of the action selector, invert it upside
 		// down if it won't work (e.g. too close to the top of the screen)
 		Vector3 screenPos = GameCamera.instance.GetComponent<Camera>().WorldToScreenPoint(parent.position + new Vector3(0f, 15f, 0f));
-		float aspectRatio = (float)GameCamera.instance.GetComponent<Camera>().pixelWidth / GameCamera.instance.cameraTk2d.ScreenExtents.width;
+		float aspectRatio = GameCamera.instance.GetComponent<Camera>().pixelWidth / GameCamera.instance.cameraTk2d.ScreenExtents.width;
 		
 		// If the bubble's height, converted from 2D Toolkit units to pixels, would run past the
 		// top of the screen, the bubble is flipped and placed below the ring instead.

@@ -42,7 +42,7 @@ public class AmethystPurplePuma : ActionEffect
 		target = _targets[0];
 		startPosition = _caster.transform.position;
 		
-		purplePumaGUI = (AmethystPurplePumaGUI)ObjectPool.instance.GetObjectByComponent<AmethystPurplePumaGUI>("AmethystPurplePumaGUI", false);
+		purplePumaGUI = ObjectPool.instance.GetObjectByComponent<AmethystPurplePumaGUI>("AmethystPurplePumaGUI", false);
 		
 		_upgradeLevel = _caster.GetAbilityUpgradeLevel(_action);
 		isInterrupted = false;

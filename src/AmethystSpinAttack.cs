@@ -35,9 +35,9 @@ public class AmethystSpinAttack : ActionEffect
 		
 		startPosition = _caster.transform.position;
 		target = _targets[0];
-		spinAttackGUI = (AmethystSpinAttackGUI)ObjectPool.instance.GetObjectByComponent<AmethystSpinAttackGUI>("AmethystSpinAttackGUI", false);
+		spinAttackGUI = ObjectPool.instance.GetObjectByComponent<AmethystSpinAttackGUI>("AmethystSpinAttackGUI", false);
 		// Tap feedback shown over the caster while the mini-game runs.
-		tapTapGUI = (Animator)ObjectPool.instance.GetObjectByComponent<Animator>("Butterfly_TapTap", false);
+		tapTapGUI = ObjectPool.instance.GetObjectByComponent<Animator>("Butterfly_TapTap", false);
 		tapAnim = "Idle1";
 		
 		_ability = action as Ability;

@@ -157,8 +157,8 @@ public class GarnetRocketPunch : ActionEffect
 	/// null when nothing was locked.
 	/// </summary>
 	void HitTarget(TweenEvent evt) {
-		GarnetRocketFist fist = ((object[])evt.parms) [0] as GarnetRocketFist; 
-		BattleCharacter target = ((object[])evt.parms) [1] as BattleCharacter;
+		GarnetRocketFist fist = evt.parms[0] as GarnetRocketFist; 
+		BattleCharacter target = evt.parms[1] as BattleCharacter;
 		_battleController.StartCoroutine (fist.HideAndRemove ());
 		
 		tk2dSpriteAnimator obj = ObjectPool.instance.GetObjectByComponent<tk2dSpriteAnimator> (

@@ -35,7 +35,7 @@ public class GreenButterflyBasicAttack : ActionEffect {
 		// Random.Range with ints excludes the max, so the taps needed run from cancelTapMin to
 		// cancelTapMax - 1.
 		tapCount = Random.Range(cancelTapMin, cancelTapMax);
-		tapTap = ((GameObject)ObjectPool.instance.GetObjectForType("Butterfly_TapTap", false, Vector3.zero, false)).GetComponent<Animator>();
+		tapTap = ObjectPool.instance.GetObjectForType("Butterfly_TapTap", false, Vector3.zero, false).GetComponent<Animator>();
 		tapAnim = "Idle1";
 		projectileTarget = ObjectPool.instance.GetObjectByComponent<ProjectileTarget>("Projectile_Target");
 	}

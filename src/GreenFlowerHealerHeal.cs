@@ -17,7 +17,7 @@ public class GreenFlowerHealerHeal : ActionEffect {
 	{
 		base.Init(caster, targets, battleController, action);
 		_target = _targets[0];
-		effect = ((GameObject)ObjectPool.instance.GetObjectForType("Green_FlowerHealFX", false, Vector3.zero, true)).transform;
+		effect = ObjectPool.instance.GetObjectForType("Green_FlowerHealFX", false, Vector3.zero, true).transform;
 		
 		effectParticles = effect.GetComponentInChildren<ParticleSorter>();
 		effectAnimation = effect.GetComponentInChildren<AEAnimationTk2dNew>();

@@ -14,7 +14,7 @@ public class GreenFlowerHealerPoison : ActionEffect {
 	{
 		base.Init(caster, targets, battleController, action);
 		_target = _targets[0];
-		effect = ((GameObject)ObjectPool.instance.GetObjectForType("Green_FlowerPoisonFX", false, Vector3.zero, true)).transform;
+		effect = ObjectPool.instance.GetObjectForType("Green_FlowerPoisonFX", false, Vector3.zero, true).transform;
 		effectAnimator = effect.GetComponentInChildren<AEAnimationControllerTk2dNew>();
 	}
 	

@@ -41,7 +41,7 @@ public class IndigoRockMonsterBasicAttack : ActionEffect
 		base.Init(caster, targets, battleController, action);
 		// Caster must be a ShieldedBC, since Play reads isShielded without a null check.
 		_shieldedBC = _caster as ShieldedBC;
-		_target = (BattleCharacter)_targets[0];
+		_target = _targets[0];
 		projectile = ObjectPool.instance.GetObjectForType("IndigoRockMonsterProjectile").GetComponent<AEAnimationTk2dNew>();
 		projectileBreak = ObjectPool.instance.GetObjectForType("IndigoRockMonsterProjectileBreak").GetComponent<AEAnimationTk2dNew>();
 		tapStar = ObjectPool.instance.GetObjectForType("Gui_Star_Tap").GetComponent<TapStar>();
@@ -57,7 +57,7 @@ public class IndigoRockMonsterBasicAttack : ActionEffect
 		{
 			// Star sound is timed to land when the rock arrives: throw frames plus flight time,
 			// e.g. 31 frames at 1/30 s plus a 0.5 s flight gives about 1.53 s.
-			float startStarTimer = (float)launchFrame * _caster.animator.GetClipByName("attack_shield").anim.frameDuration;
+			float startStarTimer = launchFrame * _caster.animator.GetClipByName("attack_shield").anim.frameDuration;
 			startStarTimer += projectile.duration;
 			GFAudioManager.instance.PlayClip(GameSettings.instance.starAppearSound, 1f, false, startStarTimer + GameSettings.instance.starAppearStartOffset, 128, GFAudioManager.SFX_GROUP);
 		}

@@ -33,7 +33,7 @@ public class IndigoScorpionBasicAttack : ActionEffect
 	public override void Init(BattleCharacter caster, List<BattleCharacter> targets, BattleController battleController, IAction action)
 	{
 		base.Init(caster, targets, battleController, action);
-		_target = (BattleCharacter)_targets[0];
+		_target = _targets[0];
 		_startPosition = _caster.transform.position;
 		_startDirection = _caster.direction.direction;
 		tapStar = ObjectPool.instance.GetObjectForType("Gui_Star_Tap").GetComponent<TapStar>();
@@ -46,7 +46,7 @@ public class IndigoScorpionBasicAttack : ActionEffect
 		_caster.animator.returnToDefault = false;
 		float timeToHit = _caster.movement.GetRunTimeToPosition(_target.frontPosition);
 		// Star sound time is the run time plus the attack frames up to the hit.
-		timeToHit += _caster.animator.GetClipByName("attack").anim.frameDuration * (float)hitFrame;
+		timeToHit += _caster.animator.GetClipByName("attack").anim.frameDuration * hitFrame;
 		GFAudioManager.instance.PlayClip(GameSettings.instance.starAppearSound, 1f, false, timeToHit + GameSettings.instance.starAppearStartOffset, 128, GFAudioManager.SFX_GROUP);
 		yield return _battleController.StartCoroutine(_caster.movement.RunTo(_target.frontPosition));
 		GFAudioManager.instance.PlayClip(attackSound, 1f, false, 0f, 128, GFAudioManager.SFX_GROUP);
@@ -55,7 +55,7 @@ public class IndigoScorpionBasicAttack : ActionEffect
 		// Damage is applied from the frame event, not from the wait loop, so the hit lands on the
 		// exact frame even if frames are skipped.
 		anim.OnEnterFrame += OnEnterFrame;
-		float hitTime = (float)hitFrame * anim.frameDuration;
+		float hitTime = hitFrame * anim.frameDuration;
 		float blockStartTime = hitTime - ActionEffect.DEFENSE_TIME;
 		while (anim.currentTime < blockStartTime)
 		{

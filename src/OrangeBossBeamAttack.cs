@@ -31,10 +31,10 @@ public class OrangeBossBeamAttack : ActionEffect
 	public override void Init(BattleCharacter caster, List<BattleCharacter> targets, BattleController battleController, IAction action)
 	{
 		base.Init(caster, targets, battleController, action);
-		target = (BattleCharacter)_targets[0];
+		target = _targets[0];
 		beamHead = ObjectPool.instance.GetObjectByComponent<AEAnimationTk2dNew>("OrangeBossBeamHead");
 		// Offset 85 units in facing direction and 57.5 up puts the head at the caster's mouth.
-		beamHead.transform.position = _caster.transform.position + new Vector3((float)_caster.direction.directionVector.x * 85f, 57.5f, 0f);
+		beamHead.transform.position = _caster.transform.position + new Vector3(_caster.direction.directionVector.x * 85f, 57.5f, 0f);
 		beamHead.SortingOrder = _caster.animator.sortingOrder + 1;
 		if (_caster.direction.direction == Direction.West)
 		{

@@ -34,7 +34,7 @@ public class OrangeChameleonAttack : ActionEffect
 	{
 		base.Init(caster, targets, battleController, action);
 		thiefBC = _caster as ThiefBC;
-		target = (BattleCharacter)_targets[0];
+		target = _targets[0];
 		tongue = ObjectPool.instance.GetObjectByComponent<ChameleonTongue>("OrangeChameleonTongue");
 		tongue.gameObject.SetActive(false);
 		tapStar = ObjectPool.instance.GetObjectByComponent<TapStar>("Gui_Star_Tap");
@@ -70,7 +70,7 @@ public class OrangeChameleonAttack : ActionEffect
 		Vector3 _targetCenter = target.center;
 		// Offsets scale with the caster so the tongue leaves the mouth at any size; z -5 draws it
 		// in front of the caster.
-		tongue.transform.position = _caster.transform.position + new Vector3((float)_caster.direction.directionVector.x * (21f * _caster.animator.transform.localScale.x), 15f * _caster.animator.transform.localScale.x, -5f);
+		tongue.transform.position = _caster.transform.position + new Vector3(_caster.direction.directionVector.x * (21f * _caster.animator.transform.localScale.x), 15f * _caster.animator.transform.localScale.x, -5f);
 		tongue.transform.localScale = _caster.animator.transform.localScale;
 		tongue.tongue.SortingOrder = _caster.animator.sortingOrder;
 		tongue.tip.SortingOrder = _caster.animator.sortingOrder;

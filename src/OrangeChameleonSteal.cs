@@ -67,7 +67,7 @@ public class OrangeChameleonSteal : ActionEffect
 			yield return null;
 		}
 		Vector3 _stevenCenter = steven.battleChar.center;
-		tongue.transform.position = _caster.transform.position + new Vector3((float)_caster.direction.directionVector.x * 21f, 15f, -5f);
+		tongue.transform.position = _caster.transform.position + new Vector3(_caster.direction.directionVector.x * 21f, 15f, -5f);
 		tongue.tongue.SortingOrder = _caster.animator.sortingOrder;
 		tongue.tip.SortingOrder = _caster.animator.sortingOrder;
 		float angle = Mathf.Atan2(_stevenCenter.y - tongue.transform.position.y, _stevenCenter.x - tongue.transform.position.x) * Mathf.Rad2Deg;

@@ -59,7 +59,7 @@ public class tk2dPagedText: UnityEngine.MonoBehaviour {
         this.formattedPages.Clear();
         
         for (int i = 0, len = lines.Length; i < len; i++){
-            int curPageIndex = UnityEngine.Mathf.FloorToInt((float)i / (float)linesPerPage);
+            int curPageIndex = UnityEngine.Mathf.FloorToInt((float)i / linesPerPage);
 
             // i only grows, so at most one new page is needed per line.
             if (formattedPages.Count - 1 < curPageIndex){
