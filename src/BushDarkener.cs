@@ -70,23 +70,16 @@ public class BushDarkener : MonoBehaviour {
 		float distance = cachedTransform.position.y - mainCamera.position.y;
 		
 		Color color = sprite.color;
-		float c;
 
 		if (distance >= minDarkenDistance) {
-			color.b = c = 1.0f;
-			color.g = c = c;
-			color.r = c = c;
+			color.r = color.g = color.b = 1.0f;
 		} else if (distance <= maxDarkenDistance) {
-			color.b = c = 1.0f - maxDarkenAmount;
-			color.g = c = c;
-			color.r = c = c;
+			color.r = color.g = color.b = 1.0f - maxDarkenAmount;
 		} else {
 			// Example: distance -85 gives (-85+20)/(-150+20) = 0.5, which darkens by 0.2 to 0.8.
 			float percentage = (distance - minDarkenDistance) / (maxDarkenDistance - minDarkenDistance);
 			float adjustedAmount = maxDarkenAmount * percentage;
-			color.b = c = 1.0f - adjustedAmount;
-			color.g = c = c;
-			color.r = c = c;
+			color.r = color.g = color.b = 1.0f - adjustedAmount;
 		}
 		
 		sprite.color = color;

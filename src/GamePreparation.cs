@@ -110,21 +110,17 @@ public class GamePreparation : MonoBehaviour {
 	/// returns 2. Devices matching "amazon kf" always get 2.
 	/// </summary>
 	public static int GetScale(bool calculateScaleInEditor = false) {
-		int m_scale = 0;
-		int lowD = 0;
-		int medD = 0;
-		
-		lowD = 518400;
-		medD = 2304000;
+		int lowD = 518400;
+		int medD = 2304000;
 		
 		if (SystemInfo.deviceModel.ToLower().Contains("amazon kf")) {
 			return 2;
 		}
 
-		m_scale = Screen.width * Screen.height;
-		if(m_scale < lowD) {
+		int pixelCount = Screen.width * Screen.height;
+		if(pixelCount < lowD) {
 			return 1;	
 		}
-		return m_scale < medD ? 2 : 4;
+		return pixelCount < medD ? 2 : 4;
 	}
 }

@@ -223,10 +223,9 @@ public class LevelUpRewardButton : MonoBehaviour
 		{
 			iconSprite.SetSprite(_reward.ability.levelUpSpriteName);
 			iconSprite.gameObject.SetActive(true);
-			string newText4 = string.Empty;
 			// Arabic reverses the two lines so the header reads after the ability name.
-			newText4 = ((Language.CurrentLanguage() != LanguageCode.AR) ? (Language.Get("UNLOCK", "ITEMS,ABILITIES,ACHIEVEMENTS") + "\n" + Language.Get(_reward.ability.nameKey, "ITEMS,ABILITIES,ACHIEVEMENTS")) : (Language.Get(_reward.ability.nameKey, "ITEMS,ABILITIES,ACHIEVEMENTS") + "\n" + Language.Get("UNLOCK", "ITEMS,ABILITIES,ACHIEVEMENTS")));
-			FitText(abilityNameTextMesh, newText4, 100f);
+			string nameText = ((Language.CurrentLanguage() != LanguageCode.AR) ? (Language.Get("UNLOCK", "ITEMS,ABILITIES,ACHIEVEMENTS") + "\n" + Language.Get(_reward.ability.nameKey, "ITEMS,ABILITIES,ACHIEVEMENTS")) : (Language.Get(_reward.ability.nameKey, "ITEMS,ABILITIES,ACHIEVEMENTS") + "\n" + Language.Get("UNLOCK", "ITEMS,ABILITIES,ACHIEVEMENTS")));
+			FitText(abilityNameTextMesh, nameText, 100f);
 			curStatNameTextMesh.gameObject.SetActive(true);
 			curStatNameTextMesh.scale = new Vector3(0.5f, 0.6f, 1f);
 			FitText(curStatNameTextMesh, Language.Get(_reward.ability.descriptionKey, "ITEMS,ABILITIES,ACHIEVEMENTS"), 103f);
@@ -243,9 +242,8 @@ public class LevelUpRewardButton : MonoBehaviour
 			// SetSprite's return decides visibility, so an ability without a level-up sprite hides
 			// the icon.
 			iconSprite.gameObject.SetActive(iconSprite.SetSprite(_reward.ability.levelUpSpriteName));
-			string newText3 = string.Empty;
-			newText3 = ((Language.CurrentLanguage() != LanguageCode.AR) ? (Language.Get("UPGRADE_HEADER", "ITEMS,ABILITIES,ACHIEVEMENTS") + "\n" + Language.Get(_reward.abilityUpgrade.nameKey, "ITEMS,ABILITIES,ACHIEVEMENTS")) : (Language.Get(_reward.abilityUpgrade.nameKey, "ITEMS,ABILITIES,ACHIEVEMENTS") + "\n" + Language.Get("UPGRADE_HEADER", "ITEMS,ABILITIES,ACHIEVEMENTS")));
-			FitText(abilityNameTextMesh, newText3, 100f);
+			string nameText = ((Language.CurrentLanguage() != LanguageCode.AR) ? (Language.Get("UPGRADE_HEADER", "ITEMS,ABILITIES,ACHIEVEMENTS") + "\n" + Language.Get(_reward.abilityUpgrade.nameKey, "ITEMS,ABILITIES,ACHIEVEMENTS")) : (Language.Get(_reward.abilityUpgrade.nameKey, "ITEMS,ABILITIES,ACHIEVEMENTS") + "\n" + Language.Get("UPGRADE_HEADER", "ITEMS,ABILITIES,ACHIEVEMENTS")));
+			FitText(abilityNameTextMesh, nameText, 100f);
 			// Centres the description horizontally; other cases do not restore this position, so
 			// it persists if the button is reused.
 			curStatNameTextMesh.transform.localPosition = new Vector3(0f, curStatNameTextMesh.transform.localPosition.y, curStatNameTextMesh.transform.localPosition.z);
@@ -264,8 +262,7 @@ public class LevelUpRewardButton : MonoBehaviour
 		{
 			itemSprite.SetSprite(_reward.item.spriteName);
 			itemSprite.gameObject.SetActive(true);
-			string newText = Language.Get(_reward.item.itemNameKey, "ITEMS,ABILITIES,ACHIEVEMENTS");
-			abilityNameTextMesh.text = newText;
+			abilityNameTextMesh.text = Language.Get(_reward.item.itemNameKey, "ITEMS,ABILITIES,ACHIEVEMENTS");
 			abilityNameTextMesh.gameObject.SetActive(true);
 			iconSprite.gameObject.SetActive(false);
 			statNameTextMesh.gameObject.SetActive(false);
@@ -288,8 +285,7 @@ public class LevelUpRewardButton : MonoBehaviour
 			itemSprite.SetSprite("item_lightbits");
 			itemSprite.gameObject.SetActive(true);
 			// This label is not passed through Language.Get, so it stays in English.
-			string newText2 = "Light Stones";
-			abilityNameTextMesh.text = newText2;
+			abilityNameTextMesh.text = "Light Stones";
 			abilityNameTextMesh.gameObject.SetActive(true);
 			iconSprite.gameObject.SetActive(false);
 			statNameTextMesh.gameObject.SetActive(false);
