@@ -342,7 +342,7 @@ public class ActionSelector : MonoBehaviour
 				}
 				else
 				{
-					HOTween.From(actionButton.transform, 0.3f, new TweenParms().Prop("localScale", new Vector3(0f, 0f, 0f)).Ease(EaseType.EaseOutBack).Delay(0.05f * showIndex));
+					HOTween.From(actionButton.transform, 0.3f, new TweenParms().Prop("localScale", Vector3.zero).Ease(EaseType.EaseOutBack).Delay(0.05f * showIndex));
 				}
 				
 				startAngle += segment;
@@ -985,7 +985,7 @@ public class ActionSelector : MonoBehaviour
 	private IEnumerator CloseGroup()
 	{
 		string groupName = groupButton.actions[0].selectorPath;
-		HOTween.To(groupButton.transform, 0.2f, new TweenParms().Prop("localScale", new Vector3(1f, 1f, 1f)).Ease(EaseType.EaseOutQuad));
+		HOTween.To(groupButton.transform, 0.2f, new TweenParms().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutQuad));
 		HOTween.To(groupButton.radialPosition, 0.2f, new TweenParms().Prop("radius", buttonPlacementRadius).Ease(EaseType.EaseOutQuad));
 		
 		int len = _buttons.Count;

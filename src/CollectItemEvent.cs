@@ -14,7 +14,7 @@ public class CollectItemEvent : RoomEvent
 	public AudioClip putAwaySound;
 
 	public int itemCount = 1;
-	public Vector3 characterOffset = new Vector3(0,0,0);
+	public Vector3 characterOffset = Vector3.zero;
 
 	StevenBC stevenBC;
 	

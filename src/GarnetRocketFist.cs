@@ -74,7 +74,7 @@ public class GarnetRocketFist:MonoBehaviour
 			}
 			else
 			{
-				transform.localRotation = Quaternion.Euler(0,0,0);
+				transform.localRotation = Quaternion.identity;
 			}
 			
 			Vector3 pos = fistSprite.transform.localPosition;

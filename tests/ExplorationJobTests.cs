@@ -219,7 +219,7 @@ public class ExplorationJobTests : EngineTest {
 		Assert.Equal(0.8f, bush.color.r, 3);
 		GameCamera.instance.position = new Vector3(0f, -200f, 0f);
 		EngineHost.Frame();
-		Assert.Equal(new Color(1f, 1f, 1f, 1f), bush.color);
+		Assert.Equal(Color.white, bush.color);
 
 		ChameleonTongue tongue = Placeholder.Create<ChameleonTongue>("OrangeChameleonTongue");
 		EngineHost.Frame();
