@@ -57,15 +57,15 @@ public class AEAnimationTk2dNew : AEAnimationTk2d
         sprite.init (lt, this);
       }
     }
-    foreach (AELayerTemplate lt2 in _animationData.composition.layers) {
-      if (lt2.parent != 0) {
-        AESprite parentSprite = GetSpriteByLayerId (lt2.parent);
-        AESprite sprite2 = GetSpriteByLayerId (lt2.index);
+    foreach (AELayerTemplate lt in _animationData.composition.layers) {
+      if (lt.parent != 0) {
+        AESprite parentSprite = GetSpriteByLayerId (lt.parent);
+        AESprite childSprite = GetSpriteByLayerId (lt.index);
         // GetSpriteByLayerId depends on every layerId set in the first pass, so the two loops
         // cannot merge.
-        if (sprite2 == null) continue;
-        if (parentSprite != null) parentSprite.AddChild (sprite2);
-        sprite2.init (lt2, this);
+        if (childSprite == null) continue;
+        if (parentSprite != null) parentSprite.AddChild (childSprite);
+        childSprite.init (lt, this);
       }
     }
     foreach (Transform child in spritesHolder.transform) {
@@ -103,18 +103,18 @@ public class AEAnimationTk2dNew : AEAnimationTk2d
     }
     // Baked frames are holder-relative, so every sprite is flattened under the holder before its
     // frames are stored.
-    foreach (AESprite sp2 in sprites) {
-      if (sp2.transform.parent != spritesHolder.transform) {
-        sp2.transform.parent = spritesHolder.transform;
+    foreach (AESprite sp in sprites) {
+      if (sp.transform.parent != spritesHolder.transform) {
+        sp.transform.parent = spritesHolder.transform;
       }
-      sp2.layer.SetFrames (compressedFrames [sp2]);
-      sp2.layer.CompressFrames ();
+      sp.layer.SetFrames (compressedFrames [sp]);
+      sp.layer.CompressFrames ();
     }
     // Flattened, each layer takes its depth again, now under the holder.
     RefreshZIndices ();
-    foreach (AESprite sp3 in sprites) {
-      DestroyImmediate (sp3.childAnchor);
-      sp3.transform.localScale = Vector3.one;
+    foreach (AESprite sp in sprites) {
+      DestroyImmediate (sp.childAnchor);
+      sp.transform.localScale = Vector3.one;
     }
     currentFrame = 0;
     OnEditorFrameChange ();

@@ -141,12 +141,12 @@ public class AmethystPurplePumaGUI : MonoBehaviour
 
                 // Six yoyo loops of 0.06s blink the target three times, about 0.36s, matching the
                 // miss delay below.
-                Tweener tween2 = HOTween.To(adapter, 0.06f, new TweenParms().
+                Tweener blinkTween = HOTween.To(adapter, 0.06f, new TweenParms().
                                                             Prop("tintColor", Color.white).
                                                             Loops(6, LoopType.Yoyo).
                                                             Ease(EaseType.Linear));
 
-                yield return StartCoroutine(tween2.WaitForCompletion());
+                yield return StartCoroutine(blinkTween.WaitForCompletion());
 
                 // A miss keeps the current size; only hits step down to the smaller sprite.
                 hitSpriteIndex++;

@@ -57,11 +57,11 @@ public class BlueBossFishAttack : ActionEffect
 
 		// The camera's starting position and zoom are saved here so they can be restored after all
 		// launches.
-		Vector3 _cameraOrigin = GameCamera.instance.position;
-		float _zoomOrigin = GameCamera.instance.zoom;
+		Vector3 cameraOrigin = GameCamera.instance.position;
+		float zoomOrigin = GameCamera.instance.zoom;
 
 		HOTween.To(GameCamera.instance, 1.6f, new TweenParms().Prop("position",
-			_cameraOrigin + new Vector3(0f, 50f, 0f)).Ease(EaseType.EaseInOutSine));
+			cameraOrigin + new Vector3(0f, 50f, 0f)).Ease(EaseType.EaseInOutSine));
 
 		HOTween.To(GameCamera.instance, 1.6f, new TweenParms().Prop("zoom",
 			0.8f).Ease(EaseType.EaseInOutSine));
@@ -124,10 +124,10 @@ public class BlueBossFishAttack : ActionEffect
 		}
 
 		HOTween.To(GameCamera.instance, 0.5f, new TweenParms().Prop("position",
-			_cameraOrigin).Ease(EaseType.EaseOutSine).Delay(0.25f));
+			cameraOrigin).Ease(EaseType.EaseOutSine).Delay(0.25f));
 
 		HOTween.To(GameCamera.instance, 0.5f, new TweenParms().Prop("zoom",
-			_zoomOrigin).Ease(EaseType.EaseOutSine).Delay(0.25f));
+			zoomOrigin).Ease(EaseType.EaseOutSine).Delay(0.25f));
 
 		// This matches the 0.5s restore tween but not its 0.25s delay, so the camera may still be
 		// moving when Play ends.

@@ -73,11 +73,11 @@ public class GamePreparation : MonoBehaviour {
 	
 		int len = itemDatabase.items.Count;
 		for(int i = 0; i < len; i++) {
-			Item i_item = itemDatabase.items[i];
+			Item item = itemDatabase.items[i];
 			// Only items with a saved key are added, so items without a saved count start at zero.
-			if(SaveUtility.HasKey("item_"+i_item.uid)) {
-				int count = SaveUtility.GetInt("item_"+i_item.uid, 0);
-				PlayerInventory.instance.AddItem(i_item, count, false);
+			if(SaveUtility.HasKey("item_"+item.uid)) {
+				int count = SaveUtility.GetInt("item_"+item.uid, 0);
+				PlayerInventory.instance.AddItem(item, count, false);
 			}
 		}
 

@@ -161,16 +161,16 @@ public class GarnetRocketPunch : ActionEffect
 		BattleCharacter target = evt.parms[1] as BattleCharacter;
 		_battleController.StartCoroutine (fist.HideAndRemove ());
 		
-		tk2dSpriteAnimator obj = ObjectPool.instance.GetObjectByComponent<tk2dSpriteAnimator> (
+		tk2dSpriteAnimator explosion = ObjectPool.instance.GetObjectByComponent<tk2dSpriteAnimator> (
 			"Garnet_RocketPunch_Explosion", false);
-		obj.transform.localScale = Vector3.one;
-		obj.transform.position = fist.transform.position;
-		obj.gameObject.SetActive (true);
-		obj.PlayFromFrame (0);
+		explosion.transform.localScale = Vector3.one;
+		explosion.transform.position = fist.transform.position;
+		explosion.gameObject.SetActive (true);
+		explosion.PlayFromFrame (0);
 
 		if (target != null && !target.stats.isDead) {
 			// The explosion is drawn at double size only when a living target is actually struck.
-			obj.transform.localScale = new Vector3(2f, 2f, 1f);
+			explosion.transform.localScale = new Vector3(2f, 2f, 1f);
 			HitTarget (_caster, target, damageModifier, false, false);
 
 			if (target.stats.isDead) {
@@ -180,7 +180,7 @@ public class GarnetRocketPunch : ActionEffect
 
 		// Splash runs even on a miss, centred on the explosion, and it excludes the locked target
 		// so that target is not hit twice.
-		StartCoroutine (AddSplashDamage(obj.transform.position, target));
+		StartCoroutine (AddSplashDamage(explosion.transform.position, target));
 		
 		GameCamera.instance.screenShaker.Shake(1f, new Vector3(4f, 4f, 0), true, 1f);
 	}

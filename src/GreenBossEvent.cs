@@ -100,8 +100,8 @@ public class GreenBossEvent: RoomEvent {
 		AEAnimationTk2d anim = _greenBoss.animator.currentAnim;
 		// The run-in lasts exactly 12 animation frames, so the boss lands on its marker as the
 		// intro reaches frame 12. At 0.05 s per frame that is 0.6 s.
-		Tweener cha_tween = HOTween.To(_greenBoss.transform, (anim.frameDuration * 12f), new TweenParms().Prop("position", bossDefinition.transform.position).Ease(EaseType.Linear));
-		yield return StartCoroutine(cha_tween.WaitForCompletion());
+		Tweener tween = HOTween.To(_greenBoss.transform, (anim.frameDuration * 12f), new TweenParms().Prop("position", bossDefinition.transform.position).Ease(EaseType.Linear));
+		yield return StartCoroutine(tween.WaitForCompletion());
 
 		// Show the health bar
 		_greenBoss.healthBar.RefreshPosition();
@@ -152,20 +152,20 @@ public class GreenBossEvent: RoomEvent {
 		(_gem.animator as AEAnimationControllerTk2dNew).currentAnim.color = new Color(1f, 1f, 1f, 0f);
 		// The gem starts fully transparent under a white tint. The first tween brings its alpha
 		// up, showing it as a white shape.
-		cha_tween = HOTween.To(
+		tween = HOTween.To(
 			_gem.animator.currentAnim,
 			1.0f,
 			new TweenParms().Prop("color", Color.white).Ease(EaseType.EaseOutSine)
 		);
 		GFAudioManager.instance.PlayClip(summonGemSound, 1.0f, false, 0, 128, GFAudioManager.SFX_GROUP);
-		yield return StartCoroutine(cha_tween.WaitForCompletion());
+		yield return StartCoroutine(tween.WaitForCompletion());
 		// The second tween fades the white tint out, revealing the gem's real colours.
-		cha_tween = HOTween.To(
+		tween = HOTween.To(
 			_gem.animator,
 			1.0f,
 			new TweenParms().Prop("tintColor", new Color(1f, 1f, 1f, 0f)).Ease(EaseType.EaseInSine)
 		);
-		yield return StartCoroutine(cha_tween.WaitForCompletion());
+		yield return StartCoroutine(tween.WaitForCompletion());
 		
 		// Speak
 		if (preBattleConversation != null) {

@@ -84,8 +84,8 @@ public class GreenBossTeaseEvent: RoomEvent {
 		// Move the boss during the right amount of frames
 		AEAnimationTk2d anim = _greenBoss.animator.currentAnim;
 		// The run-in spans 12 intro frames so that arrival lines up with the animation.
-		Tweener cha_tween = HOTween.To(_greenBoss.transform, (anim.frameDuration * 12f), new TweenParms().Prop("position", bossDefinition.transform.position).Ease(EaseType.Linear));
-		yield return StartCoroutine(cha_tween.WaitForCompletion());
+		Tweener tween = HOTween.To(_greenBoss.transform, (anim.frameDuration * 12f), new TweenParms().Prop("position", bossDefinition.transform.position).Ease(EaseType.Linear));
+		yield return StartCoroutine(tween.WaitForCompletion());
 		// Frames 36 and 84 are timing points inside the intro animation. They must change if it is
 		// re-authored.
 		while (anim.currentFrame < 36) {
@@ -122,19 +122,19 @@ public class GreenBossTeaseEvent: RoomEvent {
 		_gem.gameObject.SetActive(true);
 		(_gem.animator as AEAnimationControllerTk2dNew).SetTintColor(Color.white);
 		(_gem.animator as AEAnimationControllerTk2dNew).currentAnim.color = new Color(1f, 1f, 1f, 0f);
-		cha_tween = HOTween.To(
+		tween = HOTween.To(
 			_gem.animator.currentAnim,
 			1.0f,
 			new TweenParms().Prop("color", Color.white).Ease(EaseType.EaseOutSine)
 		);
 		GFAudioManager.instance.PlayClip(summonGemSound, 1.0f, false, 0, 128, GFAudioManager.SFX_GROUP);
-		yield return StartCoroutine(cha_tween.WaitForCompletion());
-		cha_tween = HOTween.To(
+		yield return StartCoroutine(tween.WaitForCompletion());
+		tween = HOTween.To(
 			_gem.animator,
 			1.0f,
 			new TweenParms().Prop("tintColor", new Color(1f, 1f, 1f, 0f)).Ease(EaseType.EaseInSine)
 		);
-		yield return StartCoroutine(cha_tween.WaitForCompletion());
+		yield return StartCoroutine(tween.WaitForCompletion());
 		
 		// Speak
 		if (preBattleConversation != null) {

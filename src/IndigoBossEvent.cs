@@ -124,10 +124,10 @@ public class IndigoBossEvent: RoomEvent {
 		_indigoBoss.gameObject.SetActive(true);
 		_indigoBossBody.PlayIntro();
 		AEAnimationTk2d anim = _indigoBossBody.animator.currentAnim;
-		Tweener cha_tween = HOTween.To(_indigoBoss.transform, (anim.frameDuration * 16f), new TweenParms().Prop("position", bossDefinition.transform.position).Ease(EaseType.Linear));
+		Tweener tween = HOTween.To(_indigoBoss.transform, (anim.frameDuration * 16f), new TweenParms().Prop("position", bossDefinition.transform.position).Ease(EaseType.Linear));
 		// The completion flag is polled here instead of waiting on a coroutine, but the effect is
 		// the same wait.
-		while (!cha_tween.isComplete) {
+		while (!tween.isComplete) {
 			yield return null;
 		}
 		_indigoBossBody.healthBar.RefreshPosition();

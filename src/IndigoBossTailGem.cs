@@ -65,12 +65,12 @@ public class IndigoBossTailGem : BattleCharacter {
         if(effects.hitParticlePrefab != null) {
             // Particles spawn at the collider's bounds center; the Y rotation of 270 or 90 faces
             // them away from the side the gem faces.
-            GameObject p = ObjectPool.instance.GetObjectForType(effects.hitParticlePrefab.name, false, animator.GetComponent<Collider2D>().bounds.center);
+            GameObject hitParticles = ObjectPool.instance.GetObjectForType(effects.hitParticlePrefab.name, false, animator.GetComponent<Collider2D>().bounds.center);
             if(direction.direction == Direction.East) {
-                p.transform.localRotation = Quaternion.Euler(0, 270, 0);
+                hitParticles.transform.localRotation = Quaternion.Euler(0, 270, 0);
             }
             else {
-                p.transform.localRotation = Quaternion.Euler(0, 90, 0);
+                hitParticles.transform.localRotation = Quaternion.Euler(0, 90, 0);
             }
         }
 

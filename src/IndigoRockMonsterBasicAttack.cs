@@ -63,10 +63,10 @@ public class IndigoRockMonsterBasicAttack : ActionEffect
 		}
 		projectileTarget.transform.position = _target.transform.position;
 		projectileTarget.Show();
-		Vector3 _cameraOrigin = GameCamera.instance.position;
-		float _zoomOrigin = GameCamera.instance.zoom;
-		Vector3 _middle = (_caster.transform.position + _target.transform.position) / 2f;
-		HOTween.To(GameCamera.instance, 1.6f, new TweenParms().Prop("position", _middle + new Vector3(0f, 50f, 0f)).Ease(EaseType.EaseInOutSine));
+		Vector3 cameraOrigin = GameCamera.instance.position;
+		float zoomOrigin = GameCamera.instance.zoom;
+		Vector3 midpoint = (_caster.transform.position + _target.transform.position) / 2f;
+		HOTween.To(GameCamera.instance, 1.6f, new TweenParms().Prop("position", midpoint + new Vector3(0f, 50f, 0f)).Ease(EaseType.EaseInOutSine));
 		HOTween.To(GameCamera.instance, 1.6f, new TweenParms().Prop("zoom", 0.9f).Ease(EaseType.EaseInOutSine));
 		_caster.animator.Play((!isShielded) ? "attack" : "attack_shield", false, true, false);
 		AfterEffectAnimation anim = _caster.animator.currentAnim;
@@ -117,8 +117,8 @@ public class IndigoRockMonsterBasicAttack : ActionEffect
 			projectileBreak.gameObject.SetActive(true);
 			projectileBreak.GoToAndPlay(0);
 			HitTarget(_caster, _target, damageModifier, true);
-			HOTween.To(GameCamera.instance, 0.5f, new TweenParms().Prop("position", _cameraOrigin).Ease(EaseType.EaseOutSine).Delay(0.25f));
-			HOTween.To(GameCamera.instance, 0.5f, new TweenParms().Prop("zoom", _zoomOrigin).Ease(EaseType.EaseOutSine).Delay(0.25f));
+			HOTween.To(GameCamera.instance, 0.5f, new TweenParms().Prop("position", cameraOrigin).Ease(EaseType.EaseOutSine).Delay(0.25f));
+			HOTween.To(GameCamera.instance, 0.5f, new TweenParms().Prop("zoom", zoomOrigin).Ease(EaseType.EaseOutSine).Delay(0.25f));
 			projectileTarget.Hide();
 			while (projectileBreak.isPlaying)
 			{
@@ -127,8 +127,8 @@ public class IndigoRockMonsterBasicAttack : ActionEffect
 		}
 		else
 		{
-			HOTween.To(GameCamera.instance, 0.5f, new TweenParms().Prop("position", _cameraOrigin).Ease(EaseType.EaseOutSine).Delay(0.25f));
-			HOTween.To(GameCamera.instance, 0.5f, new TweenParms().Prop("zoom", _zoomOrigin).Ease(EaseType.EaseOutSine).Delay(0.25f));
+			HOTween.To(GameCamera.instance, 0.5f, new TweenParms().Prop("position", cameraOrigin).Ease(EaseType.EaseOutSine).Delay(0.25f));
+			HOTween.To(GameCamera.instance, 0.5f, new TweenParms().Prop("zoom", zoomOrigin).Ease(EaseType.EaseOutSine).Delay(0.25f));
 			projectileTarget.Hide();
 			// Gives the camera return (0.25 s delay plus 0.5 s tween) time to finish before the
 			// action ends.

@@ -127,7 +127,7 @@ public class ItemDatabase : ScriptableObject
 
         _instance = this;
 
-        Type type_Badge = typeof(Badge);
+        Type badgeType = typeof(Badge);
         List<Badge> badges = new List<Badge>();
 
         // Counts reset on each load; both tallies include exact Badge types only.
@@ -136,7 +136,7 @@ public class ItemDatabase : ScriptableObject
         int len = items.Count;
         for (int i = 0; i < len; i++)
         {
-            if (items[i].GetType().Equals(type_Badge))
+            if (items[i].GetType().Equals(badgeType))
             {
                 _totalBadges++;
 

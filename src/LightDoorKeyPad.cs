@@ -106,18 +106,18 @@ public class LightDoorKeyPad : MonoBehaviour {
 		lightDoor.Unlock();
 
 		// Ignoring clip is needed else it will manually reset the inTime and the animation will play forward instead
-		AEClipTemplate clip2 = steven.animator.GetClipByName("itemCollect_intro");
-		clip2.anim.PlayBackwards = true;
-		steven.animator.PlayFromFrame(clip2.name, clip2.anim.lastFrame, true);
+		AEClipTemplate introClip = steven.animator.GetClipByName("itemCollect_intro");
+		introClip.anim.PlayBackwards = true;
+		steven.animator.PlayFromFrame(introClip.name, introClip.anim.lastFrame, true);
 
 		// Plays the intro in reverse back down to frame 2, where the key first appeared.
-		while(clip2.anim.currentFrame > 2) {
+		while(introClip.anim.currentFrame > 2) {
 			yield return null;
 		}
 
 		steven.animator.PlayDefault(true);
 		// Resets the reverse flag so the shared clip plays forward next time.
-		clip2.anim.PlayBackwards = false;
+		introClip.anim.PlayBackwards = false;
 
 		chestItem.itemSprite.GetComponent<Animator>().enabled = true;
 		// Restores the pooled item's animator and colour before it goes back to the pool.

@@ -57,11 +57,11 @@ public class OrangeBossBeamAttack : ActionEffect
 		{
 			yield return null;
 		}
-		Vector3 _targetCenter = target.center;
-		float targetAngle = Mathf.Atan2(_targetCenter.y - beamHead.transform.position.y, _targetCenter.x - beamHead.transform.position.x);
+		Vector3 targetCenter = target.center;
+		float targetAngle = Mathf.Atan2(targetCenter.y - beamHead.transform.position.y, targetCenter.x - beamHead.transform.position.x);
 		// Atan2 of (0, dx) is 0 or π, so diff is the tilt away from horizontal in whichever
 		// direction the beam faces, mirrored when the head is flipped.
-		float baseAngle = Mathf.Atan2(0f, _targetCenter.x - beamHead.transform.position.x);
+		float baseAngle = Mathf.Atan2(0f, targetCenter.x - beamHead.transform.position.x);
 		float diff = (targetAngle - baseAngle) * (beamHead.flipH ? -1f : 1f);
 		Quaternion prevRotation = beamHead.transform.localRotation;
 		Quaternion newRotation = Quaternion.Euler(beamHead.transform.localRotation.eulerAngles + new Vector3(0f, 0f, diff * Mathf.Rad2Deg));

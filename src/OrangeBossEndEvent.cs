@@ -244,16 +244,16 @@ public class OrangeBossEndEvent : BattleEvent
 		// healed.
 		if (gem.properties.isFallen)
 		{
-			bool _isRevived = false;
+			bool isRevived = false;
 			// The listener removes all revive listeners once it fires, so it runs only once per
 			// revive.
 			gem.ReviveComplete += delegate(GemBC obj) {
-				_isRevived = true;
+				isRevived = true;
 				obj.RemoveReviveCompleteListeners();
 			};
 			gem.PlayRevive();
 
-			while (!_isRevived)
+			while (!isRevived)
 			{
 				yield return null;
 			}

@@ -67,15 +67,15 @@ public class OrangeChameleonAttack : ActionEffect
 		{
 			yield return null;
 		}
-		Vector3 _targetCenter = target.center;
+		Vector3 targetCenter = target.center;
 		// Offsets scale with the caster so the tongue leaves the mouth at any size; z -5 draws it
 		// in front of the caster.
 		tongue.transform.position = _caster.transform.position + new Vector3(_caster.direction.directionVector.x * (21f * _caster.animator.transform.localScale.x), 15f * _caster.animator.transform.localScale.x, -5f);
 		tongue.transform.localScale = _caster.animator.transform.localScale;
 		tongue.tongue.SortingOrder = _caster.animator.sortingOrder;
 		tongue.tip.SortingOrder = _caster.animator.sortingOrder;
-		float angle = Mathf.Atan2(_targetCenter.y - tongue.transform.position.y, _targetCenter.x - tongue.transform.position.x) * Mathf.Rad2Deg;
-		float distance = Vector2.Distance(new Vector2(tongue.transform.position.x, tongue.transform.position.y), new Vector2(_targetCenter.x, _targetCenter.y));
+		float angle = Mathf.Atan2(targetCenter.y - tongue.transform.position.y, targetCenter.x - tongue.transform.position.x) * Mathf.Rad2Deg;
+		float distance = Vector2.Distance(new Vector2(tongue.transform.position.x, tongue.transform.position.y), new Vector2(targetCenter.x, targetCenter.y));
 		tongue.transform.localRotation = Quaternion.Euler(0f, 0f, angle);
 		tongue.gameObject.SetActive(true);
 		Tweener tween = HOTween.To(tongue, 4f * anim.frameDuration, new TweenParms().Prop("length", distance).Ease(EaseType.Linear));

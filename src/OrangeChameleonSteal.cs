@@ -66,12 +66,12 @@ public class OrangeChameleonSteal : ActionEffect
 		{
 			yield return null;
 		}
-		Vector3 _stevenCenter = steven.battleChar.center;
+		Vector3 stevenCenter = steven.battleChar.center;
 		tongue.transform.position = _caster.transform.position + new Vector3(_caster.direction.directionVector.x * 21f, 15f, -5f);
 		tongue.tongue.SortingOrder = _caster.animator.sortingOrder;
 		tongue.tip.SortingOrder = _caster.animator.sortingOrder;
-		float angle = Mathf.Atan2(_stevenCenter.y - tongue.transform.position.y, _stevenCenter.x - tongue.transform.position.x) * Mathf.Rad2Deg;
-		float distance = Vector2.Distance(new Vector2(tongue.transform.position.x, tongue.transform.position.y), new Vector2(_stevenCenter.x, _stevenCenter.y));
+		float angle = Mathf.Atan2(stevenCenter.y - tongue.transform.position.y, stevenCenter.x - tongue.transform.position.x) * Mathf.Rad2Deg;
+		float distance = Vector2.Distance(new Vector2(tongue.transform.position.x, tongue.transform.position.y), new Vector2(stevenCenter.x, stevenCenter.y));
 		tongue.transform.localRotation = Quaternion.Euler(0f, 0f, angle);
 		tongue.gameObject.SetActive(true);
 		Tweener tween = HOTween.To(tongue, 4f * anim.frameDuration, new TweenParms().Prop("length", distance).Ease(EaseType.Linear));
@@ -106,11 +106,11 @@ public class OrangeChameleonSteal : ActionEffect
 	private Item GetRandomConsumable()
 	{
 		// The cast assumes every consumable is a Consumable.
-		List<Item> _itemList = PlayerGameState.instance.activeInventory.consumables.FindAll((Item obj) => (obj as Consumable).canBeStolen);
-		if (_itemList.Count > 0)
+		List<Item> stealable = PlayerGameState.instance.activeInventory.consumables.FindAll((Item obj) => (obj as Consumable).canBeStolen);
+		if (stealable.Count > 0)
 		{
-			int _tabIndex = UnityEngine.Random.Range(0, _itemList.Count);
-			return _itemList[_tabIndex];
+			int index = UnityEngine.Random.Range(0, stealable.Count);
+			return stealable[index];
 		}
 		return null;
 	}

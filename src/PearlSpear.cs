@@ -65,23 +65,23 @@ public class PearlSpear : MonoBehaviour {
 		}
 		// Only colliders on the HitTargets layer are tested.
 		Collider2D[] colliders = Physics2D.OverlapCircleAll(new Vector2(transform.position.x, transform.position.y), detectionRadius, 1 << LayerMask.NameToLayer("HitTargets"));
-		HitTarget ht = null;
-		BattleCharacter tempBC = null;
+		HitTarget hitTarget = null;
+		BattleCharacter newTarget = null;
 		foreach(Collider2D col in colliders)
 		{
-			ht = col.GetComponent<HitTarget>();
-			if(ht != null && ht.battleCharacter.tag.Equals("Enemy") && !targetsHit.Contains(ht.battleCharacter) && !ht.battleCharacter.stats.isDead)
+			hitTarget = col.GetComponent<HitTarget>();
+			if(hitTarget != null && hitTarget.battleCharacter.tag.Equals("Enemy") && !targetsHit.Contains(hitTarget.battleCharacter) && !hitTarget.battleCharacter.stats.isDead)
 			{
-				tempBC = ht.battleCharacter;
-				targetsHit.Add(tempBC);
+				newTarget = hitTarget.battleCharacter;
+				targetsHit.Add(newTarget);
 				// Only one new target is reported per frame. Other overlapping enemies are picked
 				// up on later frames.
 				break;
 			}
 		}
-		if(tempBC != null)
+		if(newTarget != null)
 		{
-			OnTargetHit(tempBC);
+			OnTargetHit(newTarget);
 		}
 	}
 	
@@ -95,10 +95,10 @@ public class PearlSpear : MonoBehaviour {
 		{
 			handler(battleCharacter);
 		}
-		var handler2 = TargetHitSpear;
-		if(handler2 != null)
+		var spearHandler = TargetHitSpear;
+		if(spearHandler != null)
 		{
-			handler2(battleCharacter, this);
+			spearHandler(battleCharacter, this);
 		}
 	}
 	

@@ -215,18 +215,18 @@ public class SelectingTargetsState : IBattleState
 		RemoveCursors();
 
 		BattleCharacter enemy;
-		int len2 = _controller.enemies.Count;
+		int len = _controller.enemies.Count;
 		// Handlers are removed from every enemy and party member, since Enter may have added them
 		// to any of these.
-		for (int i = 0; i < len2; i++) {
+		for (int i = 0; i < len; i++) {
 			enemy = _controller.enemies[i];
 			enemy.uiItem.OnDownUIItem -= OnTargetEnemyHandler;
 			if (enemy.healthBar != null) {
 				enemy.healthBar.Hide();
 			}
 		}
-		len2 = _controller.party.Count;
-		for (int i = 0; i < len2; i++) {
+		len = _controller.party.Count;
+		for (int i = 0; i < len; i++) {
 			BattleCharacter battleChar;
 			battleChar = _controller.party[i].battleChar;
 			battleChar.uiItem.OnDownUIItem -= OnTargetEnemyHandler;
