@@ -79,8 +79,8 @@ namespace UnityEngine {
 
 namespace UnityEngine.Serialization {
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public sealed class FormerlySerializedAs : System.Attribute {
+	public sealed class FormerlySerializedAsAttribute : System.Attribute {
 		// The JSON assets here use the current names only.
-		public FormerlySerializedAs(string oldName) { }
+		public FormerlySerializedAsAttribute(string oldName) { }
 	}
 }
