@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// The jobs that come in with the HOTween, Language and other asset stand-ins, run through the game's own code.
-public class HOTweenJobTests : EngineTest {
+// What comes in with the HOTween, Language and other asset stand-ins, run through the game's own code.
+public class HOTweenTests : EngineTest {
 	[Fact]
 	public void SimpleBounceBouncesWhilePausedAndRestsWhenDisabled() {
 		SimpleBounce bounce = Placeholder.Create<SimpleBounce>("Arrow");

@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 // GUI, tutorials and menus, each started where the game starts it: the battle's opening and turns,
 // the action ring, End Turn, the battle bar, badges, the pause screen, conversations, level-ups,
 // tutorials, settings and shared effects.
-public class MenusJobTests : EngineTest {
+public class MenusTests : EngineTest {
 	BattleScene scene;
 	BattleController battle;
 	Room room;

@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The jobs that come in with the 2D Toolkit stand-in, run through the game's own code.
-public class Tk2dJobTests : EngineTest {
+// What comes in with the 2D Toolkit stand-in, run through the game's own code.
+public class Tk2dTests : EngineTest {
 	[Fact]
 	public void TermsPageThroughWrappedParagraphsWithTheButtons() {
 		// One paragraph wraps to two lines at the camera's width less 40; then three short paragraphs.

@@ -5,7 +5,7 @@ using Xunit;
 // The party's abilities: each is chosen on the ring for its hero, taken from the pool and played
 // while the player taps, drags or swipes as the effect asks. The heroes have baseAttack 10, the
 // enemies 100 hit points and no turn of their own unless given one.
-public class HeroesJobTests : EngineTest {
+public class HeroesTests : EngineTest {
 	BattleScene scene;
 	BattleController battle;
 	Room room;

@@ -4,9 +4,9 @@ using Xunit;
 
 // Exploration and room objects: room events that run when the party enters a room, and the
 // objects in rooms that the player taps. Each scene is a BattleScene level (the world with the
-// standard pool) with Steven leading; the second room (east) holds what the job needs, and a swipe
+// standard pool) with Steven leading; the second room (east) holds what the test needs, and a swipe
 // moves the party there.
-public class ExplorationJobTests : EngineTest {
+public class ExplorationTests : EngineTest {
 	BattleScene scene;
 	GameController game;
 	Room room;

@@ -6,13 +6,13 @@ using Xunit;
 // Items, loot and the battle rules under them. Steven carries the backpack for Garnet; a scorpion
 // waits in the first room. Items are the catalogue's (Resources/ItemDatabase), used from the ring in
 // battle (BattleScene.Use) or through GameController outside it.
-public class ItemsJobTests : EngineTest {
+public class ItemsTests : EngineTest {
 	readonly BattleScene scene;
 	readonly PlayerCharacter steven, garnet;
 	readonly Room room;
 	BattleCharacter enemy;
 
-	public ItemsJobTests() {
+	public ItemsTests() {
 		scene = new BattleScene(1, Character.Steven, Character.Garnet);
 		steven = scene.Member(Character.Steven);
 		garnet = scene.Member(Character.Garnet);

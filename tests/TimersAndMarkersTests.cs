@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs of the src files that need only the engine: self-destruct timers and the projectile target marker.
-public class EngineJobTests : EngineTest {
+// The src files that need only the engine: self-destruct timers and the projectile target marker.
+public class TimersAndMarkersTests : EngineTest {
 	[Fact]
 	public void SelfDestructRemovesTheObjectAfterItsTime() {
 		var sd = Placeholder.Create<SelfDestruct>("Hit FX");

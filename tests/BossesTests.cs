@@ -5,7 +5,7 @@ using Xunit;
 // The boss fights, as the game starts them: the party enters the room holding the boss event, the
 // event plays its intro (talk is tapped through) and starts the battle, the boss's abilities run on
 // its turns, and the end event and the event's Finish follow the win.
-public class BossesJobTests : EngineTest {
+public class BossesTests : EngineTest {
 	BattleScene scene;
 	Room room;
 	BattleController battle;

@@ -7,7 +7,7 @@ using Xunit;
 // ability and plays its effect from the pool, enemies in the encounter's order. Every fighter has
 // base attack 10, so a hit deals 9-11 times its modifier, half when blocked. The red beetle's
 // and red bat's effects share tests with their green and indigo kin.
-public class EnemiesJobTests : EngineTest {
+public class EnemiesTests : EngineTest {
 	readonly BattleScene scene;
 	readonly Room room;
 	readonly BattleCharacter garnet;
@@ -15,7 +15,7 @@ public class EnemiesJobTests : EngineTest {
 	readonly List<(int damage, bool blocked, BattleCharacter from)> hits = new List<(int, bool, BattleCharacter)>();
 	readonly List<StatusEffect> added = new List<StatusEffect>();
 
-	public EnemiesJobTests() {
+	public EnemiesTests() {
 		scene = new BattleScene(1, Character.Garnet);
 		room = scene.game.roomMap.rooms[0];
 		garnet = scene.Member(Character.Garnet).GetComponent<BattleCharacter>();
