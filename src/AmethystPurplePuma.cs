@@ -80,7 +80,7 @@ public class AmethystPurplePuma : ActionEffect
 		purplePumaGUI.transform.localPosition = new Vector3(0f, 100f, 0f);
 		purplePumaGUI.Show();
 		yield return new WaitForSeconds(0.25f);
-		yield return StartCoroutine(purplePumaGUI.DoIt());
+		yield return StartCoroutine(purplePumaGUI.PlayBellRounds());
 		
 		// play attack animation
 		string attackAnim = null;

@@ -68,7 +68,7 @@ public class AmethystPurplePumaGUI : MonoBehaviour
     /// Runs exactly three rounds whatever the result; read numBellsHit afterwards for the score,
     /// from 0 to 3.
     /// </summary>
-    public IEnumerator DoIt()
+    public IEnumerator PlayBellRounds()
     {
         _numBellsHit  = 0;
 

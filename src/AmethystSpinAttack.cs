@@ -61,7 +61,7 @@ public class AmethystSpinAttack : ActionEffect
 		// show gui
 		spinAttackGUI.transform.parent = GUICamera.instance.anchorLowerCenter;
 		spinAttackGUI.transform.localPosition = new Vector3(0f, 100f, 0f);
-		// Subscribe before Show so that no tap is lost. The handler is removed as soon as DoIt
+		// Subscribe before Show so that no tap is lost. The handler is removed as soon as RunTapMeter
 		// ends.
 		spinAttackGUI.Tapped += HandleTapped;
 		spinAttackGUI.Show();
@@ -69,7 +69,7 @@ public class AmethystSpinAttack : ActionEffect
 		tapTapGUI.transform.position = _caster.transform.position;
 		tapTapGUI.gameObject.SetActive(true);
 		// wait for gui to finish
-		yield return StartCoroutine(spinAttackGUI.DoIt());
+		yield return StartCoroutine(spinAttackGUI.RunTapMeter());
 		spinAttackGUI.Tapped -= HandleTapped;
 		spinAttackGUI.Hide();
 		tapTapGUI.gameObject.SetActive(false);

@@ -57,7 +57,7 @@ public class AmethystSpinAttackGUI : MonoBehaviour
     /// <summary>
     /// Read rating only after this completes; before that it holds the previous result.
     /// </summary>
-    public IEnumerator DoIt()
+    public IEnumerator RunTapMeter()
     {
         float fillX = 0;
 

@@ -19,7 +19,7 @@ public class OrangeBossMeteor : MonoBehaviour {
 
 	void OnEnable() {
 		if(character != null) {
-			StartCoroutine(DoIt());	
+			StartCoroutine(Fall());	
 		}
 	}
 
@@ -33,7 +33,7 @@ public class OrangeBossMeteor : MonoBehaviour {
 	/// Fires Hit once the meteor lands on a spot within targetRadius of the character, then returns
 	/// itself to the pool. BonusCheck fires 0.35 seconds before impact with how late the check ran.
 	/// </summary>
-	IEnumerator DoIt() {
+	IEnumerator Fall() {
 		projectileTarget = ObjectPool.instance.GetObjectByComponent<ProjectileTarget>("Projectile_Target");
 		projectileTarget.transform.position = character.transform.position;
 		projectileTarget.Show();

@@ -3,7 +3,7 @@ using System.Collections;
 
 /// <summary>
 /// Steven plays a song on his ukulele; at castFrame of the clip the song works on the targets
-/// (DoIt, given by each song).
+/// (ApplySong, given by each song).
 /// </summary>
 public abstract class StevenUkulele : ActionEffect {
 	public int castFrame = 20;
@@ -20,12 +20,12 @@ public abstract class StevenUkulele : ActionEffect {
 		while(anim.isPlaying && anim.currentFrame < castFrame) {
 			yield return null;
 		}
-		DoIt();
+		ApplySong();
 
 		while(anim.isPlaying) {
 			yield return null;
 		}
 	}
 
-	protected abstract void DoIt();
+	protected abstract void ApplySong();
 }

@@ -8,7 +8,7 @@ public class StevenUkuleleStrong : StevenUkulele
 {
 	public int numTurns = 2;
 
-	protected override void DoIt ()
+	protected override void ApplySong ()
 	{
 		int len = _targets.Count;
 		for (int i = 0; i < len; i++)
