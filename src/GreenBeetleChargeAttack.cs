@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using Holoville.HOTween;
 
 /// <summary>
-/// Enemy dash: the beetle tweens straight to the first target, shakes the camera, knocks it out for
-/// some turns, then runs back. The caster must be a GreenBeetle.
+/// Enemy dash: the beetle tweens straight to the first target, shakes the camera, hits it and knocks
+/// it out for some turns, then runs back. The caster must be a GreenBeetle.
 /// </summary>
 public class GreenBeetleChargeAttack : ActionEffect
 {
@@ -72,6 +72,7 @@ public class GreenBeetleChargeAttack : ActionEffect
 
 		GFAudioManager.instance.PlayClip (chargeAttackOutroSound);
 
+		HitTarget (_caster, _target, damageModifier);
 		_target.AddStatusEffect (typeof(BeetleKnockout), numTurnsOut);
 
 		anim = _caster.animator.currentAnim;

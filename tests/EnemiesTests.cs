@@ -174,7 +174,7 @@ public class EnemiesTests : EngineTest {
 	static readonly string[] BeetleClips = { "charge_intro", "charge_loop", "hit_charge", "idle_charge", "dash_intro", "dash_loop", "dash_outro", "stompAttack" };
 
 	[Fact]
-	public void BeetlesChargeThenKnockTheGemOutWithoutDamage() {
+	public void BeetlesChargeThenHitAndKnockTheGemOut() {
 		// The red beetle's abilities are the green one's under other names.
 		GreenBeetle green = Enemy<GreenBeetle>("Green Beetle", Effect<GreenBeetleCharge>(), 40, BeetleClips);
 		GreenBeetle red = Enemy<GreenBeetle>("Red Beetle", Effect<RedBeetleCharge>(), 40, BeetleClips);
@@ -192,7 +192,8 @@ public class EnemiesTests : EngineTest {
 		RoundEnds();
 		Assert.Equal(GreenBeetleState.Idle, green.state);
 		Assert.Equal(GreenBeetleState.Idle, red.state);
-		Assert.Empty(hits);
+		Hit(0, green, 1.5f, false);
+		Hit(1, red, 1.5f, false);
 		Assert.True(garnet.properties.isKnockedOut);
 		Assert.All(added, e => Assert.IsType<BeetleKnockout>(e));
 		At(start, red);
