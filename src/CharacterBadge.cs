@@ -54,14 +54,17 @@ public class CharacterBadge : MonoBehaviour
             return;
         }
 
-        // Undoes every effect with reverse set, and removes the handler for each condition that
-        // has one.
+        // Undoes the lasting effects that Init applied, with reverse set, and removes the handler
+        // for each condition that has one.
         int effectCount = _badge.effects.Count;
         for (int i = 0; i < effectCount; i++)
         {
             // With reverse set, one-time effects such as heals, star points and status effects do
             // nothing; stat, XP, color and resistance bonuses are subtracted.
-            ProcessEffect(_badge.effects[i], null, true);
+            if ((_badge.effects[i] as BadgeEffect).condition == BadgeEffectCondition.NONE)
+            {
+                ProcessEffect(_badge.effects[i], null, true);
+            }
 
             switch ((_badge.effects[i] as BadgeEffect).condition)
             {

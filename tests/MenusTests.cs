@@ -471,6 +471,8 @@ public class MenusTests : EngineTest {
 	public void PanelSlotPutsTheSelectedBadgeOnAndTakesItOffWithItsBonus() {
 		PauseScreen screen = Paused(Steven, Garnet);
 		Badge power = Badge("Power Badge");
+		// An on-attack bonus that never fires is not taken off either.
+		power.effects.Add(new BadgeEffect { type = BadgeEffectType.StatBonus, condition = BadgeEffectCondition.OnAttack, characterStatType = CharacterStatsType.Attack, intValue = 25 });
 		SaveUtility.SetInt("seenBadges", 1);
 		WorldScene.Wake(scene.game);
 		BattleCharacter garnet = Fighter(Garnet);
