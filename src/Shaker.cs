@@ -17,6 +17,8 @@ public class Shaker : MonoBehaviour
 	private tk2dCamera _cameraTk2d;
 	
 	private Quaternion _originalRotation;
+	private Vector3 _originalPositionIntensity;
+	private float _originalZoomIntensity;
 	
 	private float _time = 0;
 	private bool _isShaking = false;
@@ -46,6 +48,8 @@ public class Shaker : MonoBehaviour
 		
 		//Store values
 		_originalRotation = _thisTransform.rotation;
+		_originalPositionIntensity = positionIntensity;
+		_originalZoomIntensity = zoomIntensity;
 
 		_time = this.duration;
 
@@ -86,6 +90,8 @@ public class Shaker : MonoBehaviour
 		
 		//Store values
 		_originalRotation = _thisTransform.rotation;
+		_originalPositionIntensity = positionIntensity;
+		_originalZoomIntensity = zoomIntensity;
 
 		//Turn shaker on.
 		_isShaking = true;
@@ -180,9 +186,11 @@ public class Shaker : MonoBehaviour
 	//Does all the necessary things to turn the boolean off.
 	void FinishShake()
 	{
-		// Only rotation is restored. Decay is reset to 1, so each later shake must pass its own
-		// decay again.
+		// Rotation and the decayed intensities are restored. Decay is reset to 1, so each later
+		// shake must pass its own decay again.
 		_thisTransform.rotation = _originalRotation;
+		positionIntensity = _originalPositionIntensity;
+		zoomIntensity = _originalZoomIntensity;
 		_time = 0;
 		_isShaking = false;
 		

@@ -974,6 +974,8 @@ public class MenusTests : EngineTest {
 		PauseManager.instance.Resume();
 		Until(() => !shaker.isShaking, 1f);
 		Assert.Equal(1f, shaker.intensityDecay);
+		// A later duration-only Shake shakes as hard as the decayed one started.
+		Assert.Equal(new Vector3(4f, 4f, 0f), shaker.positionIntensity);
 		// An endless shake ends once its decay has worn it down.
 		shaker.intensityDecay = 0.5f;
 		shaker.StartShaking(new Vector3(1f, 0f, 0f));
