@@ -59,15 +59,14 @@ public class CharacterBadge : MonoBehaviour
         int effectCount = _badge.effects.Count;
         for (int i = 0; i < effectCount; i++)
         {
-            // With reverse set, one-time effects such as heals, star points and status effects do
-            // nothing; stat, XP, color and resistance bonuses are subtracted.
-            if ((_badge.effects[i] as BadgeEffect).condition == BadgeEffectCondition.NONE)
-            {
-                ProcessEffect(_badge.effects[i], null, true);
-            }
-
             switch ((_badge.effects[i] as BadgeEffect).condition)
             {
+                case BadgeEffectCondition.NONE:
+                    // With reverse set, one-time effects such as heals, star points and status
+                    // effects do nothing; stat, XP, color and resistance bonuses are subtracted.
+                    ProcessEffect(_badge.effects[i], null, true);
+                    break;
+
                 case BadgeEffectCondition.OnAttack:
                     battleCharacter.DealDamageTo -= HandleOnDealDamageTo;
                     break;
